@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DebugKillImmediate : MonoBehaviour
+{
+   void Awake()
+   {
+      Destroy(gameObject);
+   }
+}

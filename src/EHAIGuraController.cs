@@ -1,0 +1,4 @@
+public class EHAIGuraController : EHAIController2_0
+{
+    
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EHCharacterHUDOverlay : MonoBehaviour
+{
+    void Awake()
+    {
+        float referenceAspectRatio = 1920f / 1080f;
+
+        if ((float)Screen.width / (float)Screen.height > referenceAspectRatio)
+        {
+            GetComponent<CanvasScaler>().matchWidthOrHeight = 1;
+        }
+    }
+}

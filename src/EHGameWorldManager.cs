@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EHGameWorldManager : MonoBehaviour
+{
+	public EHSpawnPoolManager SpawnPoolManager;
+	public EHWorldTimeManager WorldTimeManager;
+}

@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+
+[Serializable]
+public class EHAnimClipEvent
+{
+	public AnimationClip Clip;
+	public FAnimationEvent[] AnimationEvents;
+
+	public void PlayEventAtFrame(int Frame)
+	{
+		foreach (var AnimationEvent in AnimationEvents)
+		{
+			if (AnimationEvent.EventFrame == Frame)
+			{
+				AnimationEvent.AnimationEvent?.Invoke();
+			}	
+
+			if (AnimationEvent.EventFrame > Frame)
+			{
+				return;
+			}
+		}
+	}
+}
+
+public class EHStateMachineStateHolder : EHStateHolder
+{
+	public int CurrentStateId;
+	public int CurrentStateClipIndex;
+	public int CurrentClipFrame;
+	public int CurrentClipIndex;
+
+	public FPropertySerializeData[] SerializedProperties;
+
+
+	public UnityAction<int, int> OnIntValueChangedDel;
+	public UnityAction<int> OnStateChangedDel;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class EHWallBounceEffect : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,16 @@
+namespace ProjectHolo.AIBehaviour
+{
+    public enum EAIParamType
+    {
+        Bool,
+        Int,
+        Float
+    }
+
+    public enum ENodeStatus
+    {
+        Failure,
+        Success,
+        Running
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ProjectHolo.AIBehaviour.CompositeNode
+{
+public abstract class EHCompositeNode : EHAINode
+{
+
+}
+}

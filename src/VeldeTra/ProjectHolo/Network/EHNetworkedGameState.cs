@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VeldeTra.ProjectHolo.Network
+{
+    public class EHNetworkedGameState : EHGameState
+    {
+        
+    }
+}
