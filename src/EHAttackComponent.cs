@@ -1,3 +1,4 @@
+using VeldeTra.ProjectHolo;
 using VeldeTra.ProjectHolo.Core;
 using UnityEngine;
 using UnityEngine.Events;

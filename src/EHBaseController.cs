@@ -19,6 +19,7 @@ public class EHBaseController : MonoBehaviour, ITickable
         DirectionButtons    = Up | Down | Left | Right,
         FaceButtons         = Light | Medium | Heavy | Special,
         All                 = FaceButtons | DirectionButtons,
+        Block               = Medium | Heavy,
     }
     
     public EHPlayableCharacter PossessedCharacter { get; set; }

@@ -53,7 +53,7 @@ public class EHCharacterAttackComponent : EHAttackComponent
             if (!OpponentCharacter.MovementComponent.r_IsInAir)
             {
                 var direction = CachedCharacter.CharacterController.GetHorizontalAxis();
-                if (direction != 0 && CachedCharacter.BoxCollider2D.r_WallCollisionState == EWallCollisionState.None)
+                if (direction != 0 && CachedCharacter.BoxCollider2D.r_WallCollisionState == VeldeTra.ProjectHolo.Physics.EWallCollision.None)
                 {
                         CachedCharacter.MovementComponent.SetIsFacingLeft(direction < 0, true);
                         OpponentCharacter.MovementComponent.SetIsFacingLeft(!CachedCharacter.MovementComponent.r_IsFacingLeft, true);

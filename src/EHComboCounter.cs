@@ -33,7 +33,7 @@ public class EHComboCounter : MonoBehaviour
         CharacterPlayerState.OnComboBreakStarted += OnComboBreakStarted;
     }
 
-    void OnComboCountUpdated(FComboData ComboData)
+    void OnComboCountUpdated(EHPlayerState.FComboData ComboData)
     {
         if (ComboData.ComboCount <= 1)
         {

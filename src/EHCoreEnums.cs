@@ -50,7 +50,9 @@ public enum EDrawOrder
 {
     Default = 8,
     TopCharacter = 6,
-    BottomCharacter = 7
+    BottomCharacter = 7,
+    Player1 = TopCharacter,
+    Player2 = BottomCharacter
 }
 
 public enum EEffectDuration
@@ -96,7 +98,8 @@ public enum EHitFXType
     PushBlock,
     SuperEffect,
     Dash,
-    GuraSplash
+    GuraSplash,
+    FatalStrike
 }
 
 public enum ELocalizedLanguage
@@ -116,7 +119,11 @@ public enum EMeterType
     HitBlocked,
     WasHit,
     BlockedHit,
-    NoAdjustment
+    NoAdjustment,
+    DamageGivenHit = HitConfirm,
+    DamageGivenBlock = HitBlocked,
+    DamageTakenHit = WasHit,
+    DamageTakenBlock = BlockedHit
 }
 
 public enum EPropertyType

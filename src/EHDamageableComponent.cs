@@ -5,6 +5,7 @@
  * LoadStateHolder swaps a holder back in, restoring health and subscribers together. SetHealth
  * keeps the animator's IsDead flag in step with health.
  */
+using VeldeTra.ProjectHolo;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,3 +1,4 @@
+using VeldeTra.Training;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

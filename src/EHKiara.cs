@@ -4,6 +4,7 @@
  * charge uppercuts, the meter-spending super and the fire breath. It also exposes the parry effect
  * prefab for EHKiaraDamageComponent, and sets a win-pose animator value.
  */
+using VeldeTra.ProjectHolo;
 using UnityEngine;
 
 public class EHKiara : EHPlayableCharacter

@@ -3,6 +3,7 @@
  * to normal damage handling. On a parry she takes no damage, plays the parry trigger, and, if the
  * attacker is a playable character, places a pooled parry effect on the attacker's owner.
  */
+using VeldeTra.ProjectHolo;
 using UnityEngine;
 
 public class EHKiaraDamageComponent : EHCharacterDamageableComponent

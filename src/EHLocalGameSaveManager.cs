@@ -1,3 +1,4 @@
+using VeldeTra.ProjectHolo;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;

@@ -1,12 +1,5 @@
 using System;
 
-public enum EGameModeType
-{
-    Local,
-    Online,
-    None
-}
-
 [Serializable]
 public class EHMatchConfig
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using VeldeTra.ProjectHolo.Core.Input;
 using VeldeTra.ProjectHolo.UI;
 using UnityEngine;
 using Unity.Netcode;

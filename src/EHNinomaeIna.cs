@@ -1,6 +1,5 @@
 using VeldeTra.ProjectHolo.Core;
 using VeldeTra.ProjectHolo.Effects;
-using VeldeTra.ProjectHolo.Training;
 using UnityEngine;
 
 public class EHNinomaeIna : EHPlayableCharacter

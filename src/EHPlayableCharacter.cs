@@ -1,5 +1,4 @@
 using VeldeTra.ProjectHolo;
-using VeldeTra.ProjectHolo.Training;
 using VeldeTra.Training;
 using UnityEngine;
 using VeldeTra.ProjectHolo.CharacterComponent;

@@ -24,17 +24,3 @@ public class EHAnimClipEvent
 		}
 	}
 }
-
-public class EHStateMachineStateHolder : EHStateHolder
-{
-	public int CurrentStateId;
-	public int CurrentStateClipIndex;
-	public int CurrentClipFrame;
-	public int CurrentClipIndex;
-
-	public FPropertySerializeData[] SerializedProperties;
-
-
-	public UnityAction<int, int> OnIntValueChangedDel;
-	public UnityAction<int> OnStateChangedDel;
-}

@@ -91,7 +91,7 @@ public class EHSuperAttackEffect : EHEffect
         base.InitializeEffect(EffectManagerComponent);
         EHLocalGameMode GameMode = GetLocalGameMode();
         r_CachedCamera = GameMode.MainGameCamera;
-        CinematicUI = EHGameInstance.Instance.GameHUD.GetCinematicUI();
+        CinematicUI = ((EHGameHUD)EHGameInstance.Instance.GameHUD).GetCinematicUI();
     }
 
     public override void OnBeginEffect()

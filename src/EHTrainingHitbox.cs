@@ -1,3 +1,4 @@
+using VeldeTra.ProjectHolo;
 using UnityEngine;
 
 public class EHTrainingHitbox : MonoBehaviour

@@ -22,7 +22,7 @@ public class EHTrainingJoystickUI : MonoBehaviour
 
     public void SetJoystickPosition(EHBaseController.EButtonInput JoystickInput)
     {
-        FVector2 Position = (Vector2.zero + FVector2.Up * ((JoystickInput & EHBaseController.EButtonInput.Up) != 0 ? 1 : 0) +
+        FVector2 Position = (FVector2.Zero + FVector2.Up * ((JoystickInput & EHBaseController.EButtonInput.Up) != 0 ? 1 : 0) +
                           FVector2.Right * ((JoystickInput & EHBaseController.EButtonInput.Right) != 0 ? 1 : 0) +
                           FVector2.Down * ((JoystickInput & EHBaseController.EButtonInput.Down) != 0 ? 1 : 0) +
                           FVector2.Left * ((JoystickInput & EHBaseController.EButtonInput.Left) != 0 ? 1 : 0)) * JoystickOffset;

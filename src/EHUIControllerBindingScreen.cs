@@ -39,7 +39,7 @@ public class EHUIControllerBindingScreen : MonoBehaviour
     {
         GameInput = new HoloGameInput();
 
-        FKeybindData[] DatasToLoad = EHGameInstance.Instance.GetGameUserSettings().GetPlayerGamepadInputBindings(GetKeybindPlayerIndex());
+        FKeybindData[] DatasToLoad = EHGameInstance.Instance.GetGameUserSettings().GetPlayerGamepadInputBindings(GetKeybindPlayerIndex()).ToArray();
         System.Collections.Generic.List<FKeybindData> Datas = new System.Collections.Generic.List<FKeybindData>(DatasToLoad);
         foreach (FKeybindData Data in Datas)
         {

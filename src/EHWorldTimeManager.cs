@@ -2,12 +2,6 @@ using System;
 using VeldeTra.ProjectHolo.Collections;
 using UnityEngine;
 
-public interface ITickable
-{
-    void Tick();
-    MonoBehaviour BaseBehaviour { get; }
-}
-
 public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
 {
     public class WorldTimerState : EHStateHolder

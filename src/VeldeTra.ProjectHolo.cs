@@ -70,7 +70,7 @@ public class EHUIController : MonoBehaviour
 
 	#region PlayerInput
 
-	public bool InitializePlayerInput(InputDevice[] PlayerDevices)
+	public bool InitializePlayerInput(params InputDevice[] PlayerDevices)
 	{
 		if(PlayerDevices == null)
 		{

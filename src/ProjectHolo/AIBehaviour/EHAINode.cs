@@ -3,12 +3,6 @@ using UnityEngine;
 
 namespace ProjectHolo.AIBehaviour
 {
-public enum ENodeStatus
-{
-    Failure = 0,
-    Success,
-    Running
-}
 public abstract class EHAINode
 {
     public string NodeId;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using VeldeTra.ProjectHolo.Interaction;
 using TMPro;
 using Unity.Netcode;
 using UnityEngine;

@@ -1,0 +1,85 @@
+// Stand-in for UnityEngine (Unity's engine) audio: nothing is heard; sources and clips hold what the game sets.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; }
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+        public bool isPlaying { get; private set; }
+        public float time { get; set; }
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+        }
+
+        public void PlayScheduled(double time)
+        {
+            Play();
+        }
+
+        public void PlayDelayed(float delay)
+        {
+            Play();
+        }
+
+        public void PlayOneShot(AudioClip oneShot)
+        {
+        }
+
+        public void PlayOneShot(AudioClip oneShot, float volumeScale)
+        {
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public void Pause()
+        {
+            isPlaying = false;
+        }
+    }
+
+    public static class AudioSettings
+    {
+        public static double dspTime => Time.unscaledTime;
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    using System.Collections.Generic;
+
+    public class AudioMixerGroup : Object
+    {
+    }
+
+    /** Keeps each exposed parameter the game sets. */
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            Parameters[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value)
+        {
+            return Parameters.TryGetValue(name, out value);
+        }
+    }
+}
