@@ -143,6 +143,14 @@ namespace UnityEngine
             return cached;
         }
 
+        /** As Unity's serializer: the parameterless constructor when there is one, else no constructor at all. */
+        static object NewInstance(Type type)
+        {
+            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+        }
+
         internal static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
         {
             foreach (FieldInfo f in SerializedFields(from.GetType()))
@@ -231,7 +239,7 @@ namespace UnityEngine
             {
                 return Skip;
             }
-            object instance = Activator.CreateInstance(type, true);
+            object instance = NewInstance(type);
             if (byReference)
             {
                 map[value] = instance;

@@ -138,9 +138,14 @@ namespace UnityEngine
             HasQuit = true;
         }
 
-        /** Forgets every object and the quit, for a new run in the same process (tests). */
+        /** Forgets every object (it counts as destroyed) and the quit, for a new run in the same process (tests). */
         public static void Reset()
         {
+            foreach (GameObject go in SceneObjects)
+            {
+                go.IsDestroyed = true;
+                go.Components.ForEach(c => c.IsDestroyed = true);
+            }
             SceneObjects.Clear();
             DestroyQueue.Clear();
             PendingStart.Clear();

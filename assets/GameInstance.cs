@@ -1,0 +1,69 @@
+// The game instance prefab that every scene holds a copy of, with its global assets: the text tables, the user
+// settings asset and its mixer, the match config, the controller collection, the global game data and the data tables.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using VeldeTra.ProjectHolo;
+
+namespace ProjectHolo.Assets
+{
+    public static class GameInstance
+    {
+        static EHGameInstance Prefab;
+
+        public static readonly string[] Languages = { "en" };
+
+        public static EHGameInstance GetPrefab()
+        {
+            if (Prefab)
+            {
+                return Prefab;
+            }
+            using (Engine.AssetScope())
+            {
+                GameObject go = Editor.Object("GameInstance");
+                EHLocalizedManager localized = go.AddComponent<EHLocalizedManager>();
+                TextAsset[] tables = new TextAsset[Languages.Length];
+                for (int i = 0; i < Languages.Length; i++)
+                {
+                    tables[i] = Editor.TextResource(Languages[i]);
+                }
+                localized.Set("LocalizedTextAssets", tables);
+
+                EHGameUserSettings settings = Editor.Asset<EHGameUserSettings>("GameUserSettings");
+                settings.Set("SoundMixer", new AudioMixer { name = "SoundMixer" });
+
+                EHDataTableManager dataTables = new EHDataTableManager();
+                dataTables.Set("CharacterDataTable", Editor.Asset<EHCharacterTable>("CharacterTable"));
+                dataTables.Set("WorldDataTable", Editor.Asset<EHWorldTable>("WorldTable"));
+                dataTables.Set("GameModeTable", Editor.Asset<EHGameModeTable>("GameModeTable"));
+                dataTables.Set("UserSettingTable", Editor.Asset<EHGameUserSettingsTable>("UserSettingTable"));
+                dataTables.Set("InputBindingTable", Editor.Asset<EHInputBindingTable>("InputBindingTable"));
+
+                Prefab = go.AddComponent<EHGameInstance>();
+                Prefab.Set("GameUserSettings", settings);
+                Prefab.DataTableManager = dataTables;
+                Prefab.GameConfig = new EHMatchConfig();
+                Prefab.ControllerCollection = Editor.Asset<EHControllerCollection>("ControllerCollection");
+                Prefab.Set("globalGameData", new FGlobalGameData
+                {
+                    CounterHitDamageScale = 1.2f,
+                    CounterHitFrameAdd = 2,
+                    CounterFreezeFrames = 4,
+                    BurstDamageScaleHit = 0.5f,
+                    BurstDamageScaleBlock = 0.25f,
+                });
+            }
+            return Prefab;
+        }
+
+        /** The copy a scene holds: the prefab with that scene's world settings, woken with the scene. */
+        public static EHGameInstance Place(FWorldSettings worldSettings)
+        {
+            EHGameInstance instance = Object.Instantiate(GetPrefab());
+            instance.name = "GameInstance";
+            instance.Set("WorldSettings", worldSettings);
+            return instance;
+        }
+    }
+}

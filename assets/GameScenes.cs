@@ -1,0 +1,16 @@
+// Registers each scene's builder by the scene's name, as Unity's build settings list the scenes.
+using UnityEngine.SceneManagement;
+
+namespace ProjectHolo.Assets
+{
+    public static class GameScenes
+    {
+        /** Registers every scene and returns the name of the first one. */
+        public static string Register()
+        {
+            SceneManager.RegisterScene(MenuScenes.SplashScene, MenuScenes.BuildSplash);
+            SceneManager.RegisterScene(MenuScenes.MainMenuScene, MenuScenes.BuildMainMenu);
+            return MenuScenes.SplashScene;
+        }
+    }
+}

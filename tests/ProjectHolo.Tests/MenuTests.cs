@@ -1,0 +1,68 @@
+using System.IO;
+using Xunit;
+
+/** The start: the title screen, the main menu, the credits and the exit. */
+public class MenuTests
+{
+    const string ToMainMenu = "press enter\nwait 90";
+
+    [Fact]
+    public void BootShowsTitleThenSubmitOpensMainMenu()
+    {
+        using GameSession game = new GameSession();
+        string title = game.Type("screen");
+        Assert.Contains("Title: PROJECT HOLO", title);
+        Assert.Contains("PressStart: Press Start", title);
+        Assert.True(File.Exists(Path.Combine(game.DataDir, "ProjectHoloSave.dat")));
+
+        string menu = game.Type(ToMainMenu);
+        Assert.Contains("Label: Local Versus", menu);
+        Assert.Contains("Label: Exit", menu);
+        Assert.Contains("selected Local", menu);
+        Assert.Contains("Description: Fight a friend or the computer on this machine.", menu);
+    }
+
+    [Fact]
+    public void SelectionAndDescriptionFollowKeysAndGamepadAndWrapAtTheEnds()
+    {
+        using GameSession game = new GameSession();
+        game.Type("plug gamepad\n" + ToMainMenu);
+
+        string down = game.Type("press downArrow\nwait 2");
+        Assert.Contains("selected Training", down);
+        Assert.Contains("Description: Practise your moves against a training dummy.", down);
+
+        string padUp = game.Type("pad up\nwait 2\npad up\nwait 2");
+        Assert.Contains("selected Exit", padUp);
+        Assert.Contains("Description: Close the game.", padUp);
+
+        string pastLast = game.Type("press s\nwait 2");
+        Assert.Contains("selected Local", pastLast);
+    }
+
+    [Fact]
+    public void CreditsOpenOverTheMenuAndBackCloses()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToMainMenu);
+
+        Assert.Contains("CreditsTitle: Credits", game.Type("press c\nwait 2"));
+        string back = game.Type("press backspace\nwait 2");
+        Assert.DoesNotContain("CreditsTitle", back);
+        Assert.Contains("selected Local", back);
+    }
+
+    [Fact]
+    public void ExitQuitsAndSavesTheSettings()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToMainMenu);
+        string settings = Path.Combine(game.DataDir, "GameUserSettings.dat");
+        File.Delete(settings);
+
+        game.Type("press upArrow\nwait 2\npress enter\nwait 2");
+
+        Assert.True(game.HasQuit);
+        Assert.True(File.Exists(settings));
+    }
+}
