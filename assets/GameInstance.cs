@@ -9,16 +9,16 @@ namespace ProjectHolo.Assets
 {
     public static class GameInstance
     {
-        static EHGameInstance Prefab;
-
         public static readonly string[] Languages = { "en" };
 
         public static EHGameInstance GetPrefab()
         {
-            if (Prefab)
-            {
-                return Prefab;
-            }
+            return Cache.Get("GameInstance", BuildPrefab);
+        }
+
+        static EHGameInstance BuildPrefab()
+        {
+            EHGameInstance prefab;
             using (Engine.AssetScope())
             {
                 GameObject go = Editor.Object("GameInstance");
@@ -34,18 +34,17 @@ namespace ProjectHolo.Assets
                 settings.Set("SoundMixer", new AudioMixer { name = "SoundMixer" });
 
                 EHDataTableManager dataTables = new EHDataTableManager();
-                dataTables.Set("CharacterDataTable", Editor.Asset<EHCharacterTable>("CharacterTable"));
-                dataTables.Set("WorldDataTable", Editor.Asset<EHWorldTable>("WorldTable"));
-                dataTables.Set("GameModeTable", Editor.Asset<EHGameModeTable>("GameModeTable"));
+                dataTables.Set("CharacterDataTable", DataTables.Characters());
+                dataTables.Set("WorldDataTable", DataTables.Worlds());
+                dataTables.Set("GameModeTable", DataTables.GameModes());
                 dataTables.Set("UserSettingTable", Editor.Asset<EHGameUserSettingsTable>("UserSettingTable"));
                 dataTables.Set("InputBindingTable", Editor.Asset<EHInputBindingTable>("InputBindingTable"));
-
-                Prefab = go.AddComponent<EHGameInstance>();
-                Prefab.Set("GameUserSettings", settings);
-                Prefab.DataTableManager = dataTables;
-                Prefab.GameConfig = new EHMatchConfig();
-                Prefab.ControllerCollection = Editor.Asset<EHControllerCollection>("ControllerCollection");
-                Prefab.Set("globalGameData", new FGlobalGameData
+                prefab = go.AddComponent<EHGameInstance>();
+                prefab.Set("GameUserSettings", settings);
+                prefab.DataTableManager = dataTables;
+                prefab.GameConfig = new EHMatchConfig();
+                prefab.ControllerCollection = DataTables.Controllers();
+                prefab.Set("globalGameData", new FGlobalGameData
                 {
                     CounterHitDamageScale = 1.2f,
                     CounterHitFrameAdd = 2,
@@ -54,7 +53,7 @@ namespace ProjectHolo.Assets
                     BurstDamageScaleBlock = 0.25f,
                 });
             }
-            return Prefab;
+            return prefab;
         }
 
         /** The copy a scene holds: the prefab with that scene's world settings, woken with the scene. */

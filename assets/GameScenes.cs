@@ -8,6 +8,7 @@ namespace ProjectHolo.Assets
         /** Registers every scene and returns the name of the first one. */
         public static string Register()
         {
+            Cache.Clear();
             SceneManager.RegisterScene(MenuScenes.SplashScene, MenuScenes.BuildSplash);
             SceneManager.RegisterScene(MenuScenes.MainMenuScene, MenuScenes.BuildMainMenu);
             return MenuScenes.SplashScene;

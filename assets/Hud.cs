@@ -9,18 +9,16 @@ namespace ProjectHolo.Assets
 {
     public static class Hud
     {
-        static InputActionAsset UIActions;
-        static List<EHAudioSoundFX> Sounds;
-
         /** The UI actions of the menus: Move, Submit, Cancel, Confirm, Rebind, ResetDefaults, Credits. */
         public static InputActionAsset GetUIActions()
         {
-            if (UIActions)
-            {
-                return UIActions;
-            }
-            UIActions = Editor.Asset<InputActionAsset>("UIActions");
-            InputActionMap map = UIActions.AddActionMap("UI");
+            return Cache.Get("UIActions", BuildUIActions);
+        }
+
+        static InputActionAsset BuildUIActions()
+        {
+            InputActionAsset actions = Editor.Asset<InputActionAsset>("UIActions");
+            InputActionMap map = actions.AddActionMap("UI");
             InputAction move = map.AddAction("Move", InputActionType.Value, "<Gamepad>/leftStick", expectedControlLayout: "Vector2");
             move.AddBinding("<Gamepad>/dpad");
             move.AddCompositeBinding("2DVector").With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow").With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
@@ -31,23 +29,23 @@ namespace ProjectHolo.Assets
             map.AddAction("Rebind", InputActionType.Button, "<Keyboard>/r").AddBinding("<Gamepad>/buttonNorth");
             map.AddAction("ResetDefaults", InputActionType.Button, "<Keyboard>/delete").AddBinding("<Gamepad>/buttonWest");
             map.AddAction("Credits", InputActionType.Button, "<Keyboard>/c").AddBinding("<Gamepad>/select");
-            return UIActions;
+            return actions;
         }
 
         static List<EHAudioSoundFX> GetSounds()
         {
-            if (Sounds == null)
+            return Cache.Get("HUDSounds", () =>
             {
-                Sounds = new List<EHAudioSoundFX>();
+                List<EHAudioSoundFX> sounds = new List<EHAudioSoundFX>();
                 foreach (string id in new[] { "Select", "Submit", "Cancel", "Scroll", "Move", "Error" })
                 {
                     EHAudioSoundFX sound = Editor.Asset<EHAudioSoundFX>(id);
                     sound.Set("audioId", id);
                     sound.Set("AudioClipList", Editor.NewOfFieldType(sound, "AudioClipList"));
-                    Sounds.Add(sound);
+                    sounds.Add(sound);
                 }
-            }
-            return Sounds;
+                return sounds;
+            });
         }
 
         /** A UI controller on a PlayerInput; it starts disabled, as InitializePlayerInput enables it. */

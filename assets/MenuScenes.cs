@@ -12,38 +12,32 @@ namespace ProjectHolo.Assets
         public const string MainMenuScene = "MainMenu";
         public const string OnlineMenuScene = "MainMenuOnline";
 
-        static EHSplashScreenHUD SplashHud;
-        static EHBaseHUD MainMenuHud;
-
         public static void BuildSplash()
         {
-            GameInstance.Place(new FWorldSettings { GameHUD = GetSplashHud() });
+            GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("SplashHUD", BuildsplashHud) });
         }
 
         public static void BuildMainMenu()
         {
-            GameInstance.Place(new FWorldSettings { GameHUD = GetMainMenuHud() });
+            GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("MainMenuHUD", BuildmainMenuHud) });
         }
 
-        static EHSplashScreenHUD GetSplashHud()
+        static EHSplashScreenHUD BuildsplashHud()
         {
-            if (SplashHud)
-            {
-                return SplashHud;
-            }
+            EHSplashScreenHUD splashHud;
             using (Engine.AssetScope())
             {
-                SplashHud = Hud.Create<EHSplashScreenHUD>("SplashScreenHUD");
-                Transform root = SplashHud.transform;
+                splashHud = Hud.Create<EHSplashScreenHUD>("SplashScreenHUD");
+                Transform root = splashHud.transform;
                 Editor.LocalizedText("Title", root, "Spl_Title");
                 EHLocalizedTextComponent start = Editor.LocalizedText("PressStart", root, "Spl_Start");
                 Animator startAnimator = start.gameObject.AddComponent<Animator>();
                 startAnimator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "SplashStartLoad", length = 0.3f } } };
-                SplashHud.Set("StartButtonAnimator", startAnimator);
-                SplashHud.Set("MainMenuScene", Editor.Scene(MainMenuScene));
+                splashHud.Set("StartButtonAnimator", startAnimator);
+                splashHud.Set("MainMenuScene", Editor.Scene(MainMenuScene));
                 FadeIn("Fade", root);
             }
-            return SplashHud;
+            return splashHud;
         }
 
         /** A full-screen black image that fades in before a scene change. */
@@ -54,16 +48,13 @@ namespace ProjectHolo.Assets
             return image.gameObject.AddComponent<EHFadeInUI>().Set("FadeoutImage", image);
         }
 
-        static EHBaseHUD GetMainMenuHud()
+        static EHBaseHUD BuildmainMenuHud()
         {
-            if (MainMenuHud)
-            {
-                return MainMenuHud;
-            }
+            EHBaseHUD mainMenuHud;
             using (Engine.AssetScope())
             {
-                MainMenuHud = Hud.Create<EHBaseHUD>("MainMenuHUD");
-                Transform root = MainMenuHud.transform;
+                mainMenuHud = Hud.Create<EHBaseHUD>("MainMenuHUD");
+                Transform root = mainMenuHud.transform;
                 EHMainMenuScene menu = Hud.Scene<EHMainMenuScene>("MainMenu", root);
                 menu.gameObject.SetActive(true);
                 Transform page = menu.transform;
@@ -97,14 +88,16 @@ namespace ProjectHolo.Assets
                 menu.Set("OptionIcon", Editor.Image("OptionIcon", page));
                 menu.Set("OnlineLobbyScene", Editor.Scene(OnlineMenuScene));
                 menu.Set("OnBackScene", Editor.Scene(SplashScene));
-                MainMenuHud.InitialScene = menu;
+                mainMenuHud.InitialScene = menu;
 
                 EHCreditsScene credits = Hud.Scene<EHCreditsScene>("Credits", root, true);
                 Editor.LocalizedText("CreditsTitle", credits.transform, "Cre_Title");
                 Editor.LocalizedText("CreditsText", credits.transform, "Cre_Text");
-                Hud.AddScene(MainMenuHud, "Credits", credits);
+                Hud.AddScene(mainMenuHud, "Credits", credits);
+                SettingsScenes.AddTo(mainMenuHud);
+                LocalVersusScenes.AddTo(mainMenuHud);
             }
-            return MainMenuHud;
+            return mainMenuHud;
         }
 
         /** A menu button: its label, an animator with the "Selected" bool, and the handler the editor wires to it. */
