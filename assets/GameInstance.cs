@@ -9,7 +9,7 @@ namespace ProjectHolo.Assets
 {
     public static class GameInstance
     {
-        public static readonly string[] Languages = { "en" };
+        public static readonly string[] Languages = { "en", "cn", "cn_tr", "jp" };
 
         public static EHGameInstance GetPrefab()
         {

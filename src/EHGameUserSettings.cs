@@ -303,6 +303,7 @@ public class EHGameUserSettings : ScriptableObject
             return;
         }
 
+        CurrentSettings.Resolution = ResolutionString;
         Screen.SetResolution(Width, Height, GetFullScreen());
     }
 

@@ -154,6 +154,7 @@ namespace UnityEngine
             Application.QuitRequested = false;
             FrameCount = 0;
             Time.Reset();
+            Screen.Reset();
             SceneManagement.SceneManager.Reset();
         }
 

@@ -23,7 +23,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        static Resolution Current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        static readonly Resolution Desktop = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        static Resolution Current = Desktop;
         static readonly DisplayInfo[] Layout = { new DisplayInfo { name = "Display 1", width = 1920, height = 1080 } };
 
         public static int width => Current.width;
@@ -41,6 +42,15 @@ namespace UnityEngine
             new Resolution { width = 1600, height = 900, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
+
+        /** Back to the desktop's resolution, full screen, on the first display: a new run in the same process (tests). */
+        internal static void Reset()
+        {
+            Current = Desktop;
+            fullScreen = true;
+            fullScreenMode = FullScreenMode.FullScreenWindow;
+            mainWindowDisplayInfo = Layout[0];
+        }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
