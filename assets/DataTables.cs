@@ -62,6 +62,14 @@ namespace ProjectHolo.Assets
                     IsSceneValid = true,
                 });
             }
+            rows.Add(new EHWorldDataRow
+            {
+                Id = "random",
+                WorldId = EHWorldTable.WorldNameToId("random"),
+                DisplayName = new FText("Stg_Random"),
+                PreviewIcon = Editor.Sprite("Random_Preview"),
+                PreviewIconLarge = Editor.Sprite("Random_PreviewLarge"),
+            });
             table.Set("Rows", rows.ToArray());
             return table;
         }

@@ -38,7 +38,7 @@ namespace ProjectHolo.Assets
                 dataTables.Set("WorldDataTable", DataTables.Worlds());
                 dataTables.Set("GameModeTable", DataTables.GameModes());
                 dataTables.Set("UserSettingTable", Editor.Asset<EHGameUserSettingsTable>("UserSettingTable"));
-                dataTables.Set("InputBindingTable", Editor.Asset<EHInputBindingTable>("InputBindingTable"));
+                dataTables.Set("InputBindingTable", InputBindings.Table());
                 prefab = go.AddComponent<EHGameInstance>();
                 prefab.Set("GameUserSettings", settings);
                 prefab.DataTableManager = dataTables;

@@ -11,6 +11,7 @@ namespace ProjectHolo.Assets
             Cache.Clear();
             SceneManager.RegisterScene(MenuScenes.SplashScene, MenuScenes.BuildSplash);
             SceneManager.RegisterScene(MenuScenes.MainMenuScene, MenuScenes.BuildMainMenu);
+            SceneManager.RegisterScene(SelectScenes.CharacterSelectScene, SelectScenes.BuildCharacterSelect);
             return MenuScenes.SplashScene;
         }
     }

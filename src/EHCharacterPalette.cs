@@ -77,7 +77,7 @@ public class EHCharacterPalette : MonoBehaviour
 
         SwapTexture.Apply();
 
-        GetComponentInChildren<SpriteRenderer>().material.SetTexture("_SwapTex", SwapTexture);
+        GetComponentInChildren<SpriteRenderer>(true).material.SetTexture("_SwapTex", SwapTexture);
     }
     
     private bool GetColorPalettesForCharacter(string CharacterId, int Index, out Texture2D DefaultTexture, out Texture2D AltTexture)

@@ -212,7 +212,7 @@ public class EHUIControllerBindingScreen : MonoBehaviour
         foreach (var controllerBind in ControllerBinds)
         {
             var action = controllerBind.GetInputAction();
-            action.RemoveBindingOverride(GetKeybindIndex());
+            action.RemoveBindingOverride(controllerBind.GetBindingIndex() == 0 ? GetKeybindIndex() : controllerBind.GetBindingIndex());
             controllerBind.UpdateBindingUI();
         }
 

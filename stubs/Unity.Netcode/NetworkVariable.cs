@@ -1,5 +1,9 @@
 // Stand-in for Unity.Netcode (Netcode for GameObjects): NetworkVariable<T> and its read / write permissions.
+// Once its NetworkBehaviour is spawned, a write by the side allowed to write (the owner or the server) is sent to the other
+// peers, which take the new Value and raise OnValueChanged; the writer raises OnValueChanged too.
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 
 namespace Unity.Netcode
 {
@@ -15,11 +19,25 @@ namespace Unity.Netcode
         Owner
     }
 
-    public class NetworkVariable<T>
+    // What the stand-in's NetworkManager needs of any NetworkVariable<T>.
+    internal interface INetworkVariableSync
+    {
+        void Bind(NetworkBehaviour behaviour, int index);
+
+        bool CanWrite(ulong clientId);
+
+        void WriteValue(BinaryWriter writer);
+
+        void ReadValue(BinaryReader reader, bool raiseChanged);
+    }
+
+    public class NetworkVariable<T> : INetworkVariableSync
     {
         public delegate void OnValueChangedDelegate(T previousValue, T newValue);
 
         private T InternalValue;
+
+        private int Index = -1;
 
         public OnValueChangedDelegate OnValueChanged;
 
@@ -44,6 +62,13 @@ namespace Unity.Netcode
             }
             set
             {
+                bool spawned = Behaviour != null && Behaviour.Spawned;
+                if (spawned && !CanWrite(Behaviour.LocalClientId))
+                {
+                    Debug.LogError($"Client {Behaviour.LocalClientId} is not allowed to write to this NetworkVariable ({WritePerm} writes it)");
+                    return;
+                }
+
                 if (EqualityComparer<T>.Default.Equals(InternalValue, value))
                 {
                     return;
@@ -51,6 +76,11 @@ namespace Unity.Netcode
 
                 T previousValue = InternalValue;
                 InternalValue = value;
+                if (spawned)
+                {
+                    Behaviour.Manager.SendVariable(Behaviour, Index, this);
+                }
+
                 OnValueChanged?.Invoke(previousValue, InternalValue);
             }
         }
@@ -58,6 +88,39 @@ namespace Unity.Netcode
         public void Initialize(NetworkBehaviour networkBehaviour)
         {
             Behaviour = networkBehaviour;
+        }
+
+        void INetworkVariableSync.Bind(NetworkBehaviour behaviour, int index)
+        {
+            Behaviour = behaviour;
+            Index = index;
+        }
+
+        bool INetworkVariableSync.CanWrite(ulong clientId)
+        {
+            return CanWrite(clientId);
+        }
+
+        private bool CanWrite(ulong clientId)
+        {
+            return WritePerm == NetworkVariableWritePermission.Owner
+                ? clientId == Behaviour.OwnerClientId
+                : clientId == NetworkManager.ServerClientId;
+        }
+
+        void INetworkVariableSync.WriteValue(BinaryWriter writer)
+        {
+            NetworkCodec.Write(writer, typeof(T), InternalValue);
+        }
+
+        void INetworkVariableSync.ReadValue(BinaryReader reader, bool raiseChanged)
+        {
+            T previousValue = InternalValue;
+            InternalValue = (T)NetworkCodec.Read(reader, typeof(T));
+            if (raiseChanged && !EqualityComparer<T>.Default.Equals(previousValue, InternalValue))
+            {
+                OnValueChanged?.Invoke(previousValue, InternalValue);
+            }
         }
     }
 }

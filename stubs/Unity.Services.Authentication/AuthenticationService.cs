@@ -1,6 +1,9 @@
 // Stand-in for Unity.Services.Authentication: AuthenticationService with anonymous sign-in.
+// Each process is its own player, with an id that stays the same across sign-out and sign-in. Signing in answers on the
+// next frame.
 using System;
 using System.Threading.Tasks;
+using Unity.Services.Core;
 
 namespace Unity.Services.Authentication
 {
@@ -14,18 +17,36 @@ namespace Unity.Services.Authentication
 
         public Task SignInAnonymouslyAsync()
         {
-            if (PlayerId == null)
+            return ServiceCalls.Run(() =>
             {
-                PlayerId = Guid.NewGuid().ToString("N");
-            }
+                if (UnityServices.State != ServicesInitializationState.Initialized)
+                {
+                    throw new InvalidOperationException("Unity Services are not initialized: call UnityServices.InitializeAsync first");
+                }
 
-            IsSignedIn = true;
-            return Task.CompletedTask;
+                if (PlayerId == null)
+                {
+                    PlayerId = Guid.NewGuid().ToString("N");
+                }
+
+                IsSignedIn = true;
+            });
         }
 
         public void SignOut()
         {
             IsSignedIn = false;
+        }
+
+        // The signed-in player, for the Lobby stand-in.
+        internal string RequirePlayerId()
+        {
+            if (!IsSignedIn)
+            {
+                throw new InvalidOperationException("The player is not signed in");
+            }
+
+            return PlayerId;
         }
     }
 }

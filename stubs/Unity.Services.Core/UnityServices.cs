@@ -1,4 +1,4 @@
-// Stand-in for Unity.Services.Core: UnityServices, its initialization state and options.
+// Stand-in for Unity.Services.Core: UnityServices, its initialization state and options. Initializing answers on the next frame.
 using System.Threading.Tasks;
 
 namespace Unity.Services.Core
@@ -19,8 +19,10 @@ namespace Unity.Services.Core
 
         public static Task InitializeAsync(InitializationOptions options = null)
         {
-            State = ServicesInitializationState.Initialized;
-            return Task.CompletedTask;
+            return ServiceCalls.Run(() =>
+            {
+                State = ServicesInitializationState.Initialized;
+            });
         }
     }
 }

@@ -1,131 +1,247 @@
-// Stand-in for Unity.Services.Lobbies: LobbyService, keeping the lobbies this process made or joined in memory.
+// Stand-in for Unity.Services.Lobbies: LobbyService, with lobbies shared between processes through files.
+// Each lobby is a file under HOLO_SERVICES_DIR/lobbies; a lobby whose host process has ended is dropped. Calls answer on
+// the next frame.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Unity.Services.Authentication;
+using Unity.Services.Core;
 using Unity.Services.Lobbies.Models;
 
 namespace Unity.Services.Lobbies
 {
     public class LobbyService
     {
-        private readonly Dictionary<string, Lobby> Lobbies = new Dictionary<string, Lobby>();
+        internal const string Kind = "lobbies";
 
         public static LobbyService Instance { get; } = new LobbyService();
 
         public Task<QueryResponse> QueryLobbiesAsync(QueryLobbiesOptions options)
         {
-            var response = new QueryResponse();
-            foreach (var lobby in Lobbies.Values)
+            return ServiceCalls.Run(() =>
             {
-                if (response.Results.Count < options.Count && MatchesFilters(lobby, options.Filters))
+                string playerId = AuthenticationService.Instance.RequirePlayerId();
+                int count = options != null && options.Count > 0 ? options.Count : int.MaxValue;
+                var records = new List<LobbyRecord>();
+                using (ServiceFiles.Lock())
                 {
-                    response.Results.Add(lobby);
+                    foreach (string id in ServiceFiles.Names(Kind))
+                    {
+                        LobbyRecord record = ServiceFiles.Read<LobbyRecord>(Kind, id);
+                        if (record != null && !ServiceFiles.IsAlive(record.HostProcess))
+                        {
+                            ServiceFiles.Delete(Kind, id);
+                        }
+                        else if (record != null && MatchesFilters(record, options?.Filters))
+                        {
+                            records.Add(record);
+                        }
+                    }
                 }
-            }
 
-            return Task.FromResult(response);
+                records.Sort((a, b) => a.Created.CompareTo(b.Created));
+                var response = new QueryResponse();
+                for (int i = 0; i < records.Count && i < count; i++)
+                {
+                    response.Results.Add(records[i].ToLobby(playerId));
+                }
+
+                return response;
+            });
         }
 
         public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options)
         {
-            var lobby = new Lobby
+            return ServiceCalls.Run(() =>
             {
-                Id = Guid.NewGuid().ToString("N"),
-                HostId = AuthenticationService.Instance.PlayerId,
-                MaxPlayers = maxPlayers,
-                Data = options?.Data ?? new Dictionary<string, DataObject>()
-            };
-            lobby.Players.Add(new Player { Id = AuthenticationService.Instance.PlayerId });
-            Lobbies[lobby.Id] = lobby;
-            return Task.FromResult(lobby);
+                string playerId = AuthenticationService.Instance.RequirePlayerId();
+                var record = new LobbyRecord
+                {
+                    Id = Guid.NewGuid().ToString("N"),
+                    Name = lobbyName,
+                    HostId = playerId,
+                    HostProcess = ServiceFiles.ProcessStamp,
+                    MaxPlayers = maxPlayers,
+                    Created = DateTime.UtcNow.Ticks
+                };
+                record.PlayerIds.Add(playerId);
+                if (options?.Data != null)
+                {
+                    foreach (KeyValuePair<string, DataObject> entry in options.Data)
+                    {
+                        record.Data[entry.Key] = new LobbyDataRecord
+                        {
+                            Value = entry.Value.Value,
+                            Visibility = entry.Value.Visibility,
+                            Index = entry.Value.Index
+                        };
+                    }
+                }
+
+                using (ServiceFiles.Lock())
+                {
+                    ServiceFiles.Write(Kind, record.Id, record);
+                }
+
+                return record.ToLobby(playerId);
+            });
         }
 
         public Task<Lobby> JoinLobbyByIdAsync(string lobbyId)
         {
-            Lobby lobby = GetStoredLobby(lobbyId);
-            lobby.Players.Add(new Player { Id = AuthenticationService.Instance.PlayerId });
-            return Task.FromResult(lobby);
+            return Change(lobbyId, (record, playerId) =>
+            {
+                if (record.PlayerIds.Contains(playerId))
+                {
+                    return;
+                }
+
+                if (record.IsLocked || record.PlayerIds.Count >= record.MaxPlayers)
+                {
+                    throw new InvalidOperationException($"Lobby {lobbyId} is locked or full");
+                }
+
+                record.PlayerIds.Add(playerId);
+            });
         }
 
         public Task<Lobby> GetLobbyAsync(string lobbyId)
         {
-            return Task.FromResult(GetStoredLobby(lobbyId));
+            return Change(lobbyId, null);
         }
 
         public Task<Lobby> UpdateLobbyAsync(string lobbyId, UpdateLobbyOptions options)
         {
-            Lobby lobby = GetStoredLobby(lobbyId);
-            if (options.IsLocked.HasValue)
+            return Change(lobbyId, (record, playerId) =>
             {
-                lobby.IsLocked = options.IsLocked.Value;
-            }
+                if (record.HostId != playerId)
+                {
+                    throw new InvalidOperationException("Only the host can update lobby " + lobbyId);
+                }
 
-            return Task.FromResult(lobby);
+                if (options?.IsLocked != null)
+                {
+                    record.IsLocked = options.IsLocked.Value;
+                }
+            });
         }
 
         public Task<ILobbyEvents> SubscribeToLobbyEventsAsync(string lobbyId, LobbyEventCallbacks callbacks)
         {
-            return Task.FromResult<ILobbyEvents>(new LobbyEvents(lobbyId, callbacks));
+            return ServiceCalls.Run(() =>
+            {
+                AuthenticationService.Instance.RequirePlayerId();
+                LobbyRecord record = ServiceFiles.Read<LobbyRecord>(Kind, lobbyId);
+                if (record == null)
+                {
+                    throw new InvalidOperationException($"Lobby {lobbyId} not found");
+                }
+
+                return (ILobbyEvents)LobbyEvents.Subscribe(record, callbacks);
+            });
         }
 
         public Task SendHeartbeatPingAsync(string lobbyId)
         {
-            return Task.CompletedTask;
+            return Change(lobbyId, null);
         }
 
         public Task DeleteLobbyAsync(string lobbyId)
         {
-            Lobbies.Remove(lobbyId);
-            return Task.CompletedTask;
+            return ServiceCalls.Run(() =>
+            {
+                string playerId = AuthenticationService.Instance.RequirePlayerId();
+                using (ServiceFiles.Lock())
+                {
+                    LobbyRecord record = ServiceFiles.Read<LobbyRecord>(Kind, lobbyId);
+                    if (record == null)
+                    {
+                        throw new InvalidOperationException($"Lobby {lobbyId} not found");
+                    }
+
+                    if (record.HostId != playerId)
+                    {
+                        throw new InvalidOperationException("Only the host can delete lobby " + lobbyId);
+                    }
+
+                    ServiceFiles.Delete(Kind, lobbyId);
+                }
+            });
         }
 
         public Task RemovePlayerAsync(string lobbyId, string playerId)
         {
-            if (Lobbies.TryGetValue(lobbyId, out Lobby lobby))
+            return Change(lobbyId, (record, callerId) =>
             {
-                lobby.Players.RemoveAll(player => player.Id == playerId);
-            }
+                if (callerId != playerId && record.HostId != callerId)
+                {
+                    throw new InvalidOperationException("Only the host can remove another player");
+                }
 
-            return Task.CompletedTask;
+                record.PlayerIds.Remove(playerId);
+            });
         }
 
-        private Lobby GetStoredLobby(string lobbyId)
+        // Reads the lobby under the lock, applies the change (none: only read) and writes it back with a new version.
+        private static Task<Lobby> Change(string lobbyId, Action<LobbyRecord, string> change)
         {
-            if (!Lobbies.TryGetValue(lobbyId, out Lobby lobby))
+            return ServiceCalls.Run(() =>
             {
-                throw new KeyNotFoundException($"Lobby {lobbyId} not found");
-            }
+                string playerId = AuthenticationService.Instance.RequirePlayerId();
+                using (ServiceFiles.Lock())
+                {
+                    LobbyRecord record = lobbyId == null ? null : ServiceFiles.Read<LobbyRecord>(Kind, lobbyId);
+                    if (record == null)
+                    {
+                        throw new InvalidOperationException($"Lobby {lobbyId} not found");
+                    }
 
-            return lobby;
+                    if (change != null)
+                    {
+                        change(record, playerId);
+                        record.Version++;
+                        ServiceFiles.Write(Kind, record.Id, record);
+                    }
+
+                    return record.ToLobby(playerId);
+                }
+            });
         }
 
-        private static bool MatchesFilters(Lobby lobby, List<QueryFilter> filters)
+        private static bool MatchesFilters(LobbyRecord record, List<QueryFilter> filters)
         {
             if (filters == null)
             {
                 return true;
             }
 
-            foreach (var filter in filters)
+            foreach (QueryFilter filter in filters)
             {
                 string fieldValue;
                 switch (filter.Field)
                 {
                     case QueryFilter.FieldOptions.AvailableSlots:
-                        fieldValue = (lobby.MaxPlayers - lobby.Players.Count).ToString();
+                        fieldValue = (record.MaxPlayers - record.PlayerIds.Count).ToString();
                         break;
                     case QueryFilter.FieldOptions.IsLocked:
-                        fieldValue = lobby.IsLocked ? "1" : "0";
+                        fieldValue = record.IsLocked ? "1" : "0";
                         break;
                     default:
-                        fieldValue = FindIndexedValue(lobby, DataObject.IndexOptions.S1);
+                        fieldValue = null;
+                        foreach (LobbyDataRecord data in record.Data.Values)
+                        {
+                            if (data.Index == DataObject.IndexOptions.S1)
+                            {
+                                fieldValue = data.Value;
+                            }
+                        }
+
                         break;
                 }
 
                 bool matches = filter.Op == QueryFilter.OpOptions.EQ
                     ? fieldValue == filter.Value
-                    : fieldValue != null && int.TryParse(fieldValue, out int number) && int.TryParse(filter.Value, out int limit) && number > limit;
+                    : int.TryParse(fieldValue, out int number) && int.TryParse(filter.Value, out int limit) && number > limit;
                 if (!matches)
                 {
                     return false;
@@ -134,18 +250,57 @@ namespace Unity.Services.Lobbies
 
             return true;
         }
+    }
 
-        private static string FindIndexedValue(Lobby lobby, DataObject.IndexOptions index)
+    // A lobby as its file holds it.
+    internal class LobbyRecord
+    {
+        public string Id;
+        public string Name;
+        public string HostId;
+        public string HostProcess;
+        public int MaxPlayers;
+        public bool IsLocked;
+        public long Created;
+        public int Version;
+        public List<string> PlayerIds = new List<string>();
+        public Dictionary<string, LobbyDataRecord> Data = new Dictionary<string, LobbyDataRecord>();
+
+        // Member data is shown to the lobby's players only, as the service does.
+        public Lobby ToLobby(string playerId)
         {
-            foreach (var data in lobby.Data.Values)
+            bool member = PlayerIds.Contains(playerId);
+            var lobby = new Lobby
             {
-                if (data.Index == index)
+                Id = Id,
+                HostId = HostId,
+                MaxPlayers = MaxPlayers,
+                IsLocked = IsLocked
+            };
+            foreach (string id in PlayerIds)
+            {
+                lobby.Players.Add(new Player { Id = id });
+            }
+
+            foreach (KeyValuePair<string, LobbyDataRecord> entry in Data)
+            {
+                LobbyDataRecord data = entry.Value;
+                if (data.Visibility == DataObject.VisibilityOptions.Public || member)
                 {
-                    return data.Value;
+                    lobby.Data[entry.Key] = data.Index.HasValue
+                        ? new DataObject(data.Visibility, data.Value, data.Index.Value)
+                        : new DataObject(data.Visibility, data.Value);
                 }
             }
 
-            return null;
+            return lobby;
         }
+    }
+
+    internal class LobbyDataRecord
+    {
+        public string Value;
+        public DataObject.VisibilityOptions Visibility;
+        public DataObject.IndexOptions? Index;
     }
 }
