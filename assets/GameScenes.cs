@@ -12,6 +12,11 @@ namespace ProjectHolo.Assets
             SceneManager.RegisterScene(MenuScenes.SplashScene, MenuScenes.BuildSplash);
             SceneManager.RegisterScene(MenuScenes.MainMenuScene, MenuScenes.BuildMainMenu);
             SceneManager.RegisterScene(SelectScenes.CharacterSelectScene, SelectScenes.BuildCharacterSelect);
+            SceneManager.RegisterScene(DataTables.LocalGameScene, GameScene.BuildLocalGame);
+            foreach (string stageId in DataTables.StageIds)
+            {
+                SceneManager.RegisterScene(DataTables.StageScene(stageId), () => GameScene.BuildStage(stageId));
+            }
             return MenuScenes.SplashScene;
         }
     }

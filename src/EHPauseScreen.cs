@@ -57,6 +57,7 @@ public class EHPauseScreen : EHBaseScene
 
         // Right now we only support keyboard and wasd players
         // if player two is gamepad, we just support that too
+        AssociatedHUD.UIPlayerController.UninitializePlayerInput();
         AssociatedHUD.UIPlayerController.InitializePlayerInput(PlayerDevice);
 
         PlayerText.text = $"P{PlayerNum}";

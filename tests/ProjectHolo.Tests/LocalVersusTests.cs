@@ -92,9 +92,10 @@ public class LocalVersusTests
             Assert.Contains("StageName: Beach\nselected Beach", stages);
             Assert.Contains("StageName: Ruins\nicon  Beach: Beach_Preview\nselected Ruins", game.Type("pad down\nwait 2"));
 
-            game.Type("pad buttonSouth\nwait 70");
+            string loaded = game.Type("pad buttonSouth\nwait 70");
             Assert.Equal("ruins", EHGameInstance.Instance.GameConfig.WorldId);
-            Assert.Contains(errors, message => message.Contains("'" + ProjectHolo.Assets.DataTables.LocalGameScene + "'"));
+            Assert.Contains("sprite Ruins at (0.00, 0.00)", loaded);
+            Assert.Empty(errors);
         }
         finally
         {
