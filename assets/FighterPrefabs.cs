@@ -1,8 +1,10 @@
 // The characters: each a prefab with its state machine, components, attack table and command list. A character's
 // states (the state machine JSON, its EHState assets and their clips) are added by one function per character.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using VeldeTra.ProjectHolo;
 using VeldeTra.ProjectHolo.CharacterComponent;
 using VeldeTra.ProjectHolo.Physics;
@@ -45,9 +47,56 @@ namespace ProjectHolo.Assets
             });
         }
 
+        /** The character's attack table: a row of hit data for each attack clip that its states added. */
         public static EHCharacterAttackTable GetAttackTable(string id)
         {
+            Get(id);
             return Cache.Get(id + "_AttackTable", () => Editor.Asset<EHCharacterAttackTable>(id + "_AttackTable"));
+        }
+
+        /** The effects every character spawns (Jump, Dash, HitConfirm, …): one state a type, in EHitFXType order, each
+         * despawning at its clip's end. */
+        public static EHHitFX GetVisualFX()
+        {
+            return Cache.Get("VisualFX", BuildVisualFX);
+        }
+
+        static EHHitFX BuildVisualFX()
+        {
+            FighterStates states = new FighterStates("HitFX");
+            states.Add("None", 1f, true);
+            List<EHState> fxStates = new List<EHState>();
+            foreach (EHitFXType type in Enum.GetValues(typeof(EHitFXType)))
+            {
+                AnimationClip clip = states.Add(type.ToString(), 0.25f, false, FighterStates.AtEnd("None"));
+                states.Event(clip, 15, typeof(EHHitFX), "OnFXAnimationComplete");
+                fxStates.Add(states.States[states.States.Count - 1]);
+            }
+
+            EHHitFX fx;
+            using (Engine.AssetScope())
+            {
+                GameObject go = Editor.Object("HitFX");
+                go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "HitFX_Animator", animationClips = states.Clips.ToArray() };
+                fx = go.AddComponent<EHHitFX>();
+                EHStateMachine stateMachine = go.AddComponent<EHStateMachine>();
+                stateMachine.Set("StateMachineJson", states.ToJson("None"));
+                stateMachine.Set("AllValidStates", states.States);
+                SpriteRenderer sprite = Editor.Object("HitFXSprite", go.transform).AddComponent<SpriteRenderer>();
+                sprite.sprite = Editor.Sprite("HitFX");
+                fx.Set("FXSprite", sprite);
+                states.BindEvents(stateMachine);
+
+                IList list = (IList)Editor.NewOfFieldType(fx, "FXClips");
+                foreach (EHState state in fxStates)
+                {
+                    object entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], true);
+                    entry.Set("Clip", state).Set("ClipHash", state.StateId);
+                    list.Add(entry);
+                }
+                fx.Set("FXClips", list);
+            }
+            return fx;
         }
 
         /** The moves the pause menu's command list shows: a name with its input, a motion glyph and the move's picture. */
@@ -114,13 +163,114 @@ namespace ProjectHolo.Assets
             AddCommonStates(states);
         }
 
-        /** Standing (the default state, free to turn toward the opponent) and the win pose the match's end triggers. */
+        /** The moves every character shares. On the ground: standing (the default state), walking forward and back,
+         * crouching, jumping, the dash and back dash, the light, medium and heavy attacks standing (mid) and crouching
+         * (low); in the air: falling, the double jump (the jump again), the air dashes and the air attacks (overhead); and
+         * the hitstun and the win pose. Each clip sets the movement fields (a standing, walking or crouching clip is free
+         * to turn toward the opponent) and keeps the hitboxes off but in an attack. */
         static void AddCommonStates(FighterStates states)
         {
-            AnimationClip idle = states.Add("Idle", 1f, true);
-            states.Curve(idle, "", "EHMovementComponent", "AnimCanChangeDirections", 1f);
-            states.Add("Win", 1f, true);
-            states.AnyState(FighterStates.On("Win", "Win"));
+            Transition[] ground =
+            {
+                FighterStates.On("Jump", "Jump"), FighterStates.On("Dash", "DashF"), FighterStates.On("BackDash", "DashB"),
+                FighterStates.On("Light", "LightPress"), FighterStates.On("Medium", "MediumPress"), FighterStates.On("Heavy", "HeavyPress"),
+                FighterStates.If("Crouch", "VInput", EConditionType.Lesser, 0f),
+                FighterStates.If("WalkForward", "HInput", EConditionType.Equal, 1f),
+                FighterStates.If("WalkBack", "HInput", EConditionType.Equal, -1f),
+                FighterStates.If("Fall", "IsInAir", EConditionType.Equal, 1f),
+            };
+            Transition[] air =
+            {
+                FighterStates.On("Jump", "Jump"), FighterStates.On("AirDash", "DashF"), FighterStates.On("AirBackDash", "DashB"),
+                FighterStates.On("AirLight", "LightPress"), FighterStates.On("AirMedium", "MediumPress"), FighterStates.On("AirHeavy", "HeavyPress"),
+            };
+            Transition[] crouch =
+            {
+                FighterStates.On("CrouchLight", "LightPress"), FighterStates.On("CrouchMedium", "MediumPress"), FighterStates.On("CrouchHeavy", "HeavyPress"),
+            };
+
+            states.Movement(states.Add("Idle", 1f, true, ground), EHMovementComponent.EMovementState.Walking, 0f, true);
+            states.Movement(states.Add("WalkForward", 1f, true, Except(ground, "WalkForward", FighterStates.If("Idle", "HInput", EConditionType.NotEqual, 1f))),
+                EHMovementComponent.EMovementState.Walking, 1f, true);
+            states.Movement(states.Add("WalkBack", 1f, true, Except(ground, "WalkBack", FighterStates.If("Idle", "HInput", EConditionType.NotEqual, -1f))),
+                EHMovementComponent.EMovementState.BackWalk, -1f, true);
+            states.Movement(states.Add("Crouch", 1f, true, Concat(crouch, Except(ground, "Crouch", FighterStates.If("Idle", "VInput", EConditionType.Greater, -1f)))),
+                EHMovementComponent.EMovementState.Walking, 0f, true);
+
+            AnimationClip dash = states.Add("Dash", 0.25f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(dash, EHMovementComponent.EMovementState.DashForward, 1f, false);
+            states.Event(dash, 0, typeof(EHMovementComponent), "OnStandingForwardDash");
+            AnimationClip backDash = states.Add("BackDash", 0.25f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(backDash, EHMovementComponent.EMovementState.DashBack, -1f, false);
+            states.Event(backDash, 0, typeof(EHMovementComponent), "OnStandingBackDash");
+
+            AnimationClip jump = states.Add("Jump", 0.1f, false, FighterStates.AtEnd("Fall"));
+            states.Movement(jump, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(jump, 0, typeof(EHMovementComponent), "OnJump");
+            states.Movement(states.Add("Fall", 1f, true, Concat(air, new[] { FighterStates.If("Idle", "IsInAir", EConditionType.Equal, 0f) })),
+                EHMovementComponent.EMovementState.Walking, 0f, false);
+            AnimationClip airDash = states.Add("AirDash", 0.25f, false, FighterStates.AtEnd("Fall"));
+            states.Movement(airDash, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(airDash, 0, typeof(EHMovementComponent), "OnAirDashForward");
+            AnimationClip airBackDash = states.Add("AirBackDash", 0.25f, false, FighterStates.AtEnd("Fall"));
+            states.Movement(airBackDash, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(airBackDash, 0, typeof(EHMovementComponent), "OnAirDashBack");
+
+            states.Attack("Light", 0.25f, 4, 8, Hit(500, 2f, 12, 4, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
+            states.Attack("Medium", 0.4f, 7, 12, Hit(800, 3f, 16, 6, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
+            states.Attack("Heavy", 0.6f, 10, 16, Hit(1200, 4f, 20, 8, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
+            states.Attack("CrouchLight", 0.25f, 4, 8, Hit(400, 2f, 12, 4, EAttackHeight.Low), FighterStates.AtEnd("Crouch"));
+            states.Attack("CrouchMedium", 0.4f, 7, 12, Hit(700, 3f, 16, 6, EAttackHeight.Low), FighterStates.AtEnd("Crouch"));
+            states.Attack("CrouchHeavy", 0.6f, 10, 16, Hit(1100, 4f, 20, 8, EAttackHeight.Low), FighterStates.AtEnd("Crouch"));
+            Transition landed = FighterStates.If("Idle", "IsInAir", EConditionType.Equal, 0f);
+            states.Attack("AirLight", 0.25f, 4, 8, Hit(400, 2f, 12, 4, EAttackHeight.Overhead), landed, FighterStates.AtEnd("Fall"));
+            states.Attack("AirMedium", 0.4f, 7, 12, Hit(700, 3f, 16, 6, EAttackHeight.Overhead), landed, FighterStates.AtEnd("Fall"));
+            states.Attack("AirHeavy", 0.6f, 10, 16, Hit(1100, 4f, 20, 8, EAttackHeight.Overhead), landed, FighterStates.AtEnd("Fall"));
+
+            states.Movement(states.Add("HitStun", 1f, true, FighterStates.If("Idle", "HitStun", EConditionType.Equal, 0f)),
+                EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Movement(states.Add("Win", 1f, true), EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.AnyState(FighterStates.On("Win", "Win"), FighterStates.On("HitStun", "WasHit"));
+        }
+
+        /** An attack's hit data: its damage, the push back along the ground (up and back in the air), the hitstun, the
+         * hit-freeze and the height it must be blocked at. */
+        static FHitData Hit(int damage, float knockback, int hitStunFrames, int hitFreezeFrames, EAttackHeight height)
+        {
+            return new FHitData
+            {
+                Damage = damage,
+                Knockback = new Vector2(knockback, 0f),
+                BlockedKnockback = new Vector2(knockback / 2f, 0f),
+                InAirKnockback = new Vector2(knockback, 4f),
+                HitStunFrames = hitStunFrames,
+                TechStunFrames = hitStunFrames,
+                ShieldStunFrames = hitStunFrames / 2,
+                HitFreezeFrames = hitFreezeFrames,
+                AttackHeight = height,
+            };
+        }
+
+        static Transition[] Concat(Transition[] first, Transition[] then)
+        {
+            List<Transition> all = new List<Transition>(first);
+            all.AddRange(then);
+            return all.ToArray();
+        }
+
+        /** The transitions but the one into the state itself, then the state's own way out. */
+        static Transition[] Except(Transition[] transitions, string state, Transition exit)
+        {
+            List<Transition> kept = new List<Transition>();
+            foreach (Transition transition in transitions)
+            {
+                if (transition.StateName != state)
+                {
+                    kept.Add(transition);
+                }
+            }
+            kept.Add(exit);
+            return kept.ToArray();
         }
 
         static TCharacter Build<TCharacter, TDamage, TInput>(string id, ECharacterType type, Action<FighterStates> addStates)
@@ -145,12 +295,19 @@ namespace ProjectHolo.Assets
                 stateMachine.Set("StateMachineJson", states.ToJson());
                 stateMachine.Set("AllValidStates", states.States);
 
-                go.AddComponent<EHPhysics2D>();
+                // What the editor's OnValidate computes from the jump height (3) and apex time (0.4 s): g = 2H/T².
+                go.AddComponent<EHPhysics2D>().GravityScale = 37.5f / 9.8f;
                 EHBoxCollider2D collider = go.AddComponent<EHBoxCollider2D>();
                 collider.ColliderSize = new FVector2(1f, 2f);
                 collider.IsCharacterCollider = true;
                 collider.ColliderType = EHBoxCollider2D.EColliderType.Physics;
-                go.AddComponent<EHMovementComponent>();
+                go.AddComponent<EHMovementComponent>()
+                    .Set("JumpHeight", 3f)
+                    .Set("JumpApexTime", 0.4f)
+                    .Set("JumpVelocity", 15f)
+                    .Set("JumpAcceleration", 37.5f / 9.8f)
+                    .Set("DashForwardEffect", GetDashEffect("DashForwardEffect", 10f, 4f))
+                    .Set("DashBackEffect", GetDashEffect("DashBackEffect", 8f, 3f));
                 go.AddComponent<TInput>();
 
                 EHCharacterAttackComponent attack = go.AddComponent<EHCharacterAttackComponent>();
@@ -164,18 +321,54 @@ namespace ProjectHolo.Assets
                 hurtbox.transform.localPosition = new Vector3(0f, 1f, 0f);
                 hurtbox.transform.localScale = new Vector3(1f, 2f, 1f);
                 hurtbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hurtbox);
+                GameObject hitbox = Editor.Object("Hitbox", go.transform, false);
+                hitbox.transform.localPosition = new Vector3(1f, 1f, 0f);
+                hitbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hitbox);
+                GameObject airHitbox = Editor.Object("AirHitbox", go.transform, false);
+                airHitbox.transform.localPosition = new Vector3(1f, -0.5f, 0f);
+                airHitbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hitbox);
 
                 go.AddComponent<EHEffectManagerComponent>();
                 go.AddComponent<AudioSource>();
-                go.AddComponent<EHAudioActorComponent>().Set("SoundFXList", new List<EHAudioSoundFX>());
+                go.AddComponent<EHAudioActorComponent>().Set("SoundFXList", GetSounds());
                 go.AddComponent<EHCharacterPalette>();
 
                 SpriteRenderer sprite = Editor.Object(title + "Sprite", go.transform).AddComponent<SpriteRenderer>();
                 sprite.sprite = Editor.Sprite(title);
                 sprite.material = new Material { name = "PaletteSwap" };
                 Editor.Object("Shadow", go.transform).AddComponent<EHCharacterShadow>();
+                states.BindEvents(stateMachine);
             }
+            Cache.Get(id + "_AttackTable", () => states.AttackTable(id + "_AttackTable"));
             return character;
+        }
+
+        /** The sounds a hit plays, blank: a hit taken and a hit blocked. */
+        static List<EHAudioSoundFX> GetSounds()
+        {
+            return Cache.Get("FighterSounds", () =>
+            {
+                List<EHAudioSoundFX> sounds = new List<EHAudioSoundFX>();
+                foreach (string id in new[] { "HitConfirm", "HitBlock" })
+                {
+                    EHAudioSoundFX sound = Editor.Asset<EHAudioSoundFX>(id);
+                    sound.Set("audioId", id);
+                    sound.Set("AudioClipList", Editor.NewOfFieldType(sound, "AudioClipList"));
+                    sounds.Add(sound);
+                }
+                return sounds;
+            });
+        }
+
+        /** An air dash: launched at the max speed, easing to the min over its 15 frames, rising a little. */
+        static EHDashEffect GetDashEffect(string name, float maxSpeed, float minSpeed)
+        {
+            return Cache.Get(name, () => Editor.Asset<EHDashEffect>(name)
+                .Set("DashCurve", AnimationCurve.Linear(0f, 1f, 1f, 0f))
+                .Set("MaxDashSpeed", maxSpeed)
+                .Set("MinDashSpeed", minSpeed)
+                .Set("LaunchSpeed", 2f)
+                .Set("DurationFrames", 15));
         }
 
         /** What a character's states are made of: the JSON state machine, an EHState asset per state and its clips. */
@@ -184,6 +377,8 @@ namespace ProjectHolo.Assets
             readonly string Title;
             readonly List<State> JsonStates = new List<State>();
             readonly List<Transition> AnyTransitions = new List<Transition>();
+            readonly List<(AnimationClip Clip, int Frame, Type Component, string Method)> Events = new List<(AnimationClip, int, Type, string)>();
+            readonly List<EHHitDataRow> Rows = new List<EHHitDataRow>();
             public readonly List<EHState> States = new List<EHState>();
             public readonly List<AnimationClip> Clips = new List<AnimationClip>();
 
@@ -195,12 +390,17 @@ namespace ProjectHolo.Assets
             /** A state with one clip; the clip's name is the character's title and the state's name. */
             public AnimationClip Add(string name, float length, bool looping, params Transition[] transitions)
             {
+                return Add<EHState>(name, length, looping, transitions);
+            }
+
+            AnimationClip Add<TState>(string name, float length, bool looping, params Transition[] transitions) where TState : EHState
+            {
                 AnimationClip clip = new AnimationClip { name = Title + "_" + name, length = length, isLooping = looping, wrapMode = looping ? WrapMode.Loop : WrapMode.Once };
                 EHClipData clipData = new EHClipData()
                     .Set("Clips", new[] { clip })
                     .Set("PropertyOffset", "")
                     .Set("ExitTransitions", Array.Empty<Transition>());
-                EHState state = Editor.Asset<EHState>(name);
+                EHState state = Editor.Asset<TState>(name);
                 state.StateId = Animator.StringToHash(name);
                 state.Set("ClipDataList", new[] { clipData });
                 States.Add(state);
@@ -213,6 +413,81 @@ namespace ProjectHolo.Assets
             public void Curve(AnimationClip clip, string path, string component, string field, float value)
             {
                 clip.Curves.Add(new AnimationClipCurve { Path = path, Component = component, Field = field, Curve = AnimationCurve.Constant(0f, clip.length, value) });
+            }
+
+            /** The movement fields a clip sets: the movement state, the speed along the facing (-1 back … 1 forward) and
+             * whether the character may turn toward the opponent; the named hitbox is on from frame hitFrom to hitTo, the
+             * others off. */
+            public void Movement(AnimationClip clip, EHMovementComponent.EMovementState state, float speed, bool canTurn, int hitFrom = 0, int hitTo = 0, string hitbox = "")
+            {
+                Curve(clip, "", "EHMovementComponent", "AnimMovementState", (float)state);
+                Curve(clip, "", "EHMovementComponent", "AnimHorizontalSpeed", speed);
+                Curve(clip, "", "EHMovementComponent", "AnimCanChangeDirections", canTurn ? 1f : 0f);
+                foreach (string box in new[] { "Hitbox", "AirHitbox" })
+                {
+                    AnimationCurve active = box == hitbox
+                        ? new AnimationCurve(Step(0f, 0f), Step(hitFrom / 60f, 1f), Step(hitTo / 60f, 0f))
+                        : AnimationCurve.Constant(0f, clip.length, 0f);
+                    clip.Curves.Add(new AnimationClipCurve { Path = box, Component = "GameObject", Field = "m_IsActive", Curve = active });
+                }
+            }
+
+            static Keyframe Step(float time, float value)
+            {
+                return new Keyframe(time, value, float.PositiveInfinity, float.PositiveInfinity);
+            }
+
+            /** An attack: an attack state with its ways out, its hitbox (the air hitbox, below the character, for an air
+             * attack) on from frame hitFrom to hitTo, and its row in the attack table. */
+            public void Attack(string name, float length, int hitFrom, int hitTo, FHitData hitData, params Transition[] transitions)
+            {
+                AnimationClip clip = Add<EHStateAttack>(name, length, false, transitions);
+                Movement(clip, EHMovementComponent.EMovementState.Walking, 0f, false, hitFrom, hitTo, name.StartsWith("Air") ? "AirHitbox" : "Hitbox");
+                Rows.Add(new EHHitDataRow
+                {
+                    Id = clip.name,
+                    AttackClip = clip,
+                    HitDataList = new[] { new FHitDataTime { NormalizeTimeForHit = 0f, HitData = hitData } },
+                });
+            }
+
+            public EHCharacterAttackTable AttackTable(string name)
+            {
+                EHCharacterAttackTable table = Editor.Asset<EHCharacterAttackTable>(name);
+                table.HitConfirmFX = GetVisualFX();
+                table.Set("Rows", Rows.ToArray());
+                return table;
+            }
+
+            /** An animation event: the component's method, called when the clip reaches the frame. */
+            public void Event(AnimationClip clip, int frame, Type component, string method)
+            {
+                Events.Add((clip, frame, component, method));
+            }
+
+            /** Wires the events to the prefab's components, as the editor keeps them on the state machine. */
+            public void BindEvents(EHStateMachine stateMachine)
+            {
+                List<EHAnimClipEvent> clipEvents = new List<EHAnimClipEvent>();
+                foreach (AnimationClip clip in Clips)
+                {
+                    List<FAnimationEvent> events = new List<FAnimationEvent>();
+                    foreach ((AnimationClip eventClip, int frame, Type component, string method) in Events)
+                    {
+                        if (eventClip == clip)
+                        {
+                            UnityEvent animationEvent = new UnityEvent();
+                            animationEvent.AddPersistentListener(stateMachine.GetComponent(component), method);
+                            events.Add(new FAnimationEvent { EventFrame = frame, AnimationEvent = animationEvent });
+                        }
+                    }
+                    if (events.Count > 0)
+                    {
+                        events.Sort((a, b) => a.EventFrame.CompareTo(b.EventFrame));
+                        clipEvents.Add(new EHAnimClipEvent { Clip = clip, AnimationEvents = events.ToArray() });
+                    }
+                }
+                stateMachine.Set("ClipEvents", clipEvents.ToArray());
             }
 
             public void AnyState(params Transition[] transitions)
@@ -230,7 +505,23 @@ namespace ProjectHolo.Assets
                 };
             }
 
-            public TextAsset ToJson()
+            /** A transition taken when the state's last clip has played out. */
+            public static Transition AtEnd(string state)
+            {
+                return new Transition { StateName = state, HasExitTime = true };
+            }
+
+            /** A transition taken while a property compares to the value. */
+            public static Transition If(string state, string property, EConditionType type, float value)
+            {
+                return new Transition
+                {
+                    StateName = state,
+                    Conditions = new[] { new Condition { PropertyName = property, ConditionType = type, Value = value } },
+                };
+            }
+
+            public TextAsset ToJson(string defaultState = "Idle")
             {
                 List<AnimProperty> properties = new List<AnimProperty>();
                 foreach ((string name, EPropertyType type) in Properties)
@@ -240,7 +531,7 @@ namespace ProjectHolo.Assets
                 StateMachine machine = new StateMachine
                 {
                     AnimProperties = properties.ToArray(),
-                    DefaultState = "Idle",
+                    DefaultState = defaultState,
                     AnyState = new State { StateName = "Any", Transitions = AnyTransitions.ToArray() },
                     States = JsonStates.ToArray(),
                     Transitions = Array.Empty<State>(),

@@ -43,6 +43,7 @@ namespace ProjectHolo.Assets
                 prefab.Set("GameUserSettings", settings);
                 prefab.DataTableManager = dataTables;
                 prefab.GameConfig = new EHMatchConfig();
+                prefab.VisualFX = FighterPrefabs.GetVisualFX();
                 prefab.ControllerCollection = DataTables.Controllers();
                 prefab.Set("globalGameData", new FGlobalGameData
                 {
