@@ -48,7 +48,10 @@ namespace ProjectHolo.Assets
         {
             EHWorldTable table = Editor.Asset<EHWorldTable>("WorldTable");
             List<EHWorldDataRow> rows = new List<EHWorldDataRow>();
-            foreach (string id in StageIds)
+            // The local stages, then the ones the online lobby draws its stage from.
+            List<string> stageIds = new List<string>(StageIds);
+            stageIds.AddRange(EHNetworkContants.StageTypes);
+            foreach (string id in stageIds)
             {
                 string title = char.ToUpper(id[0]) + id.Substring(1);
                 rows.Add(new EHWorldDataRow
@@ -98,6 +101,7 @@ namespace ProjectHolo.Assets
             {
                 collection.PlayerController = Editor.Object("PlayerController").AddComponent<EHPlayerController>();
                 collection.OldAIController = Editor.Object("AIController").AddComponent<EHAIController>();
+                collection.DefaultController = Editor.Object("DefaultController").AddComponent<EHBaseController>();
             }
             collection.Set("AIControllers", Editor.NewArrayOfFieldType(collection, "AIControllers", 0));
             return collection;

@@ -145,22 +145,59 @@ namespace ProjectHolo.Assets
             return char.ToUpper(id[0]) + id.Substring(1);
         }
 
-        /** Kiara's states. */
+        /** Kiara's states: her specials come from the charge input (down then up, back then forward, the half circle). */
         static void AddKiaraStates(FighterStates states)
         {
-            AddCommonStates(states);
+            AddCommonStates(states,
+                Special(states, "Parry", "QCB"),
+                Special(states, "RisingCharge", "ChargeV"),
+                Special(states, "DashingCharge", "ChargeH"),
+                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack"));
         }
 
         /** Ina's states. */
         static void AddInaStates(FighterStates states)
         {
-            AddCommonStates(states);
+            AddCommonStates(states,
+                Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper"),
+                Special(states, "Tentacle", "QCF"),
+                Special(states, "Portal", "QCB"),
+                Special(states, "Tako", "DoubleD"));
         }
 
         /** Gura's states. */
         static void AddGuraStates(FighterStates states)
         {
-            AddCommonStates(states);
+            AddCommonStates(states,
+                Special(states, "SakamataStrike", "DoubleQCF", 2, "OnGreatSakamataStrike"),
+                Special(states, "Trident", "QCF"),
+                Special(states, "DodgeRoll", "QCB"));
+        }
+
+        /** A special move: a plain state entered from the ground by its motion and Special, and back to standing at its
+         * end; a super (bars > 0) needs that many meter bars and calls the character's super event as it starts. The
+         * transitions into it come first, its EX form (the motion with Heavy held, one bar) before it. */
+        static Transition[] Special(FighterStates states, string name, string motion, int bars = 0, string superEvent = null)
+        {
+            AnimationClip clip = states.Add(name, 0.5f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(clip, EHMovementComponent.EMovementState.Walking, 0f, false);
+            Transition special = FighterStates.On(name, motion, "SpecialPress");
+            if (bars > 0)
+            {
+                states.Event(clip, 0, null, superEvent);
+                special.Conditions = Concat(special.Conditions, FighterStates.If(name, "EXBars", EConditionType.Greater, bars - 1f).Conditions);
+                return new[] { special };
+            }
+            AnimationClip ex = states.Add(name + "EX", 0.5f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(ex, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(ex, 0, typeof(EHPlayableCharacter), "OnBeginEXMove", 1);
+            Transition exTransition = FighterStates.On(name + "EX", motion, "SpecialPress");
+            exTransition.Conditions = Concat(exTransition.Conditions, new[]
+            {
+                FighterStates.If(name, "Heavy", EConditionType.Equal, 1f).Conditions[0],
+                FighterStates.If(name, "EXBars", EConditionType.Greater, 0f).Conditions[0],
+            });
+            return new[] { exTransition, special };
         }
 
         /** The moves every character shares. On the ground: standing (the default state), walking forward and back,
@@ -168,17 +205,23 @@ namespace ProjectHolo.Assets
          * (low); in the air: falling, the double jump (the jump again), the air dashes and the air attacks (overhead); and
          * the hitstun and the win pose. Each clip sets the movement fields (a standing, walking or crouching clip is free
          * to turn toward the opponent) and keeps the hitboxes off but in an attack. */
-        static void AddCommonStates(FighterStates states)
+        static void AddCommonStates(FighterStates states, params Transition[][] specials)
         {
-            Transition[] ground =
+            List<Transition> specialTransitions = new List<Transition>();
+            foreach (Transition[] special in specials)
             {
+                specialTransitions.AddRange(special);
+            }
+            Transition[] ground = Concat(specialTransitions.ToArray(), new[]
+            {
+                FighterStates.On("Grab", "Grab"),
                 FighterStates.On("Jump", "Jump"), FighterStates.On("Dash", "DashF"), FighterStates.On("BackDash", "DashB"),
                 FighterStates.On("Light", "LightPress"), FighterStates.On("Medium", "MediumPress"), FighterStates.On("Heavy", "HeavyPress"),
                 FighterStates.If("Crouch", "VInput", EConditionType.Lesser, 0f),
                 FighterStates.If("WalkForward", "HInput", EConditionType.Equal, 1f),
                 FighterStates.If("WalkBack", "HInput", EConditionType.Equal, -1f),
                 FighterStates.If("Fall", "IsInAir", EConditionType.Equal, 1f),
-            };
+            });
             Transition[] air =
             {
                 FighterStates.On("Jump", "Jump"), FighterStates.On("AirDash", "DashF"), FighterStates.On("AirBackDash", "DashB"),
@@ -216,8 +259,12 @@ namespace ProjectHolo.Assets
             states.Movement(airBackDash, EHMovementComponent.EMovementState.Walking, 0f, false);
             states.Event(airBackDash, 0, typeof(EHMovementComponent), "OnAirDashBack");
 
-            states.Attack("Light", 0.25f, 4, 8, Hit(500, 2f, 12, 4, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
-            states.Attack("Medium", 0.4f, 7, 12, Hit(800, 3f, 16, 6, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
+            // A standing attack that hits (HitConfirm) chains into the next press: Light into Light or Medium, Medium into Heavy.
+            Transition lightChain = FighterStates.On("Light", "HitConfirm", "LightPress");
+            Transition mediumChain = FighterStates.On("Medium", "HitConfirm", "MediumPress");
+            Transition heavyChain = FighterStates.On("Heavy", "HitConfirm", "HeavyPress");
+            states.Attack("Light", 0.25f, 4, 8, Hit(500, 2f, 12, 4, EAttackHeight.Mid), lightChain, mediumChain, FighterStates.AtEnd("Idle"));
+            states.Attack("Medium", 0.4f, 7, 12, Hit(800, 3f, 16, 6, EAttackHeight.Mid), heavyChain, FighterStates.AtEnd("Idle"));
             states.Attack("Heavy", 0.6f, 10, 16, Hit(1200, 4f, 20, 8, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
             states.Attack("CrouchLight", 0.25f, 4, 8, Hit(400, 2f, 12, 4, EAttackHeight.Low), FighterStates.AtEnd("Crouch"));
             states.Attack("CrouchMedium", 0.4f, 7, 12, Hit(700, 3f, 16, 6, EAttackHeight.Low), FighterStates.AtEnd("Crouch"));
@@ -230,12 +277,36 @@ namespace ProjectHolo.Assets
             states.Movement(states.Add("HitStun", 1f, true, FighterStates.If("Idle", "HitStun", EConditionType.Equal, 0f)),
                 EHMovementComponent.EMovementState.Walking, 0f, false);
             states.Movement(states.Add("Win", 1f, true), EHMovementComponent.EMovementState.Walking, 0f, false);
-            states.AnyState(FighterStates.On("Win", "Win"), FighterStates.On("HitStun", "WasHit"));
+
+            // A blocked hit's shield stun (HitType 2): still blocking, and Special pushes the attacker away.
+            states.Movement(states.Add("Block", 1f, true, FighterStates.On("PushBlock", "SpecialPress"), FighterStates.If("Idle", "HitStun", EConditionType.Equal, 0f)),
+                EHMovementComponent.EMovementState.Walking, 0f, true);
+            AnimationClip pushBlock = states.Add("PushBlock", 0.25f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(pushBlock, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(pushBlock, 0, typeof(EHCharacterAttackComponent), "OnStartPushBlock");
+
+            // The grab reaches a grounded opponent; once it holds (HitConfirm) the throw hits. The one held (HitType 3)
+            // breaks it with Light + Special before the throw lands, and the thrower is pushed away.
+            states.Attack("Grab", 0.3f, 2, 6, Hit(0, 0f, 0, 0, EAttackHeight.Mid, EAttackType.Grab), FighterStates.On("Throw", "HitConfirm"), FighterStates.AtEnd("Idle"));
+            states.Attack("Throw", 0.5f, 20, 24, Hit(1000, 4f, 20, 6, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
+            states.Movement(states.Add("Grabbed", 0.5f, false, FighterStates.On("GrabTech", "Grab"), FighterStates.AtEnd("Idle")),
+                EHMovementComponent.EMovementState.Walking, 0f, false);
+            AnimationClip grabTech = states.AddGrabTech("GrabTech", 0.3f, Hit(0, 5f, 15, 0, EAttackHeight.Mid), FighterStates.AtEnd("Idle"));
+            states.Movement(grabTech, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Movement(states.Add("GrabBreak", 0.3f, false, FighterStates.AtEnd("Idle")), EHMovementComponent.EMovementState.Walking, 0f, false);
+
+            // All four buttons with the burst gauge full, from anything.
+            AnimationClip burst = states.Add("Burst", 0.5f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(burst, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(burst, 0, typeof(EHPlayableCharacter), "OnCharacterBurst");
+
+            states.AnyState(FighterStates.On("Win", "Win"), FighterStates.On("Burst", "Burst"),
+                FighterStates.WasHit("Block", 2), FighterStates.WasHit("Grabbed", 3), FighterStates.On("HitStun", "WasHit"));
         }
 
         /** An attack's hit data: its damage, the push back along the ground (up and back in the air), the hitstun, the
          * hit-freeze and the height it must be blocked at. */
-        static FHitData Hit(int damage, float knockback, int hitStunFrames, int hitFreezeFrames, EAttackHeight height)
+        static FHitData Hit(int damage, float knockback, int hitStunFrames, int hitFreezeFrames, EAttackHeight height, EAttackType type = EAttackType.Normal)
         {
             return new FHitData
             {
@@ -248,12 +319,13 @@ namespace ProjectHolo.Assets
                 ShieldStunFrames = hitStunFrames / 2,
                 HitFreezeFrames = hitFreezeFrames,
                 AttackHeight = height,
+                AttackType = type,
             };
         }
 
-        static Transition[] Concat(Transition[] first, Transition[] then)
+        static T[] Concat<T>(T[] first, T[] then)
         {
-            List<Transition> all = new List<Transition>(first);
+            List<T> all = new List<T>(first);
             all.AddRange(then);
             return all.ToArray();
         }
@@ -290,6 +362,8 @@ namespace ProjectHolo.Assets
                 character = go.AddComponent<TCharacter>();
                 character.Set("CharacterId", id);
                 character.Set("CharacterType", type);
+                character.Set("EXEffect", GetEXEffect());
+                character.Set(type == ECharacterType.Kiara ? "KiaraSuperEffect" : type == ECharacterType.Ina ? "SuperAttackEffect" : "GreatSakamataStrikeEffect", GetSuperEffect());
 
                 EHStateMachine stateMachine = go.AddComponent<EHStateMachine>();
                 stateMachine.Set("StateMachineJson", states.ToJson());
@@ -314,6 +388,7 @@ namespace ProjectHolo.Assets
                 Transform grabPivot = Editor.Object("GrabPivot", go.transform).transform;
                 grabPivot.localPosition = new Vector3(1f, 1f, 0f);
                 attack.Set("GrabPivot", grabPivot);
+                attack.Set("PushBlockKnockback", GetPushBlockKnockback());
                 go.AddComponent<TDamage>();
 
                 go.AddComponent<EHHitboxComponent>();
@@ -360,6 +435,52 @@ namespace ProjectHolo.Assets
             });
         }
 
+        /** The push a push-block gives the attacker: along the ground for 10 frames. */
+        static EHKnockbackEffect GetPushBlockKnockback()
+        {
+            return Cache.Get("PushBlockKnockback", () => Editor.Asset<EHKnockbackEffect>("PushBlockKnockback")
+                .Set("KnockbackVelocity", new FVector2(8f, 0f))
+                .Set("DurationFrames", 10));
+        }
+
+        /** An EX move's look: an outline on the character and two fading copies trailing it while the move's state
+         * plays. The effect's Awake copies SpriteRef, so the asset is woken with its fields already set, as Unity loads it. */
+        static EHSpecialEffect GetEXEffect()
+        {
+            return Cache.Get("EXEffect", () =>
+            {
+                using (Engine.AssetScope())
+                {
+                    SpriteRenderer sprite = Editor.Object("EXSprite", null, false).AddComponent<SpriteRenderer>();
+                    EHSpecialEffect loaded = ((EHSpecialEffect)Activator.CreateInstance(typeof(EHSpecialEffect), true))
+                        .Set("OutlineMat", new Material { name = "Outline" })
+                        .Set("SolidColorMat", new Material { name = "SolidColor" })
+                        .Set("SpriteRef", sprite)
+                        .Set("DelayBetweenSprites", 10)
+                        .Set("ShowFadedAfterEffect", true)
+                        .Set("OutlineColor", Color.cyan);
+                    EHSpecialEffect effect = UnityEngine.Object.Instantiate(loaded);
+                    effect.name = "EXEffect";
+                    return effect;
+                }
+            });
+        }
+
+        /** A super's start: the others freeze while the camera zooms in on the user for 30 frames, with the cinematic UI,
+         * the super's effect shows and the camera zooms back out over 20. */
+        static EHSuperAttackEffect GetSuperEffect()
+        {
+            return Cache.Get("SuperAttackEffect", () => Editor.Asset<EHSuperAttackEffect>("SuperAttackEffect")
+                .Set("FramesForIntro", 30)
+                .Set("FramesForEndIntro", 20)
+                .Set("SuperFX", GetVisualFX())
+                .Set("FXSpawnPoint", new FVector2(0f, 1f))
+                .Set("MaxZoomSize", 0.6f)
+                .Set("CameraOffset", new FVector2(0f, 1f))
+                .Set("ZoomInCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f))
+                .Set("ZoomOutCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f)));
+        }
+
         /** An air dash: launched at the max speed, easing to the min over its 15 frames, rising a little. */
         static EHDashEffect GetDashEffect(string name, float maxSpeed, float minSpeed)
         {
@@ -377,7 +498,7 @@ namespace ProjectHolo.Assets
             readonly string Title;
             readonly List<State> JsonStates = new List<State>();
             readonly List<Transition> AnyTransitions = new List<Transition>();
-            readonly List<(AnimationClip Clip, int Frame, Type Component, string Method)> Events = new List<(AnimationClip, int, Type, string)>();
+            readonly List<(AnimationClip Clip, int Frame, Type Component, string Method, int? Argument)> Events = new List<(AnimationClip, int, Type, string, int?)>();
             readonly List<EHHitDataRow> Rows = new List<EHHitDataRow>();
             public readonly List<EHState> States = new List<EHState>();
             public readonly List<AnimationClip> Clips = new List<AnimationClip>();
@@ -416,13 +537,14 @@ namespace ProjectHolo.Assets
             }
 
             /** The movement fields a clip sets: the movement state, the speed along the facing (-1 back … 1 forward) and
-             * whether the character may turn toward the opponent; the named hitbox is on from frame hitFrom to hitTo, the
+             * whether the character may turn toward the opponent (and then block, holding back); the named hitbox is on from frame hitFrom to hitTo, the
              * others off. */
             public void Movement(AnimationClip clip, EHMovementComponent.EMovementState state, float speed, bool canTurn, int hitFrom = 0, int hitTo = 0, string hitbox = "")
             {
                 Curve(clip, "", "EHMovementComponent", "AnimMovementState", (float)state);
                 Curve(clip, "", "EHMovementComponent", "AnimHorizontalSpeed", speed);
                 Curve(clip, "", "EHMovementComponent", "AnimCanChangeDirections", canTurn ? 1f : 0f);
+                Curve(clip, "", "EHCharacterDamageableComponent", "AnimCanBlock", canTurn ? 1f : 0f);
                 foreach (string box in new[] { "Hitbox", "AirHitbox" })
                 {
                     AnimationCurve active = box == hitbox
@@ -435,6 +557,19 @@ namespace ProjectHolo.Assets
             static Keyframe Step(float time, float value)
             {
                 return new Keyframe(time, value, float.PositiveInfinity, float.PositiveInfinity);
+            }
+
+            /** The held side's throw break: a grab tech state, its row (the push given to the thrower) in the attack table. */
+            public AnimationClip AddGrabTech(string name, float length, FHitData hitData, params Transition[] transitions)
+            {
+                AnimationClip clip = Add<EHStateGrabTech>(name, length, false, transitions);
+                Rows.Add(new EHHitDataRow
+                {
+                    Id = clip.name,
+                    AttackClip = clip,
+                    HitDataList = new[] { new FHitDataTime { NormalizeTimeForHit = 0f, HitData = hitData } },
+                });
+                return clip;
             }
 
             /** An attack: an attack state with its ways out, its hitbox (the air hitbox, below the character, for an air
@@ -459,10 +594,11 @@ namespace ProjectHolo.Assets
                 return table;
             }
 
-            /** An animation event: the component's method, called when the clip reaches the frame. */
-            public void Event(AnimationClip clip, int frame, Type component, string method)
+            /** An animation event: the component's method (the character's own when no component is named), called
+             * with the fixed argument if one is given when the clip reaches the frame. */
+            public void Event(AnimationClip clip, int frame, Type component, string method, int? argument = null)
             {
-                Events.Add((clip, frame, component, method));
+                Events.Add((clip, frame, component ?? typeof(EHPlayableCharacter), method, argument));
             }
 
             /** Wires the events to the prefab's components, as the editor keeps them on the state machine. */
@@ -472,12 +608,14 @@ namespace ProjectHolo.Assets
                 foreach (AnimationClip clip in Clips)
                 {
                     List<FAnimationEvent> events = new List<FAnimationEvent>();
-                    foreach ((AnimationClip eventClip, int frame, Type component, string method) in Events)
+                    foreach ((AnimationClip eventClip, int frame, Type component, string method, int? argument) in Events)
                     {
                         if (eventClip == clip)
                         {
                             UnityEvent animationEvent = new UnityEvent();
-                            animationEvent.AddPersistentListener(stateMachine.GetComponent(component), method);
+                            PersistentCall call = animationEvent.AddPersistentListener(stateMachine.GetComponent(component), method);
+                            call.HasArgument = argument.HasValue;
+                            call.IntArgument = argument ?? 0;
                             events.Add(new FAnimationEvent { EventFrame = frame, AnimationEvent = animationEvent });
                         }
                     }
@@ -495,14 +633,23 @@ namespace ProjectHolo.Assets
                 AnyTransitions.AddRange(transitions);
             }
 
-            /** A transition taken as soon as the trigger is set. */
-            public static Transition On(string state, string trigger)
+            /** A transition taken as soon as the triggers are all set. */
+            public static Transition On(string state, params string[] triggers)
             {
-                return new Transition
+                List<Condition> conditions = new List<Condition>();
+                foreach (string trigger in triggers)
                 {
-                    StateName = state,
-                    Conditions = new[] { new Condition { PropertyName = trigger, ConditionType = EConditionType.Equal, Value = 1f } },
-                };
+                    conditions.Add(new Condition { PropertyName = trigger, ConditionType = EConditionType.Equal, Value = 1f });
+                }
+                return new Transition { StateName = state, Conditions = conditions.ToArray() };
+            }
+
+            /** A transition taken when a hit of the given HitType (EHitStunType) lands. */
+            public static Transition WasHit(string state, int hitType)
+            {
+                Transition transition = On(state, "WasHit");
+                transition.Conditions = new[] { new Condition { PropertyName = "HitType", ConditionType = EConditionType.Equal, Value = hitType }, transition.Conditions[0] };
+                return transition;
             }
 
             /** A transition taken when the state's last clip has played out. */

@@ -14,10 +14,16 @@ namespace ProjectHolo.Assets
     {
         public static EHGameHUD Get()
         {
-            return Cache.Get("GameHUD", Build);
+            return Cache.Get("GameHUD", () => Build(false));
         }
 
-        static EHGameHUD Build()
+        /** The HUD of the training scene: the same, with the training entry in the pause menu and the training overlays. */
+        public static EHGameHUD GetTraining()
+        {
+            return Cache.Get("TrainingHUD", () => Build(true));
+        }
+
+        static EHGameHUD Build(bool training)
         {
             EHGameHUD hud;
             using (Engine.AssetScope())
@@ -35,11 +41,15 @@ namespace ProjectHolo.Assets
 
                 EHUIOverlay overlay = Overlay(root);
                 hud.Set("UIOverlay", overlay);
-                Hud.AddScene(hud, "PauseMenu", PauseScreen(overlay.transform));
+                Hud.AddScene(hud, "PauseMenu", PauseScreen(overlay.transform, training));
                 Hud.AddScene(hud, "Command", CommandScene(overlay.transform));
                 overlay.Set("FadeUI", MenuScenes.FadeIn("Fade", overlay.transform));
                 SettingsScenes.AddTo(hud);
                 hud.FindSceneByName("Settings").Set("isPopupScene", true);
+                if (training)
+                {
+                    TrainingHud.AddTo(hud);
+                }
             }
             return hud;
         }
@@ -147,7 +157,7 @@ namespace ProjectHolo.Assets
         }
 
         /** The pause menu: it starts active, as its Awake hides it, and sits in the overlay, which its Awake looks up. */
-        static EHPauseScreen PauseScreen(Transform parent)
+        static EHPauseScreen PauseScreen(Transform parent, bool training)
         {
             EHPauseScreen pause = Hud.Scene<EHPauseScreen>("PauseMenu", parent);
             pause.gameObject.SetActive(true);
@@ -156,13 +166,17 @@ namespace ProjectHolo.Assets
             pause.Set("PlayerText", Editor.Text("PausePlayer", root));
             pause.Set("MainMenuScene", Editor.Scene(MenuScenes.MainMenuScene));
 
-            (string Key, string Handler)[] entries =
+            List<(string Key, string Handler)> entries = new List<(string Key, string Handler)>
             {
                 ("Pau_Resume", nameof(EHPauseScreen.OnResumePressed)),
                 ("Pau_Command", nameof(EHPauseScreen.OnCommandUIButtonPressed)),
                 ("Pau_Settings", nameof(EHPauseScreen.OnSettingsPressed)),
                 ("Pau_Quit", nameof(EHPauseScreen.OnQuitPressed)),
             };
+            if (training)
+            {
+                entries.Insert(2, ("Pau_Training", nameof(EHPauseScreen.OnTrainingSettingsPressed)));
+            }
             List<EHSelectableUI> buttons = (List<EHSelectableUI>)pause.Get("SelectableUIList");
             foreach ((string key, string handler) in entries)
             {

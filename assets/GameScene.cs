@@ -22,6 +22,20 @@ namespace ProjectHolo.Assets
             BuildGameWorld();
         }
 
+        /** The online game scene "BaseGameNetworked": the local game's world settings with the delay-based networked game mode. */
+        public static void BuildNetworkedGame()
+        {
+            GameInstance.Place(new FWorldSettings
+            {
+                GameMode = Cache.Get("NetworkedGameMode", () => Timings(Prefab<EHNetworkedGameMode_DelayBased>("NetworkedGameMode"), MenuScenes.OnlineMenuScene)),
+                GameState = Cache.Get("GameState", () => Prefab<EHGameState>("GameState")),
+                GameHUD = GameHud.Get(),
+                GameWorldManager = Cache.Get("GameWorldManager", BuildGameWorldManager),
+                PlayerState = Cache.Get("PlayerState", BuildPlayerState),
+            });
+            BuildGameWorld();
+        }
+
         /** A stage: its background, behind the game scene. */
         public static void BuildStage(string stageId)
         {
@@ -29,7 +43,7 @@ namespace ProjectHolo.Assets
             Editor.Object(title).AddComponent<SpriteRenderer>().sprite = Editor.Sprite(title + "_Background");
         }
 
-        static T Prefab<T>(string name) where T : Component
+        internal static T Prefab<T>(string name) where T : Component
         {
             using (Engine.AssetScope())
             {
@@ -39,8 +53,14 @@ namespace ProjectHolo.Assets
 
         static EHLocalGameMode BuildGameMode()
         {
-            return Prefab<EHLocalGameMode>("LocalGameMode")
-                .Set("CharacterSelectReturnToScene", Editor.Scene(SelectScenes.CharacterSelectScene))
+            return Timings(Prefab<EHLocalGameMode>("LocalGameMode"), SelectScenes.CharacterSelectScene);
+        }
+
+        /** The frame counts of a match's phases, and the scene the game goes back to after it. */
+        internal static T Timings<T>(T gameMode, string returnScene) where T : EHLocalGameMode
+        {
+            return gameMode
+                .Set("CharacterSelectReturnToScene", Editor.Scene(returnScene))
                 .Set("PregameFrameCount", 300)
                 .Set("IntroFrameCount", 90)
                 .Set("RoundStartFrameCount", 60)
@@ -51,7 +71,7 @@ namespace ProjectHolo.Assets
                 .Set("EndMatchTransitionFrameCount", 180);
         }
 
-        static EHGameWorldManager BuildGameWorldManager()
+        internal static EHGameWorldManager BuildGameWorldManager()
         {
             EHGameWorldManager manager = Prefab<EHGameWorldManager>("GameWorldManager");
             using (Engine.AssetScope())
@@ -62,7 +82,7 @@ namespace ProjectHolo.Assets
             return manager;
         }
 
-        static EHPlayerState BuildPlayerState()
+        internal static EHPlayerState BuildPlayerState()
         {
             return Prefab<EHPlayerState>("PlayerState").Set("ComboScaleManager", Editor.Asset<EHComboManager>("ComboScaleManager"));
         }
@@ -89,7 +109,7 @@ namespace ProjectHolo.Assets
         }
 
         /** The world the match is fought in: its bounds and, per region (center, left, right), the two players' spawn points and the camera's. */
-        static void BuildGameWorld()
+        internal static void BuildGameWorld()
         {
             EHGameWorld world = Editor.Object("GameWorld").AddComponent<EHGameWorld>();
             world.SpawnRegionData = new[]

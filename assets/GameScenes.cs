@@ -13,7 +13,14 @@ namespace ProjectHolo.Assets
             SceneManager.RegisterScene(MenuScenes.MainMenuScene, MenuScenes.BuildMainMenu);
             SceneManager.RegisterScene(SelectScenes.CharacterSelectScene, SelectScenes.BuildCharacterSelect);
             SceneManager.RegisterScene(DataTables.LocalGameScene, GameScene.BuildLocalGame);
+            SceneManager.RegisterScene(DataTables.TrainingGameScene, TrainingScene.BuildTrainingGame);
+            SceneManager.RegisterScene(MenuScenes.OnlineMenuScene, OnlineScenes.BuildOnlineMenu);
+            SceneManager.RegisterScene(DataTables.NetworkedGameScene, GameScene.BuildNetworkedGame);
             foreach (string stageId in DataTables.StageIds)
+            {
+                SceneManager.RegisterScene(DataTables.StageScene(stageId), () => GameScene.BuildStage(stageId));
+            }
+            foreach (string stageId in EHNetworkContants.StageTypes)
             {
                 SceneManager.RegisterScene(DataTables.StageScene(stageId), () => GameScene.BuildStage(stageId));
             }

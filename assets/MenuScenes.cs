@@ -101,7 +101,7 @@ namespace ProjectHolo.Assets
         }
 
         /** A menu button: its label, an animator with the "Selected" bool, and the handler the editor wires to it. */
-        static EHButtonLobby LobbyButton(string key, Transform parent, Object handlerTarget, string handler)
+        internal static EHButtonLobby LobbyButton(string key, Transform parent, Object handlerTarget, string handler)
         {
             GameObject go = Editor.UIObject(key.Substring(key.IndexOf('_') + 1), parent);
             go.AddComponent<Animator>();

@@ -43,7 +43,7 @@ namespace ProjectHolo.Assets
         }
 
         /** A player's character on the stage behind the menu: it plays "<id>_Idle" and takes the picked colour. */
-        static void Preview(int index)
+        internal static void Preview(int index)
         {
             GameObject go = Editor.Object("Player" + (index + 1) + "Preview");
             go.transform.position = new Vector3(index == 0 ? -4f : 4f, 0f, 0f);
@@ -171,7 +171,7 @@ namespace ProjectHolo.Assets
         }
 
         /** A player's controls screen: a row for each rebindable action with its key, and the popup that waits for a key. */
-        static EHUIControllerBindingScreen ControlsScreen(int index, Transform parent)
+        internal static EHUIControllerBindingScreen ControlsScreen(int index, Transform parent)
         {
             GameObject go = Editor.UIObject("Controls", parent, false);
             EHUIControllerBindingScreen screen = go.AddComponent<EHUIControllerBindingScreen>();

@@ -65,7 +65,7 @@ namespace ProjectHolo.Assets
         }
 
         /** On or off, shown by the toggle's sprite; Submit flips it through its button. */
-        static EHSettingsToggle Toggle(string setting, Transform parent, string titleKey)
+        internal static EHSettingsToggle Toggle(string setting, Transform parent, string titleKey)
         {
             EHSettingsToggle row = Row<EHSettingsToggle>(setting, parent, titleKey);
             Image image = Editor.Image("Toggle", row.transform, Editor.Sprite("Off"));
@@ -81,7 +81,7 @@ namespace ProjectHolo.Assets
         }
 
         /** One of a list, shown by its text between two arrows; left and right cycle it. */
-        static EHSettingsOption Option(string setting, Transform parent, string titleKey)
+        internal static EHSettingsOption Option(string setting, Transform parent, string titleKey)
         {
             EHSettingsOption row = Row<EHSettingsOption>(setting, parent, titleKey);
             row.Set("Frame", Editor.Image("Frame", row.transform));

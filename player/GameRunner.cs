@@ -137,8 +137,9 @@ namespace ProjectHolo.Player
             }
         }
 
-        /** What the screen would show: each active UI text and the values of bars, sliders and icons, in hierarchy
-         * order; then each visible sprite with its world position and the state its animator plays. */
+        /** What the screen would show: each active UI text and the values of bars, sliders and icons (a fully
+         * transparent icon shows nothing), in hierarchy order; then each visible sprite with its world position and the
+         * state its animator plays. */
         public string Screen()
         {
             StringBuilder ui = new StringBuilder();
@@ -173,7 +174,7 @@ namespace ProjectHolo.Player
                     case Image image when image.enabled && image.type == Image.Type.Filled:
                         ui.AppendLine("bar   " + go.name + ": " + (image.fillAmount * 100f).ToString("0", CultureInfo.InvariantCulture) + "%");
                         break;
-                    case Image image when image.enabled && image.sprite:
+                    case Image image when image.enabled && image.sprite && image.color.a > 0f:
                         ui.AppendLine("icon  " + go.name + ": " + image.sprite.name);
                         break;
                     case Animator selectable when selectable.enabled && selectable.GetBool("Selected"):

@@ -1,7 +1,7 @@
 // Stand-in for Unity.Netcode (Netcode for GameObjects): NetworkBehaviour, the base of networked components.
 // The stand-in's NetworkManager spawns it (ids, owner, NetworkVariables bound) and calls OnNetworkSpawn. An [Rpc] method
-// is a plain C# method, which nothing can reroute when the game calls it: the method's first line asks RpcRunsHere, which
-// sends the call to the peers that the Rpc targets and answers whether the body runs on this peer.
+// is a plain C# method; as Netcode's build step does in Unity, RpcPatcher puts a prefix before it at run time, which asks
+// RpcRunsHere: that sends the call to the peers that the Rpc targets and answers whether the body runs on this peer.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -64,9 +64,9 @@ namespace Unity.Netcode
         {
         }
 
-        // The first line of an [Rpc] method: if (!RpcRunsHere(nameof(SomeRpc), arguments...)) { return; }
-        // It sends the call to the peers the Rpc's SendTo names and answers whether this peer is one of them. When the
-        // call comes in from another peer, the stand-in invokes the method and RpcRunsHere answers true.
+        // Asked before an [Rpc] method's body (RpcPatcher's prefix): it sends the call to the peers the Rpc's SendTo names
+        // and answers whether this peer is one of them. When the call comes in from another peer, the stand-in invokes the
+        // method and RpcRunsHere answers true.
         protected bool RpcRunsHere(string rpcName, params object[] arguments)
         {
             if (DeliveringRpc == rpcName)
@@ -82,6 +82,12 @@ namespace Unity.Netcode
             }
 
             return Manager.SendRpc(this, rpcName, arguments ?? new object[] { null });
+        }
+
+        // The way in for RpcPatcher's prefix (RpcRunsHere is protected).
+        internal bool RouteRpc(string rpcName, object[] arguments)
+        {
+            return RpcRunsHere(rpcName, arguments);
         }
 
         internal void DeliverRpc(MethodInfo method, object[] arguments)

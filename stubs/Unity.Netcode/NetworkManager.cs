@@ -160,6 +160,7 @@ namespace Unity.Netcode
         {
             Current = session;
             Engine.BeforeFrame += Pump;
+            RpcPatcher.PatchAll();
         }
 
         private void StopSession()

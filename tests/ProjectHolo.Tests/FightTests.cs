@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -100,5 +101,177 @@ public class FightTests
         string afterPush = game.Type("wait 15");
         Assert.InRange(Fighter(afterPush, "Gura").X, 9.4f, 10f);
         Assert.True(Fighter(afterPush, "Kiara").X < hitter.X - 0.2f, afterPush);
+    }
+
+    [Fact]
+    public void HoldingBackBlocksHighAndLowAsTheHeightDemandsWithChipDamageAndPushBlock()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Gura walks up; Kiara holds back against a standing Light: blocked, and at full health the code takes no chip.
+        string high = game.Type("padhold left\nwait 90\npadrelease left\nwait 10\nhold a\npad buttonWest\nwait 8");
+        Assert.Equal("Kiara_Block", Fighter(high, "Kiara").State);
+        Assert.Contains("P1Health: 100%", high);
+
+        // A crouching Light is low: standing, holding back does not block it (400 of 10000).
+        string low = game.Type("release a\nwait 20\npadhold left\nwait 20\npadhold down\nwait 3\nhold a\npad buttonWest\nwait 8\npadrelease down");
+        Assert.Equal("Gura_CrouchLight", Fighter(low, "Gura").State);
+        Assert.Equal("Kiara_HitStun", Fighter(low, "Kiara").State);
+        Assert.Contains("P1Health: 96%", low);
+
+        // Crouching and holding back blocks the crouching Heavy; the chip is 5% of its 1100.
+        string crouched = game.Type("release a\nwait 40\npadhold left\nwait 30\npadhold down\nwait 3\nhold s\nhold a\npad buttonEast\nwait 14");
+        Assert.Equal("Gura_CrouchHeavy", Fighter(crouched, "Gura").State);
+        Assert.Equal("Kiara_Block", Fighter(crouched, "Kiara").State);
+        Assert.Contains("P1Health: 95%", crouched);
+
+        // Special while blocking pushes Gura away.
+        var gura = Fighter(crouched, "Gura");
+        string pushed = game.Type("press i\nwait 12");
+        Assert.Equal("Kiara_PushBlock", Fighter(pushed, "Kiara").State);
+        Assert.True(Fighter(pushed, "Gura").X > gura.X + 0.5f, pushed);
+    }
+
+    [Fact]
+    public void GrabHoldsAGroundedOpponentAndThrowsUnlessTheGrabbedSideBreaksIt()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // The Grab key (Light + Special) next to Gura holds her; her own grab input breaks it and pushes Kiara away.
+        string held = game.Type("hold d\nwait 45\nrelease d\nwait 20\npress u\nwait 4");
+        Assert.Equal("Gura_Grabbed", Fighter(held, "Gura").State);
+        var kiara = Fighter(held, "Kiara");
+        string broken = game.Type("pad leftShoulder\nwait 4");
+        Assert.Equal("Gura_GrabTech", Fighter(broken, "Gura").State);
+        Assert.Equal("Kiara_GrabBreak", Fighter(broken, "Kiara").State);
+        string after = game.Type("wait 30");
+        Assert.True(Fighter(after, "Kiara").X < kiara.X - 1f, after);
+        Assert.Contains("P2Health: 100%", after);
+
+        // Not broken, the throw lands: 1000 of 10000.
+        string thrown = game.Type("hold d\nwait 40\nrelease d\nwait 5\npress u\nwait 40");
+        Assert.Equal("Kiara_Throw", Fighter(thrown, "Kiara").State);
+        Assert.Equal("Gura_HitStun", Fighter(thrown, "Gura").State);
+        Assert.Contains("P2Health: 90%", thrown);
+    }
+
+    [Fact]
+    public void CommandMotionsWithSpecialGoToEachCharactersSpecials()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Kiara (charge input): down, down-back, back + Special; down held, then up + Special; back held, then forward + Special.
+        Assert.Equal("Kiara_Parry", Fighter(game.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 3"), "Kiara").State);
+        Assert.Equal("Kiara_RisingCharge", Fighter(game.Type("wait 40\nhold s\nwait 70\nrelease s\nwait 1\nhold i\npress w\nrelease i\nwait 3"), "Kiara").State);
+        Assert.Equal("Kiara_DashingCharge", Fighter(game.Type("wait 40\nhold a\nwait 70\nrelease a\nwait 1\nhold i\npress d\nrelease i\nwait 3"), "Kiara").State);
+
+        // Gura, facing left: down, forward (left) + Special; down, back (right) + Special.
+        Assert.Equal("Gura_Trident", Fighter(game.Type("padhold down\nwait 2\npadhold left\nwait 1\npad buttonSouth\npadrelease left\nwait 2"), "Gura").State);
+        Assert.Equal("Gura_DodgeRoll", Fighter(game.Type("wait 40\npadhold down\nwait 2\npadhold right\nwait 1\npad buttonSouth\npadrelease right\nwait 2"), "Gura").State);
+    }
+
+    [Fact]
+    public void BurstWithAllFourButtonsWhenFullEmptiesTheGauge()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        string burst = game.Type("press p\nwait 3");
+        Assert.Equal("Kiara_Burst", Fighter(burst, "Kiara").State);
+        Assert.Contains("P1Burst: 0%", burst);
+
+        // Not full again yet: the four buttons are only buttons (Light + Special grabs).
+        string again = game.Type("wait 40\npress p\nwait 3");
+        Assert.Equal("Kiara_Grab", Fighter(again, "Kiara").State);
+        Assert.Contains("P1Burst: 1%", again);
+    }
+
+    /** What a bar on the screen shows, in percent. */
+    static int Bar(string screen, string name)
+    {
+        Match match = Regex.Match(screen, "bar   " + name + ": ([0-9]+)%");
+        Assert.True(match.Success, screen);
+        return int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+    }
+
+    /** Heavy, then walking back up to Gura, the given number of times. */
+    static string Heavies(int count)
+    {
+        return string.Concat(Enumerable.Repeat("press l\nwait 60\nhold d\nwait 20\nrelease d\n", count)) + "wait 1";
+    }
+
+    [Fact]
+    public void MeterGrowsWithHitsGivenAndTakenAndAnEXMoveSpendsABar()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // A Heavy that lands gives Kiara 3/4 of its 1200 damage as meter and Gura 2/5 (of 24000, four bars of 6000).
+        string hit = game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(1));
+        Assert.Equal((4, 2), (Bar(hit, "P1MeterFill"), Bar(hit, "P2MeterFill")));
+        Assert.Contains("P1MeterLevel: 0", hit);
+
+        string bar = game.Type(Heavies(6));
+        Assert.Contains("P1MeterLevel: 1", bar);
+
+        // Down, down-back, back with Heavy held + Special: the EX Parry takes the bar and shows its outline and trail.
+        string ex = game.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\nhold l\npress i\nrelease a\nrelease l\nwait 3");
+        Assert.Equal("Kiara_ParryEX", Fighter(ex, "Kiara").State);
+        Assert.Contains("sprite EXSprite(Clone)", ex);
+        Assert.Contains("P1MeterLevel: 0", ex);
+        Assert.Equal(1, Bar(ex, "P1MeterFill"));
+    }
+
+    [Fact]
+    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheThirdAndResetsWhenHitstunEnds()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Five Lights chained on hit: 500 each for three hits, the fourth hit counts at 0.85 from the fifth: 4 x 500 + 425.
+        string combo = game.Type("hold d\nwait 65\nrelease d\nwait 5\n" + string.Concat(Enumerable.Repeat("press j\nwait 6\n", 5)) + "wait 8");
+        Assert.Contains("P1ComboCount: 5", combo);
+        Assert.Contains("P1ComboDamage: 2425", combo);
+
+        // Once Gura stands again the count starts over: two more Lights are a combo of 2.
+        string again = game.Type("wait 40\nhold d\nwait 30\nrelease d\npress j\nwait 6\npress j\nwait 12");
+        Assert.Contains("P1ComboCount: 2", again);
+        Assert.Contains("P1ComboDamage: 1000", again);
+    }
+
+    [Fact]
+    public void KnockOutsWinTheRoundsAndTheMatchWithASuperFromTheMeterKept()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Nine Heavies (1200 each) knock Gura out: the round is Kiara's and the second begins.
+        string knockOut = game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9));
+        Assert.Contains("P2Health: 0%", knockOut);
+        Assert.Contains("P1Round1: RoundWon", knockOut);
+        Assert.Contains("P2Round1: RoundNotWon", knockOut);
+        string second = game.Type("wait 60");
+        Assert.Contains("RoundCount: 2", second);
+        Assert.Contains("P2Health: 100%", second);
+
+        // The meter is kept: five more Heavies make two bars. Back, down, forward + Special: Fire Breath, Kiara's super,
+        // spends them; Gura is frozen (her Light does not start) and the super's effect shows.
+        string bars = game.Type("wait 260\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5));
+        Assert.Contains("P1MeterLevel: 2", bars);
+        string super = game.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nhold i\nwait 1\nrelease i\nrelease d\npad buttonWest\nwait 3");
+        Assert.Equal("Kiara_FireBreath", Fighter(super, "Kiara").State);
+        Assert.Equal("Gura_Idle", Fighter(super, "Gura").State);
+        Assert.Contains("P1MeterLevel: 0", super);
+        Assert.Contains("playing HitFX_SuperEffect", game.Type("wait 30"));
+
+        // Knocked out again, Gura loses the match.
+        string result = game.Type("wait 60\n" + Heavies(5));
+        Assert.Contains("P1Round2: RoundWon", result);
+        Assert.Contains("P2Round2: RoundNotWon", result);
+        Assert.Contains("Winner: P1 Wins", result);
+        Assert.Contains("playing Kiara_Win", result);
     }
 }

@@ -1,0 +1,89 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/** Playing against the computer: only the keyboard is there, so player 1 picks both characters and the computer plays
+ * player 2's. Nothing is pressed for the computer; what it does is random, so the tests watch the screen every few frames
+ * until it has done what they look for. */
+public class ComputerTests
+{
+    /** Local versus with the keyboard alone: it takes player 1's side, picks Kiara with her first colour, then the
+     * computer's Gura (the grid's third) with hers; the first stage, Beach. The match's pre-game has begun. */
+    const string ToMatch = "press enter\nwait 90\npress enter\nwait 5\npress leftArrow\nwait 2\npress enter\nwait 60\n"
+        + "press enter\nwait 2\npress enter\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2\npress enter\nwait 50\n"
+        + "press enter\nwait 70";
+
+    /** Where the screen shows a character's sprite and the state it plays. */
+    static (float X, string State) Fighter(string screen, string name)
+    {
+        Match match = Regex.Match(screen, "sprite " + name + "Sprite at \\((-?[0-9.]+), (-?[0-9.]+)\\) playing (\\S+)");
+        Assert.True(match.Success, screen);
+        return (float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), match.Groups[3].Value);
+    }
+
+    /** The health that a player's bar shows, in percent. */
+    static int Health(string screen, string player)
+    {
+        Match match = Regex.Match(screen, "bar   " + player + "Health: ([0-9]+)%");
+        Assert.True(match.Success, screen);
+        return int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+    }
+
+    [Fact]
+    public void PlayerPicksBothCharactersAndTheComputerApproachesAttacksReactsToHitsAndTheMatchRunsToItsResult()
+    {
+        using GameSession game = new GameSession();
+        Assert.Contains("Player: Player 2\ntext  CharacterName: Kiara", game.Type(ToMatch.Substring(0, ToMatch.IndexOf("press downArrow"))));
+
+        string start = game.Type(ToMatch.Substring(ToMatch.IndexOf("press downArrow")));
+        Assert.Contains("P2Name: Gura", start);
+        Assert.Equal((2.5f, "Gura_Idle"), Fighter(start, "Gura"));
+
+        // Once the fight begins, with no key pressed for her, Gura comes toward Kiara and attacks; Kiara's health goes down.
+        bool walked = false, attacked = false;
+        string screen = start;
+        for (int i = 0; i < 240 && !(walked && attacked && Health(screen, "P1") < 100); i++)
+        {
+            screen = game.Type("wait 5");
+            var gura = Fighter(screen, "Gura");
+            walked |= gura.X < 2f && Regex.IsMatch(gura.State, "^Gura_(WalkForward|Dash)$");
+            attacked |= Regex.IsMatch(gura.State, "^Gura_(Crouch|Air)?(Light|Medium|Heavy)$");
+        }
+        Assert.True(walked && attacked, screen);
+        Assert.True(Health(screen, "P1") < 100, screen);
+
+        // Kiara walks up and hits: Gura is stunned (or blocks).
+        string reaction = "";
+        for (int i = 0; i < 10 && !Regex.IsMatch(reaction, "^Gura_(HitStun|\\w*Block\\w*)$"); i++)
+        {
+            reaction = Fighter(game.Type("wait 30\nhold d\nwait 20\nrelease d\npress j\nwait 8"), "Gura").State;
+        }
+        Assert.Matches("^Gura_(HitStun|\\w*Block\\w*)$", reaction);
+
+        // Standing still from here, the rounds run out and the match ends with its winner, then character select.
+        string result = "";
+        for (int i = 0; i < 500 && !result.Contains("Winner: "); i++)
+        {
+            result = game.Type("wait 30");
+        }
+        Assert.Contains("Winner: ", result);
+        Assert.Contains("Title: Character Select", game.Type("wait 700"));
+    }
+
+    [Fact]
+    public void StandingStillTheComputerTakesThePlayersHealthDownAndWinsTheRound()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToMatch);
+
+        string screen = game.Type("wait 5700");
+        for (int i = 0; i < 100 && !screen.Contains("Round1: RoundWon"); i++)
+        {
+            screen = game.Type("wait 10");
+        }
+        Assert.Contains("P2Round1: RoundWon", screen);
+        Assert.Contains("P1Round1: RoundNotWon", screen);
+        Assert.True(Health(screen, "P1") < 100, screen);
+        Assert.Contains("P2Health: 100%", screen);
+    }
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+/** Online play, tried as a player would: each player is the built player program in its own process, with its own data
+ *  folder, and the players share one services folder (sign-in, lobbies, relay). */
+public class OnlineTests
+{
+    const string ToOnline = "press enter\nwait 90\npress downArrow\npress downArrow\npress enter";
+
+    /** One player's game: the commands go to its standard input, each Type ends with "screen" and returns that screen. */
+    sealed class OnlinePlayer : IDisposable
+    {
+        readonly Process Game;
+        readonly StringBuilder Output = new StringBuilder();
+        int ScreensRead;
+
+        public OnlinePlayer(string servicesDir, string dataDir)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "ProjectHolo.Player.dll"));
+            start.Environment["HOLO_DATA_DIR"] = dataDir;
+            start.Environment["HOLO_SERVICES_DIR"] = servicesDir;
+            Game = Process.Start(start);
+            Game.OutputDataReceived += (sender, line) =>
+            {
+                lock (Output)
+                {
+                    Output.Append(line.Data).Append('\n');
+                }
+            };
+            Game.BeginOutputReadLine();
+        }
+
+        public string Log
+        {
+            get
+            {
+                lock (Output)
+                {
+                    return Output.ToString();
+                }
+            }
+        }
+
+        public string Type(string commands)
+        {
+            Game.StandardInput.WriteLine(commands + "\nscreen");
+            Game.StandardInput.Flush();
+            Stopwatch waited = Stopwatch.StartNew();
+            while (waited.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                string log = Log;
+                string[] screens = log.Split("--- screen ---\n");
+                if (screens.Length - 1 > ScreensRead && screens[ScreensRead + 1].Contains("--------------"))
+                {
+                    ScreensRead++;
+                    return screens[ScreensRead];
+                }
+                Thread.Sleep(20);
+            }
+            throw new TimeoutException("No screen came; the output so far:\n" + Log);
+        }
+
+        public void Dispose()
+        {
+            if (!Game.HasExited)
+            {
+                Game.StandardInput.WriteLine("quit");
+                Game.StandardInput.Close();
+                if (!Game.WaitForExit(10000))
+                {
+                    Game.Kill();
+                }
+            }
+            Game.Dispose();
+        }
+    }
+
+    static string TempDir(string name)
+    {
+        return Path.Combine(Path.GetTempPath(), "holo-test-" + name + "-" + Guid.NewGuid().ToString("N"));
+    }
+
+    static string[] Lobbies(string servicesDir)
+    {
+        string folder = Path.Combine(servicesDir, "lobbies");
+        return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.json") : new string[0];
+    }
+
+    [Fact]
+    public void OpeningOnlinePlaySignsInWhileTheNoticeShows()
+    {
+        using OnlinePlayer player = new OnlinePlayer(TempDir("services"), TempDir("p1"));
+        string signingIn = player.Type(ToOnline);
+        Assert.Contains("Message: Signing in...", signingIn);
+        Assert.Contains("Title: Online\nselected Quick", signingIn);
+
+        string signedIn = player.Type("wait 5");
+        Assert.DoesNotContain("Signing in", signedIn);
+        Assert.Contains("Label: Quick Match\ntext  Label: Character\ntext  Label: Back", signedIn);
+    }
+
+    [Fact]
+    public void TheOnlineCharacterColourAndControlsAreKeptInTheSettings()
+    {
+        string services = TempDir("services");
+        string data = TempDir("p1");
+        using (OnlinePlayer player = new OnlinePlayer(services, data))
+        {
+            player.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\nwait 2");
+            string picked = player.Type("press rightArrow\npress downArrow\npress rightArrow");
+            Assert.Contains("Title: Character\ntext  Value: Ina\ntext  Title: Colour\ntext  Value: 01", picked);
+            Assert.Contains("P1Character at (-4.00, 0.00) playing ina_Idle", picked);
+            player.Type("press backspace\nwait 2");
+
+            string rebound = player.Type("press r\nwait 1\npress r\nwait 1"
+                + "\npress escape\nwait 1\npress escape\nwait 1\npress escape\nwait 1\npress escape\nwait 1\npress g\nwait 1"
+                + "\npress escape\nwait 1\npress escape\nwait 1\npress escape\nwait 1\npress escape\nwait 1\npress escape\nwait 1\npress escape\nwait 1");
+            Assert.Contains("Label: Light\nicon  Glyph: KeyCap\ntext  Key: G\ntext  Label: Medium\nicon  Glyph: KeyCap\ntext  Key: K", rebound);
+            player.Type("press backspace\nwait 2");
+        }
+
+        using (OnlinePlayer again = new OnlinePlayer(services, data))
+        {
+            string kept = again.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\nwait 2");
+            Assert.Contains("Title: Character\ntext  Value: Ina\ntext  Title: Colour\ntext  Value: 01", kept);
+            string keys = again.Type("press backspace\nwait 2\npress r\nwait 2");
+            Assert.Contains("Label: Light\nicon  Glyph: KeyCap\ntext  Key: G", keys);
+        }
+    }
+
+    [Fact]
+    public void QuickMatchWithNoLobbyOpenHostsOneAndBackingOutDeletesIt()
+    {
+        string services = TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
+        host.Type(ToOnline + "\nwait 5");
+
+        string searching = host.Type("press enter\nwait 1");
+        Assert.Contains("Message: Searching for a match...", searching);
+        string waiting = host.Type("wait 10");
+        Assert.Contains("Message: Waiting for an opponent...", waiting);
+        string[] first = Lobbies(services);
+        Assert.Single(first);
+
+        string left = host.Type("press backspace\nwait 10");
+        Assert.DoesNotContain("Waiting for an opponent", left);
+        Assert.Empty(Lobbies(services));
+
+        string again = host.Type("press enter\nwait 10");
+        Assert.Contains("Message: Waiting for an opponent...", again);
+        string[] second = Lobbies(services);
+        Assert.Single(second);
+        Assert.NotEqual(first[0], second[0]);
+    }
+
+    [Fact]
+    public async Task QuickMatchOnTheSecondPlayerJoinsTheLobbyAndBothStartTheMatchOnItsStage()
+    {
+        string services = TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        Assert.Contains("Waiting for an opponent...", host.Type(ToOnline + "\nwait 5\npress enter\nwait 10"));
+        Assert.Contains("Value: Ina", client.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\npress rightArrow"));
+        client.Type("press backspace\npress upArrow");
+
+        // Both run their frames at once from here: the host's waits let the client connect.
+        Task<string> hostLoaded = Task.Run(() => host.Type("wait 300"));
+        string clientLoaded = client.Type("press enter\nwait 300");
+        string hostScreen = await hostLoaded;
+        foreach (string screen in new[] { hostScreen, clientLoaded })
+        {
+            Assert.Contains("P1Name: Gura", screen);
+            Assert.Contains("P2Name: Ina", screen);
+            Assert.Contains("sprite GuraSprite at (-2.50, 0.00) playing Gura_Idle", screen);
+            Assert.Contains("sprite InaSprite at (2.50, 0.00) playing Ina_Idle", screen);
+        }
+        string stage = Regex.Match(clientLoaded, @"sprite (\w+) at \(0\.00, 0\.00\)\n").Value;
+        Assert.NotEqual("", stage);
+        Assert.Contains(stage, hostScreen);
+        Assert.Single(Lobbies(services));
+
+        // The hand-shake done, the match's clock runs on both.
+        Task<string> hostStarted = Task.Run(() => host.Type("wait 500"));
+        string clientStarted = client.Type("wait 500");
+        foreach (string screen in new[] { await hostStarted, clientStarted })
+        {
+            int timer = int.Parse(Regex.Match(screen, @"Timer: (\d+)").Groups[1].Value);
+            Assert.InRange(timer, 90, 98);
+        }
+    }
+}

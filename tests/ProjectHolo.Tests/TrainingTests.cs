@@ -1,0 +1,210 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/** Training: player 1 (Kiara) on the keyboard against the training dummy (Gura), through the menus as the jobs go. */
+public class TrainingTests
+{
+    /** Main menu, Training; the keyboard takes player 1's side; player 1 picks Kiara, then Gura for the dummy's side; the
+     * first stage. The training scene has loaded and the fight is on. */
+    const string ToTraining = "press enter\nwait 90\npress downArrow\nwait 2\npress enter\nwait 5\npress leftArrow\nwait 5\npress enter\nwait 60\n"
+        + "press enter\nwait 2\npress enter\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2\npress enter\nwait 50\n"
+        + "press enter\nwait 70";
+
+    /** Pause, and open the training settings (the pause menu's third entry) from the pause menu's first entry. */
+    const string ToSettings = "\npress escape\nwait 5\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter\nwait 5\n";
+
+    /** Pause again: the pause menu kept its selection, Training Settings; the settings page opens at its first row. */
+    const string ToSettingsAgain = "\npress escape\nwait 5\npress enter\nwait 5\n";
+
+    /** Cancel twice: the training settings apply and close, then the pause menu resumes. */
+    const string Back = "press backspace\nwait 5\npress backspace\nwait 5";
+
+    /** Kiara walks up to the dummy and hits it with Light. */
+    const string Hit = "hold d\nwait 45\nrelease d\nwait 20\npress j\nwait 6";
+
+    static (float X, float Y, string State) Fighter(string screen, string name)
+    {
+        Match match = Regex.Match(screen, "sprite " + name + "Sprite at \\((-?[0-9.]+), (-?[0-9.]+)\\) playing (\\S+)");
+        Assert.True(match.Success, screen);
+        return (float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), match.Groups[3].Value);
+    }
+
+    [Fact]
+    public void TrainingNeverTimesOutKeepsMeterAndBurstFullAndGivesTheDummyItsHealthBackAfterEachCombo()
+    {
+        using GameSession game = new GameSession();
+        string start = game.Type(ToTraining);
+        Assert.Contains("P2Name: Gura", start);
+        Assert.Contains("Timer: ∞", start);
+        Assert.Contains("P1MeterFill: 100%\ntext  P1MeterLevel: 4", start);
+        Assert.Contains("P1Burst: 100%", start);
+
+        string hit = game.Type(Hit);
+        Assert.Contains("P2Health: 95%", hit);
+
+        // The combo ended with the dummy's hitstun: its health came back, so the next Light leaves it at 95% again.
+        string again = game.Type("wait 60\npress j\nwait 6");
+        Assert.Equal("Gura_HitStun", Fighter(again, "Gura").State);
+        Assert.Contains("P2Health: 95%", again);
+
+        string later = game.Type("wait 6000");
+        Assert.Contains("Timer: ∞", later);
+        Assert.Contains("P2MeterFill: 100%", later);
+        Assert.Equal("Kiara_Idle", Fighter(later, "Kiara").State);
+    }
+
+    [Fact]
+    public void TheDummyJumpsOrCrouchesAndAttacksOnWakeUpAsTheTrainingSettingsSay()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToTraining);
+
+        Assert.Contains("Title: Dummy Stance\ntext  Value: Jumping", game.Type(ToSettings + "press rightArrow\nwait 2\npress rightArrow\nwait 2"));
+        var jumping = Fighter(game.Type(Back + "\nwait 10"), "Gura");
+        Assert.True(jumping.Y > 1f, "jumping: " + jumping);
+
+        string settings = game.Type("wait 60" + ToSettingsAgain + "press leftArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2");
+        Assert.Contains("Title: Dummy Stance\ntext  Value: Crouching", settings);
+        Assert.Contains("Title: Wake-up Action\ntext  Value: Attack", settings);
+        Assert.Equal("Gura_Crouch", Fighter(game.Type(Back + "\nwait 10"), "Gura").State);
+
+        // Hit out of its crouch, the dummy answers with Light as soon as its hitstun ends.
+        Assert.Equal("Gura_HitStun", Fighter(game.Type(Hit), "Gura").State);
+        string wakeUp = game.Type("wait 24");
+        Assert.Equal("Gura_Light", Fighter(wakeUp, "Gura").State);
+        Assert.Equal("Kiara_HitStun", Fighter(wakeUp, "Kiara").State);
+    }
+
+    [Fact]
+    public void TheDummyBlocksEveryHitTheFirstHitOrTheHitsAfterTheFirstAsTheTrainingSettingsSay()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToTraining);
+
+        Assert.Contains("Title: Dummy Block\ntext  Value: Block All", game.Type(ToSettings + "press downArrow\nwait 2\npress rightArrow\nwait 2"));
+        string all = game.Type(Back + "\n" + Hit);
+        Assert.Equal("Gura_Block", Fighter(all, "Gura").State);
+        Assert.Contains("P2Health: 100%", all);
+
+        // R puts both back; the next row, Block First Hit: the first hit is blocked too.
+        Assert.Contains("Title: Dummy Block\ntext  Value: Block First Hit", game.Type("press r\nwait 5" + ToSettingsAgain + "press downArrow\nwait 2\npress rightArrow\nwait 2"));
+        Assert.Equal("Gura_Block", Fighter(game.Type(Back + "\n" + Hit), "Gura").State);
+
+        // Block After First Hit: the first Light hits, the next one, just after the hitstun, is blocked.
+        Assert.Contains("Title: Dummy Block\ntext  Value: Block After First Hit", game.Type("press r\nwait 5" + ToSettingsAgain + "press downArrow\nwait 2\npress rightArrow\nwait 2"));
+        string first = game.Type(Back + "\n" + Hit);
+        Assert.Equal("Gura_HitStun", Fighter(first, "Gura").State);
+        Assert.Contains("P2Health: 95%", first);
+        Assert.Equal("Gura_Block", Fighter(game.Type("wait 20\npress j\nwait 6"), "Gura").State);
+    }
+
+    [Fact]
+    public void AtHalfAndQuarterSpeedTheGameTakesTwiceAndFourTimesTheFramesForTheSameWalk()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToTraining);
+
+        float start = Fighter(game.Type("wait 2"), "Kiara").X;
+        float full = Fighter(game.Type("hold a\nwait 20\nrelease a\nwait 20"), "Kiara").X;
+        Assert.True(full < start - 0.5f, "walked back: " + full);
+
+        string settings = game.Type(ToSettings + "press downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2");
+        Assert.Contains("Title: Game Speed\ntext  Value: 1/2X", settings);
+        float half = Fighter(game.Type(Back + "\nhold a\nwait 40\nrelease a\nwait 40"), "Kiara").X;
+        Assert.InRange(full - half, start - full - 0.1f, start - full + 0.1f);
+
+        settings = game.Type(ToSettingsAgain + "press downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2");
+        Assert.Contains("Title: Game Speed\ntext  Value: 1/4X", settings);
+        float quarter = Fighter(game.Type(Back + "\nhold a\nwait 80\nrelease a\nwait 80"), "Kiara").X;
+        Assert.InRange(half - quarter, start - full - 0.1f, start - full + 0.1f);
+    }
+
+    [Fact]
+    public void RecordTheDummyPlayItBackAndResetThePositionsToEachRegion()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToTraining);
+
+        // T records: player 1's keys move the dummy, Kiara stands.
+        string recording = game.Type("press t\nwait 5\nhold a\nwait 30\nrelease a");
+        Assert.Contains("RecordingState: Recording", recording);
+        Assert.Matches("RecordingFrames: 0[0-9][0-9]/600", recording);
+        Assert.Equal("Gura_WalkForward", Fighter(recording, "Gura").State);
+        Assert.Equal((-2.5f, "Kiara_Idle"), (Fighter(recording, "Kiara").X, Fighter(recording, "Kiara").State));
+        float walkedTo = Fighter(game.Type("wait 10\npress t\nwait 5"), "Gura").X;
+        Assert.True(walkedTo < 1f, "walked to " + walkedTo);
+
+        // R puts both back where they started; Y plays the recording back on the dummy.
+        string reset = game.Type("press r\nwait 5");
+        Assert.DoesNotContain("RecordingState", reset);
+        Assert.Equal(2.5f, Fighter(reset, "Gura").X);
+        string playback = game.Type("press y\nwait 20");
+        Assert.Contains("RecordingState: Playback", playback);
+        Assert.Equal("Gura_WalkForward", Fighter(playback, "Gura").State);
+        string played = game.Type("wait 40");
+        Assert.DoesNotContain("RecordingState", played);
+        Assert.Equal(walkedTo, Fighter(played, "Gura").X);
+
+        // Holding left, down or up while pressing R: the left region, the center, the sides swapped.
+        string left = game.Type("hold a\nwait 5\npress r\nrelease a\nwait 5");
+        Assert.InRange(Fighter(left, "Kiara").X, -7.8f, -7.4f);
+        Assert.Equal(-2.5f, Fighter(left, "Gura").X);
+        string center = game.Type("hold s\nwait 5\npress r\nrelease s\nwait 5");
+        Assert.Equal((-2.5f, 2.5f), (Fighter(center, "Kiara").X, Fighter(center, "Gura").X));
+        string flipped = game.Type("hold w\nwait 5\npress r\nrelease w\nwait 5");
+        Assert.Equal((2.5f, -2.5f), (Fighter(flipped, "Kiara").X, Fighter(flipped, "Gura").X));
+    }
+
+    [Fact]
+    public void TheOverlaysShowAsTheTrainingSettingsSwitchThemAndTheInputHistoryListsTheInputs()
+    {
+        using GameSession game = new GameSession();
+        string start = game.Type(ToTraining);
+        Assert.DoesNotContain("TrainingHitbox", start);
+        Assert.DoesNotContain("TrainingCollider", start);
+
+        string held = game.Type("hold j\nwait 5");
+        Assert.Contains("LightIcon: LightHeld", held);
+        Assert.Contains("MediumIcon: MediumReleased", held);
+        Assert.Contains("Direction: Neutral\nicon  L: Light", held);
+        string walked = game.Type("release j\nwait 30\nhold d\nwait 5");
+        Assert.Contains("Direction: Arrow", walked);
+        game.Type("release d\nwait 30");
+
+        string settings = game.Type(ToSettings + "press downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2\n"
+            + "press downArrow\nwait 2\npress enter\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2");
+        Assert.Contains("Title: Show Hitboxes\nicon  Toggle: On\ntext  Title: Show Hitstun Meter\nicon  Toggle: On\ntext  Title: Show Input\nicon  Toggle: Off\ntext  Title: Show Input History\nicon  Toggle: Off", settings);
+
+        string shown = game.Type(Back + "\n" + Hit);
+        Assert.Contains("sprite TrainingHitbox(Clone)", shown);
+        Assert.Contains("sprite TrainingCollider(Clone)", shown);
+        Assert.Contains("sprite HitstunBar", shown);
+        Assert.DoesNotContain("LightIcon", shown);
+        Assert.DoesNotContain("Direction:", shown);
+    }
+
+    [Fact]
+    public void TheTrainingSettingsAreSavedOnQuitAndComeBackOnTheNextStart()
+    {
+        string dataDir;
+        using (GameSession game = new GameSession())
+        {
+            dataDir = game.DataDir;
+            game.Type(ToTraining);
+            game.Type(ToSettings + "press rightArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2\n"
+                + "press downArrow\nwait 2\npress enter\nwait 2\n" + Back);
+        }
+
+        using (GameSession game = new GameSession(dataDir))
+        {
+            string start = game.Type(ToTraining + "\nwait 10");
+            Assert.Equal("Gura_Crouch", Fighter(start, "Gura").State);
+            Assert.Contains("sprite TrainingHitbox(Clone)", start);
+            string settings = game.Type(ToSettings);
+            Assert.Contains("Title: Dummy Stance\ntext  Value: Crouching", settings);
+            Assert.Contains("Title: Game Speed\ntext  Value: 1/2X", settings);
+            Assert.Contains("Title: Show Hitboxes\nicon  Toggle: On", settings);
+        }
+    }
+}
