@@ -160,7 +160,8 @@ namespace ProjectHolo.Assets
         {
             AddCommonStates(states,
                 Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper"),
-                Special(states, "Tentacle", "QCF"),
+                Special(states, "Tentacle", "QCF", button: "LightPress"),
+                new[] { FighterStates.On("Tentacle", "QCF", "MediumPress") },
                 Special(states, "Portal", "QCB"),
                 Special(states, "Tako", "DoubleD"));
         }
@@ -174,14 +175,14 @@ namespace ProjectHolo.Assets
                 Special(states, "DodgeRoll", "QCB"));
         }
 
-        /** A special move: a plain state entered from the ground by its motion and Special, and back to standing at its
-         * end; a super (bars > 0) needs that many meter bars and calls the character's super event as it starts. The
+        /** A special move: a plain state entered from the ground by its motion and button (Special unless named), and back
+         * to standing at its end; a super (bars > 0) needs that many meter bars and calls the character's super event as it starts. The
          * transitions into it come first, its EX form (the motion with Heavy held, one bar) before it. */
-        static Transition[] Special(FighterStates states, string name, string motion, int bars = 0, string superEvent = null)
+        static Transition[] Special(FighterStates states, string name, string motion, int bars = 0, string superEvent = null, string button = "SpecialPress")
         {
             AnimationClip clip = states.Add(name, 0.5f, false, FighterStates.AtEnd("Idle"));
             states.Movement(clip, EHMovementComponent.EMovementState.Walking, 0f, false);
-            Transition special = FighterStates.On(name, motion, "SpecialPress");
+            Transition special = FighterStates.On(name, motion, button);
             if (bars > 0)
             {
                 states.Event(clip, 0, null, superEvent);
@@ -191,7 +192,7 @@ namespace ProjectHolo.Assets
             AnimationClip ex = states.Add(name + "EX", 0.5f, false, FighterStates.AtEnd("Idle"));
             states.Movement(ex, EHMovementComponent.EMovementState.Walking, 0f, false);
             states.Event(ex, 0, typeof(EHPlayableCharacter), "OnBeginEXMove", 1);
-            Transition exTransition = FighterStates.On(name + "EX", motion, "SpecialPress");
+            Transition exTransition = FighterStates.On(name + "EX", motion, button);
             exTransition.Conditions = Concat(exTransition.Conditions, new[]
             {
                 FighterStates.If(name, "Heavy", EConditionType.Equal, 1f).Conditions[0],
@@ -203,8 +204,9 @@ namespace ProjectHolo.Assets
         /** The moves every character shares. On the ground: standing (the default state), walking forward and back,
          * crouching, jumping, the dash and back dash, the light, medium and heavy attacks standing (mid) and crouching
          * (low); in the air: falling, the double jump (the jump again), the air dashes and the air attacks (overhead); and
-         * the hitstun and the win pose. Each clip sets the movement fields (a standing, walking or crouching clip is free
-         * to turn toward the opponent) and keeps the hitboxes off but in an attack. */
+         * the hitstun and the win pose; the block and push-block, the grab, throw and throw break, and the burst. The
+         * character's specials come first among the ground moves. Each clip sets the movement fields (a standing, walking
+         * or crouching clip is free to turn toward the opponent, and to block) and keeps the hitboxes off but in an attack. */
         static void AddCommonStates(FighterStates states, params Transition[][] specials)
         {
             List<Transition> specialTransitions = new List<Transition>();
@@ -305,7 +307,7 @@ namespace ProjectHolo.Assets
         }
 
         /** An attack's hit data: its damage, the push back along the ground (up and back in the air), the hitstun, the
-         * hit-freeze and the height it must be blocked at. */
+         * hit-freeze, the height it must be blocked at and its type (a grab). */
         static FHitData Hit(int damage, float knockback, int hitStunFrames, int hitFreezeFrames, EAttackHeight height, EAttackType type = EAttackType.Normal)
         {
             return new FHitData

@@ -34,8 +34,11 @@ namespace ProjectHolo.Assets
                 hud.TimerText = Editor.Text("Timer", root);
 
                 GameObject cinematic = Editor.UIObject("CinematicUI", root);
+                Editor.Image("CinematicBars", cinematic.transform, Editor.Sprite("CinematicBars")).gameObject.SetActive(false);
                 AnimationClip intro = new AnimationClip { name = "Cinematic_Intro", length = 0.5f };
                 AnimationClip outro = new AnimationClip { name = "Cinematic_Outro", length = 0.5f };
+                intro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 0f, 1f / 60f, 1f) });
+                outro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 1f, 0.5f, 0f) });
                 cinematic.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { intro, outro } };
                 hud.Set("CinematicUI", cinematic.AddComponent<EHCinematicUI>().Set("IntroAnimationClip", intro).Set("OutroAnimationClip", outro));
 
@@ -119,6 +122,12 @@ namespace ProjectHolo.Assets
         }
 
         /** The overlay: the round and winner texts, the intro frames and the underlay; the pause menu and command list go in it. */
+        /** A curve that holds its first value until the second key, as a key with no interpolation does. */
+        static AnimationCurve Stepped(float time0, float value0, float time1, float value1)
+        {
+            return new AnimationCurve(new Keyframe(time0, value0, 0f, float.PositiveInfinity), new Keyframe(time1, value1, float.PositiveInfinity, 0f));
+        }
+
         static EHUIOverlay Overlay(Transform parent)
         {
             GameObject go = Editor.UIObject("Overlay", parent);

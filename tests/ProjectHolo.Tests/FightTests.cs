@@ -160,17 +160,25 @@ public class FightTests
     [Fact]
     public void CommandMotionsWithSpecialGoToEachCharactersSpecials()
     {
-        using GameSession game = new GameSession();
-        game.Type(ToFight);
+        using (GameSession game = new GameSession())
+        {
+            game.Type(ToFight);
 
-        // Kiara (charge input): down, down-back, back + Special; down held, then up + Special; back held, then forward + Special.
-        Assert.Equal("Kiara_Parry", Fighter(game.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 3"), "Kiara").State);
-        Assert.Equal("Kiara_RisingCharge", Fighter(game.Type("wait 40\nhold s\nwait 70\nrelease s\nwait 1\nhold i\npress w\nrelease i\nwait 3"), "Kiara").State);
-        Assert.Equal("Kiara_DashingCharge", Fighter(game.Type("wait 40\nhold a\nwait 70\nrelease a\nwait 1\nhold i\npress d\nrelease i\nwait 3"), "Kiara").State);
+            // Kiara (charge input): down, down-back, back + Special; down held, then up + Special; back held, then forward + Special.
+            Assert.Equal("Kiara_Parry", Fighter(game.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 3"), "Kiara").State);
+            Assert.Equal("Kiara_RisingCharge", Fighter(game.Type("wait 40\nhold s\nwait 70\nrelease s\nwait 1\nhold i\npress w\nrelease i\nwait 3"), "Kiara").State);
+            Assert.Equal("Kiara_DashingCharge", Fighter(game.Type("wait 40\nhold a\nwait 70\nrelease a\nwait 1\nhold i\npress d\nrelease i\nwait 3"), "Kiara").State);
 
-        // Gura, facing left: down, forward (left) + Special; down, back (right) + Special.
-        Assert.Equal("Gura_Trident", Fighter(game.Type("padhold down\nwait 2\npadhold left\nwait 1\npad buttonSouth\npadrelease left\nwait 2"), "Gura").State);
-        Assert.Equal("Gura_DodgeRoll", Fighter(game.Type("wait 40\npadhold down\nwait 2\npadhold right\nwait 1\npad buttonSouth\npadrelease right\nwait 2"), "Gura").State);
+            // Gura, facing left: down, forward (left) + Special; down, back (right) + Special.
+            Assert.Equal("Gura_Trident", Fighter(game.Type("padhold down\nwait 2\npadhold left\nwait 1\npad buttonSouth\npadrelease left\nwait 2"), "Gura").State);
+            Assert.Equal("Gura_DodgeRoll", Fighter(game.Type("wait 40\npadhold down\nwait 2\npadhold right\nwait 1\npad buttonSouth\npadrelease right\nwait 2"), "Gura").State);
+        }
+
+        // Ina (player 1 moves down to her before picking): down, down + Special; down, down-forward, forward + Light.
+        using GameSession ina = new GameSession();
+        ina.Type(ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter"));
+        Assert.Equal("Ina_Tako", Fighter(ina.Type("press s\nwait 2\nhold s\nwait 1\npress i\nrelease s\nwait 3"), "Ina").State);
+        Assert.Equal("Ina_Tentacle", Fighter(ina.Type("wait 40\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\npress j\nrelease d\nwait 3"), "Ina").State);
     }
 
     [Fact]
@@ -258,14 +266,17 @@ public class FightTests
         Assert.Contains("P2Health: 100%", second);
 
         // The meter is kept: five more Heavies make two bars. Back, down, forward + Special: Fire Breath, Kiara's super,
-        // spends them; Gura is frozen (her Light does not start) and the super's effect shows.
+        // spends them; Gura is frozen (her Light does not start), the cinematic bars and the super's effect show and the camera zooms in.
         string bars = game.Type("wait 260\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5));
         Assert.Contains("P1MeterLevel: 2", bars);
+        float wide = UnityEngine.Camera.main.orthographicSize;
         string super = game.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nhold i\nwait 1\nrelease i\nrelease d\npad buttonWest\nwait 3");
         Assert.Equal("Kiara_FireBreath", Fighter(super, "Kiara").State);
         Assert.Equal("Gura_Idle", Fighter(super, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", super);
+        Assert.Contains("icon  CinematicBars: CinematicBars", super);
         Assert.Contains("playing HitFX_SuperEffect", game.Type("wait 30"));
+        Assert.True(UnityEngine.Camera.main.orthographicSize < wide);
 
         // Knocked out again, Gura loses the match.
         string result = game.Type("wait 60\n" + Heavies(5));

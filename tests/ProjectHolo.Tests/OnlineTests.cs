@@ -200,4 +200,41 @@ public class OnlineTests
             Assert.InRange(timer, 90, 98);
         }
     }
+
+    /** Runs both players' commands at the same time (a player stalls while the other one does not run its frames). */
+    static async Task<(string Host, string Client)> Both(OnlinePlayer host, string hostCommands, OnlinePlayer client, string clientCommands)
+    {
+        Task<string> hostScreen = Task.Run(() => host.Type(hostCommands));
+        string clientScreen = client.Type(clientCommands);
+        return (await hostScreen, clientScreen);
+    }
+
+    static string Sprites(string screen, string character)
+    {
+        return Regex.Match(screen, "sprite " + character + @"Sprite at \([^)]*\) playing \w+").Value;
+    }
+
+    [Fact]
+    public async Task InTheMatchEachPlayersKeysMoveTheirOwnCharacterInBothGames()
+    {
+        string services = TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
+        client.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\npress rightArrow\npress backspace\npress upArrow");
+        (string Host, string Client) started = await Both(host, "wait 900", client, "press enter\nwait 900");
+        Assert.Contains("sprite GuraSprite at (-2.50, 0.00) playing Gura_Idle", started.Host);
+        Assert.Contains("sprite InaSprite at (2.50, 0.00) playing Ina_Idle", started.Client);
+
+        // Player 1 walks forward on the host's keyboard, player 2 on the client's; then both stand.
+        (string Host, string Client) walked = await Both(host, "hold d\nwait 40\nrelease d\nwait 100", client, "wait 10\nhold a\nwait 30\nrelease a\nwait 100");
+        string gura = Sprites(walked.Host, "Gura");
+        string ina = Sprites(walked.Host, "Ina");
+        Assert.Matches(@"GuraSprite at \((-[01]|0)\.\d\d, 0\.00\) playing Gura_Idle", gura);
+        Assert.Matches(@"InaSprite at \([01]\.\d\d, 0\.00\) playing Ina_Idle", ina);
+        Assert.Equal(gura, Sprites(walked.Client, "Gura"));
+        Assert.Equal(ina, Sprites(walked.Client, "Ina"));
+        Assert.Contains("P1Health: 100%", walked.Client);
+        Assert.Contains("P2Health: 100%", walked.Client);
+    }
 }
