@@ -28,6 +28,7 @@ namespace ProjectHolo.Assets
             ("DashF", EPropertyType.Trigger), ("DashB", EPropertyType.Trigger),
             ("HitConfirm", EPropertyType.Trigger), ("WasHit", EPropertyType.Trigger),
             ("Parry", EPropertyType.Trigger), ("Win", EPropertyType.Trigger),
+            ("Destroy", EPropertyType.Trigger), ("Explode", EPropertyType.Trigger), ("Attack", EPropertyType.Trigger),
             ("Light", EPropertyType.Bool), ("Medium", EPropertyType.Bool), ("Heavy", EPropertyType.Bool),
             ("Special", EPropertyType.Bool), ("IsInAir", EPropertyType.Bool), ("HitStun", EPropertyType.Bool),
             ("IsDead", EPropertyType.Bool),
@@ -111,6 +112,7 @@ namespace ProjectHolo.Assets
                     Command(commands, title, "RisingCharge", "Rising Charge: hold down, then up + Special", "ChargeV");
                     Command(commands, title, "DashingCharge", "Dashing Charge: hold back, then forward + Special", "ChargeH");
                     Command(commands, title, "FireBreath", "Fire Breath (2 bars): back, down, forward + Special", "HCF");
+                    Command(commands, title, "FireBall", "Fire Ball: down, down-forward, forward + Special", "QCF");
                     break;
                 case "ina":
                     Command(commands, title, "Tentacle", "Tentacle: down, down-forward, forward + Light or Medium", "QCF");
@@ -148,11 +150,165 @@ namespace ProjectHolo.Assets
         /** Kiara's states: her specials come from the charge input (down then up, back then forward, the half circle). */
         static void AddKiaraStates(FighterStates states)
         {
-            AddCommonStates(states,
+            Transition[][] specials =
+            {
                 Special(states, "Parry", "QCB"),
                 Special(states, "RisingCharge", "ChargeV"),
                 Special(states, "DashingCharge", "ChargeH"),
-                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack"));
+                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack"),
+                Special(states, "FireBall", "QCF"),
+            };
+
+            // The super: the fire breath starts on frame 25, once the camera has zoomed in.
+            states.Event(states.Clip("FireBreath"), 25, null, "OnKiaraBeginSuperFireBreadth");
+
+            // The fireball: launched from the launch point on frame 8.
+            states.Event(states.Clip("FireBall"), 8, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 0);
+            states.Event(states.Clip("FireBallEX"), 8, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 0);
+
+            // The parry: for its first 20 frames a hit is parried (no damage) and the parry's end plays; it starts with the
+            // parry start (stopped in place, light gravity).
+            foreach (string parry in new[] { "Parry", "ParryEX" })
+            {
+                AnimationClip clip = states.Clip(parry);
+                states.Curve(clip, "", "EHKiaraDamageComponent", "AnimIsParryActive", new AnimationCurve(Step(0f, 1f), Step(20 / 60f, 0f)));
+                states.Event(clip, 0, null, "OnBeginParryStart");
+                states.Exits(parry, FighterStates.On("ParryEnd", "Parry"));
+            }
+            states.Movement(states.Add("ParryEnd", 0.5f, false, FighterStates.AtEnd("Idle")), EHMovementComponent.EMovementState.Walking, 0f, false);
+
+            // The rising charge: launched upward (the EX higher) with the hitbox on for its first 12 frames, then falling.
+            states.Event(states.Clip("RisingCharge"), 0, null, "OnBeginVerticalChargeAttack");
+            states.Event(states.Clip("RisingChargeEX"), 1, null, "OnBeginVerticalChargeAttackEX");
+            states.Hits(states.Clip("RisingCharge"), 0, 12, Hit(900, 2f, 24, 6, EAttackHeight.Mid));
+            states.Hits(states.Clip("RisingChargeEX"), 0, 12, Hit(1200, 2f, 24, 6, EAttackHeight.Mid));
+            states.Exits("RisingCharge", FighterStates.AtEnd("Fall"));
+            states.Exits("RisingChargeEX", FighterStates.AtEnd("Fall"));
+
+            // The dashing charge: a dash forward with the hitbox on; its EX spends its bar through the horizontal charge attack's event.
+            foreach (string charge in new[] { "DashingCharge", "DashingChargeEX" })
+            {
+                AnimationClip clip = states.Clip(charge);
+                states.Curve(clip, "", "EHMovementComponent", "AnimMovementState", AnimationCurve.Constant(0f, clip.length, (float)EHMovementComponent.EMovementState.DashForward));
+                states.Curve(clip, "", "EHMovementComponent", "AnimHorizontalSpeed", AnimationCurve.Constant(0f, clip.length, 1f));
+                states.Hits(clip, 4, 20, Hit(charge == "DashingCharge" ? 1000 : 1400, 3f, 20, 6, EAttackHeight.Mid));
+            }
+            states.ClearEvents(states.Clip("DashingChargeEX"));
+            states.Event(states.Clip("DashingChargeEX"), 0, null, "OnBeginHorizontalChargeAttack");
+            states.Event(states.Clip("DashingCharge"), 0, typeof(EHMovementComponent), "OnStandingForwardDash");
+            states.Event(states.Clip("DashingChargeEX"), 0, typeof(EHMovementComponent), "OnStandingForwardDash");
+
+            AddCommonStates(states, specials);
+            foreach (AnimationClip clip in states.Clips)
+            {
+                if (!clip.Curves.Exists(c => c.Field == "AnimIsParryActive"))
+                {
+                    states.Curve(clip, "", "EHKiaraDamageComponent", "AnimIsParryActive", 0f);
+                }
+            }
+        }
+
+        /** Kiara's effect assets: the parry start, the parry (the attacker frozen for the parry's end and 10 frames more)
+         * and the rising charge's launches. */
+        static void SetKiaraAssets(EHPlayableCharacter kiara, FighterStates states)
+        {
+            kiara.Set("ParryStartEffectPrefab", Cache.Get("ParryStartEffect", () => Editor.Asset<EHParryStartEffect>("ParryStartEffect").Set("GravityScale", 0.2f)));
+            kiara.Set("ParryEffectPrefab", Cache.Get("ParryEffect", () => Editor.Asset<EHParryEffect>("ParryEffect")
+                .Set("ParryEndClip", states.Clip("ParryEnd"))
+                .Set("FramesToFreezeOpponent", 10)));
+            kiara.Set("KiaraChargeUppercutEffect", Cache.Get("KiaraChargeUppercut", () => Editor.Asset<EHKiaraChargeUppercut>("KiaraChargeUppercut")
+                .Set("DefaultLaunchSpeed", new FVector2(1f, 12f))));
+            kiara.Set("KiaraChargeUppercutMedEffect", Cache.Get("KiaraChargeUppercutMed", () => Editor.Asset<EHKiaraChargeUppercut>("KiaraChargeUppercutMed")
+                .Set("DefaultLaunchSpeed", new FVector2(2f, 15f))));
+            kiara.Set("KiaraFireBreath", GetKiaraFireBreath());
+        }
+
+        /** Kiara's super fire breath: five fire pillars along the ground ahead of her, 1.5 apart, one every 6 frames, with
+         * the camera shaking. */
+        static EHKiaraSuperFireBreath GetKiaraFireBreath()
+        {
+            return Cache.Get("KiaraFireBreath", () => Editor.Asset<EHKiaraSuperFireBreath>("KiaraFireBreath")
+                .Set("DefaultOffset", 1.5f)
+                .Set("SpacingBetweenFire", 1.5f)
+                .Set("FirePillarCount", 5)
+                .Set("DelayFramesBetweenFire", 6)
+                .Set("CameraShakeEffect", Editor.Asset<EHCameraShakeEffect>("FireBreathCameraShake")
+                    .Set("ShakeIntensity", 0.2f)
+                    .Set("CameraShakeDecay", 0.9f)
+                    .Set("DurationFrames", 20))
+                .Set("FirePillarPrefab", GetKiaraFirePillar()));
+        }
+
+        /** A fire pillar: standing where it rises for 30 frames, hitting once, then back to the pool. */
+        static EHKiaraFirePillar GetKiaraFirePillar()
+        {
+            return Cache.Get("KiaraFirePillar", () =>
+            {
+                FighterStates states = new FighterStates("KiaraFirePillar");
+                AnimationClip burn = states.Add("Burn", 0.5f, false, FighterStates.AtEnd("Burn"));
+                states.Event(burn, 29, typeof(EHBaseProjectile), "OnBeginDespawnProjectile");
+                return BuildProjectile<EHKiaraFirePillar>("KiaraFirePillar", states, Hit(500, 1f, 20, 2, EAttackHeight.Mid), false, (pillar, hitbox) =>
+                {
+                    pillar.Set("LaunchSpeed", 0f);
+                    hitbox.transform.localPosition = new Vector3(0f, 1f, 0f);
+                    hitbox.transform.localScale = new Vector3(1f, 2f, 1f);
+                });
+            });
+        }
+
+        /** Kiara's fireball: flies straight ahead at 8 a second and hits up to 3 times, stopping 10 frames after each hit; a hit
+         * on it counts as one of them. Its last hit bursts it and it goes back to the pool. */
+        static EHKiaraFireBall GetKiaraFireBall()
+        {
+            return Cache.Get("KiaraFireBall", () =>
+            {
+                FighterStates states = new FighterStates("KiaraFireBall");
+                states.Add("Fly", 1f, true, FighterStates.On("Burst", "Destroy"));
+                AnimationClip burst = states.Add("Burst", 0.25f, false, FighterStates.AtEnd("Fly"));
+                states.Event(burst, 10, typeof(EHKiaraFireBall), "OnDespawnFireball");
+                return BuildProjectile<EHKiaraFireBall>("KiaraFireBall", states, Hit(600, 2f, 16, 4, EAttackHeight.Mid), true, (fireBall, hitbox) => fireBall
+                    .Set("LaunchSpeed", 8f)
+                    .Set("MaxHits", 3)
+                    .Set("DelayBetweenHits", 10)
+                    .Set("Hitboxes", new[] { hitbox }));
+            });
+        }
+
+        /** A projectile: its own component, physics without gravity, its attack with the hit data, its hitbox (and a hurtbox
+         * when it can be hit, with 1000 health), its states, a blank sprite and the projectiles' sounds. */
+        static T BuildProjectile<T>(string name, FighterStates states, FHitData hitData, bool canBeHit, Action<T, EHHitbox> setup) where T : EHBaseProjectile
+        {
+            T projectile;
+            using (Engine.AssetScope())
+            {
+                GameObject go = Editor.Object(name);
+                go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = name + "_Animator", animationClips = states.Clips.ToArray() };
+                projectile = go.AddComponent<T>();
+                EHStateMachine stateMachine = go.AddComponent<EHStateMachine>();
+                stateMachine.Set("StateMachineJson", states.ToJson(states.States[0].name));
+                stateMachine.Set("AllValidStates", states.States);
+                go.AddComponent<EHPhysics2D>().Set("UseGravity", false);
+                go.AddComponent<EHAttackComponent>().Set("DefaultHitData", hitData).Set("DefaultHitFX", GetVisualFX());
+                go.AddComponent<EHHitboxComponent>();
+                GameObject hitbox = Editor.Object("Hitbox", go.transform);
+                hitbox.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
+                EHHitbox box = hitbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hitbox);
+                if (canBeHit)
+                {
+                    GameObject hurtbox = Editor.Object("Hurtbox", go.transform);
+                    hurtbox.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
+                    hurtbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hurtbox);
+                    go.AddComponent<EHDamageableComponent>().Set("MaxHealth", 1000);
+                }
+                go.AddComponent<EHEffectManagerComponent>();
+                go.AddComponent<AudioSource>();
+                go.AddComponent<EHAudioActorComponent>().Set("SoundFXList", GetSounds());
+                SpriteRenderer sprite = Editor.Object(name + "Sprite", go.transform).AddComponent<SpriteRenderer>();
+                sprite.sprite = Editor.Sprite(name);
+                setup(projectile, box);
+                states.BindEvents(stateMachine);
+            }
+            return projectile;
         }
 
         /** Ina's states. */
@@ -325,6 +481,11 @@ namespace ProjectHolo.Assets
             };
         }
 
+        static Keyframe Step(float time, float value)
+        {
+            return new Keyframe(time, value, float.PositiveInfinity, float.PositiveInfinity);
+        }
+
         static T[] Concat<T>(T[] first, T[] then)
         {
             List<T> all = new List<T>(first);
@@ -365,6 +526,14 @@ namespace ProjectHolo.Assets
                 character.Set("CharacterId", id);
                 character.Set("CharacterType", type);
                 character.Set("EXEffect", GetEXEffect());
+                if (type == ECharacterType.Kiara)
+                {
+                    SetKiaraAssets(character, states);
+                    Transform launchPoint = Editor.Object("LaunchPoint", go.transform).transform;
+                    launchPoint.localPosition = new Vector3(1f, 1f, 0f);
+                    go.AddComponent<EHProjectileLaunchComponent>().LaunchPointTransforms = new[] { launchPoint };
+                    go.GetComponent<EHProjectileLaunchComponent>().Set("ValidProjectilePrefabs", new EHBaseProjectile[] { GetKiaraFireBall() });
+                }
                 character.Set(type == ECharacterType.Kiara ? "KiaraSuperEffect" : type == ECharacterType.Ina ? "SuperAttackEffect" : "GreatSakamataStrikeEffect", GetSuperEffect());
 
                 EHStateMachine stateMachine = go.AddComponent<EHStateMachine>();
@@ -420,13 +589,13 @@ namespace ProjectHolo.Assets
             return character;
         }
 
-        /** The sounds a hit plays, blank: a hit taken and a hit blocked. */
+        /** The sounds a hit plays, blank: a hit taken and a hit blocked; and the fireball's burn and the trident's release. */
         static List<EHAudioSoundFX> GetSounds()
         {
             return Cache.Get("FighterSounds", () =>
             {
                 List<EHAudioSoundFX> sounds = new List<EHAudioSoundFX>();
-                foreach (string id in new[] { "HitConfirm", "HitBlock" })
+                foreach (string id in new[] { "HitConfirm", "HitBlock", "burn", "trirelease" })
                 {
                     EHAudioSoundFX sound = Editor.Asset<EHAudioSoundFX>(id);
                     sound.Set("audioId", id);
@@ -556,9 +725,41 @@ namespace ProjectHolo.Assets
                 }
             }
 
-            static Keyframe Step(float time, float value)
+            /** The state's clip, by the state's name. */
+            public AnimationClip Clip(string name)
             {
-                return new Keyframe(time, value, float.PositiveInfinity, float.PositiveInfinity);
+                return Clips.Find(clip => clip.name == Title + "_" + name);
+            }
+
+            /** A field that the clip sets along the curve, in place of what it set before. */
+            public void Curve(AnimationClip clip, string path, string component, string field, AnimationCurve curve)
+            {
+                clip.Curves.RemoveAll(c => c.Path == path && c.Component == component && c.Field == field);
+                clip.Curves.Add(new AnimationClipCurve { Path = path, Component = component, Field = field, Curve = curve });
+            }
+
+            /** The state's hitbox on from frame hitFrom to hitTo, and its row in the attack table. */
+            public void Hits(AnimationClip clip, int hitFrom, int hitTo, FHitData hitData)
+            {
+                Curve(clip, "Hitbox", "GameObject", "m_IsActive", new AnimationCurve(Step(0f, 0f), Step(hitFrom / 60f, 1f), Step(hitTo / 60f, 0f)));
+                Rows.Add(new EHHitDataRow
+                {
+                    Id = clip.name,
+                    AttackClip = clip,
+                    HitDataList = new[] { new FHitDataTime { NormalizeTimeForHit = 0f, HitData = hitData } },
+                });
+            }
+
+            /** Ways out of the state taken before those it has. */
+            public void Exits(string name, params Transition[] transitions)
+            {
+                State state = JsonStates.Find(s => s.StateName == name);
+                state.Transitions = Concat(transitions, state.Transitions);
+            }
+
+            public void ClearEvents(AnimationClip clip)
+            {
+                Events.RemoveAll(e => e.Clip == clip);
             }
 
             /** The held side's throw break: a grab tech state, its row (the push given to the thrower) in the attack table. */

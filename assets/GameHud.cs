@@ -46,6 +46,7 @@ namespace ProjectHolo.Assets
                 hud.Set("UIOverlay", overlay);
                 Hud.AddScene(hud, "PauseMenu", PauseScreen(overlay.transform, training));
                 Hud.AddScene(hud, "Command", CommandScene(overlay.transform));
+                Hud.AddScene(hud, "Notice", OnlineScenes.Notice(overlay.transform));
                 overlay.Set("FadeUI", MenuScenes.FadeIn("Fade", overlay.transform));
                 SettingsScenes.AddTo(hud);
                 hud.FindSceneByName("Settings").Set("isPopupScene", true);

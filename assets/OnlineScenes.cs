@@ -68,7 +68,7 @@ namespace ProjectHolo.Assets
         }
 
         /** A popup with one message (signing in, searching, a player joined); it cannot be backed out of. */
-        static EHNetworkMessage Notice(Transform parent)
+        internal static EHNetworkMessage Notice(Transform parent)
         {
             EHNetworkMessage notice = Hud.Scene<EHNetworkMessage>("Notice", parent, true);
             notice.Set("MessageText", Editor.LocalizedText("Message", notice.transform, ""));

@@ -301,6 +301,7 @@ public static class EHMatchmakingService
 
     private async static void OnLobbyChangedEvent(ILobbyChanges LobbyChanges)
     {
+        LobbyChanges.ApplyToLobby(CurrentLobby);
         if (LobbyChanges.PlayerJoined.Changed)
         {
             OnPlayerJoinedEvent?.Invoke(LobbyChanges.PlayerJoined.Value);

@@ -165,6 +165,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         {
             NonLocalPlayer?.SendPingRequestToOpponent();
             _opponentPingAverage += Delay;
+            return;
         }
 
         // Opponent ping is one way, but our net stack uses RTT/2 which will act as our delay

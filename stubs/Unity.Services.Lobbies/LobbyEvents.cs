@@ -49,6 +49,8 @@ namespace Unity.Services.Lobbies
         ChangedLobbyValue<List<LobbyPlayerJoined>> PlayerJoined { get; }
 
         ChangedLobbyValue<List<int>> PlayerLeft { get; }
+
+        void ApplyToLobby(Lobby lobby);
     }
 
     public struct ChangedLobbyValue<T>
@@ -79,6 +81,31 @@ namespace Unity.Services.Lobbies
         public ChangedLobbyValue<List<LobbyPlayerJoined>> PlayerJoined { get; set; }
 
         public ChangedLobbyValue<List<int>> PlayerLeft { get; set; }
+
+        // Brings a lobby snapshot up to date: the players that left go (highest index first), the ones that joined come.
+        public void ApplyToLobby(Lobby lobby)
+        {
+            if (PlayerLeft.Changed)
+            {
+                var left = new List<int>(PlayerLeft.Value);
+                left.Sort();
+                for (int i = left.Count - 1; i >= 0; i--)
+                {
+                    if (left[i] < lobby.Players.Count)
+                    {
+                        lobby.Players.RemoveAt(left[i]);
+                    }
+                }
+            }
+
+            if (PlayerJoined.Changed)
+            {
+                foreach (LobbyPlayerJoined joined in PlayerJoined.Value)
+                {
+                    lobby.Players.Add(joined.Player);
+                }
+            }
+        }
     }
 
     internal class LobbyEvents : ILobbyEvents

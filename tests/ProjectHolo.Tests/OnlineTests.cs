@@ -189,7 +189,8 @@ public class OnlineTests
         string stage = Regex.Match(clientLoaded, @"sprite (\w+) at \(0\.00, 0\.00\)\n").Value;
         Assert.NotEqual("", stage);
         Assert.Contains(stage, hostScreen);
-        Assert.Single(Lobbies(services));
+        // The host's lobby learnt that the second player joined, and locked itself.
+        Assert.Contains("\"IsLocked\":true", File.ReadAllText(Assert.Single(Lobbies(services))));
 
         // The hand-shake done, the match's clock runs on both.
         Task<string> hostStarted = Task.Run(() => host.Type("wait 500"));
@@ -236,5 +237,26 @@ public class OnlineTests
         Assert.Equal(ina, Sprites(walked.Client, "Ina"));
         Assert.Contains("P1Health: 100%", walked.Client);
         Assert.Contains("P2Health: 100%", walked.Client);
+    }
+
+    [Fact]
+    public async Task WhenOnePlayerLeavesTheMatchTheOtherIsToldAndGoesBackToTheOnlineMenu()
+    {
+        string services = TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
+        client.Type(ToOnline + "\nwait 5");
+        await Both(host, "wait 900", client, "press enter\nwait 900");
+
+        // Player 1 pauses and quits to the main menu; player 2's game waits for inputs that no longer come.
+        (string Host, string Client) left = await Both(host, "press escape\nwait 5\npress downArrow\npress downArrow\npress downArrow\npress enter\nwait 120",
+            client, "wait 660");
+        Assert.Contains("Title: Main Menu", left.Host);
+        Assert.True(left.Client.Contains("Message: The opponent disconnected"), left.Client);
+
+        string back = client.Type("wait 320");
+        Assert.Contains("Title: Online\nselected Quick", back);
+        Assert.Contains("Title: Main Menu", client.Type("press downArrow\npress downArrow\npress enter\nwait 10"));
     }
 }
