@@ -117,6 +117,7 @@ namespace ProjectHolo.Assets
                 case "ina":
                     Command(commands, title, "Tentacle", "Tentacle: down, down-forward, forward + Light or Medium", "QCF");
                     Command(commands, title, "Portal", "Portal: down, down-back, back + Special", "QCB");
+                    Command(commands, title, "PortalExplode", "Portal Explode: down, down-back, back + Light", "QCB");
                     Command(commands, title, "Tako", "Tako: down, down + Special", "DoubleD");
                     Command(commands, title, "Super", "Super (2 bars): down, forward, down, forward + Special", "DoubleQCF");
                     break;
@@ -314,21 +315,183 @@ namespace ProjectHolo.Assets
         /** Ina's states. */
         static void AddInaStates(FighterStates states)
         {
-            AddCommonStates(states,
+            Transition[][] specials =
+            {
                 Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper"),
                 Special(states, "Tentacle", "QCF", button: "LightPress"),
-                new[] { FighterStates.On("Tentacle", "QCF", "MediumPress") },
+                new[] { FighterStates.On("TentacleMedium", "QCF", "MediumPress"), FighterStates.On("PortalExplode", "QCB", "LightPress") },
                 Special(states, "Portal", "QCB"),
-                Special(states, "Tako", "DoubleD"));
+                Special(states, "Tako", "DoubleD"),
+            };
+
+            // The tentacle rows: Light, Medium (a state of its own) and EX, each starting its row of tentacles.
+            AnimationClip medium = states.Add("TentacleMedium", 0.5f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(medium, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(states.Clip("Tentacle"), 4, null, "OnInaTentacleAttackLight");
+            states.Event(medium, 4, null, "OnInaTentacleAttackMedium");
+            states.Event(states.Clip("TentacleEX"), 4, null, "OnInaTentacleAttackEX");
+
+            // The portal: placed 2 ahead on frame 6; down, down-back, back + Light explodes all placed portals.
+            states.Event(states.Clip("Portal"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 0);
+            states.Event(states.Clip("PortalEX"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 0);
+            AnimationClip explode = states.Add("PortalExplode", 0.3f, false, FighterStates.AtEnd("Idle"));
+            states.Movement(explode, EHMovementComponent.EMovementState.Walking, 0f, false);
+            states.Event(explode, 2, null, "OnExplodeAllPortals");
+
+            AddCommonStates(states, specials);
+        }
+
+        /** Ina's portal: it stays where it is placed, turning, and hits for 300; exploding it hits for 1000; either way it
+         * closes and goes back to the pool. */
+        static EHInaPortal GetInaPortal()
+        {
+            return Cache.Get("InaPortal", () =>
+            {
+                FighterStates states = new FighterStates("InaPortal");
+                states.Add("Open", 1f, true, FighterStates.On("Close", "Destroy"), FighterStates.On("Explode", "Explode"));
+                AnimationClip close = states.Add("Close", 0.25f, false, FighterStates.AtEnd("Open"));
+                states.Event(close, 10, typeof(EHInaPortal), "OnDespawnPortal");
+                AnimationClip explode = states.Add("Explode", 0.25f, false, FighterStates.AtEnd("Open"));
+                states.Event(explode, 10, typeof(EHInaPortal), "OnDespawnPortal");
+                return BuildProjectile<EHInaPortal>("InaPortal", states, Hit(300, 2f, 16, 4, EAttackHeight.Mid), false, (portal, hitbox) => portal
+                    .Set("LaunchSpeed", 0f)
+                    .Set("IdleHitData", Hit(300, 2f, 16, 4, EAttackHeight.Mid))
+                    .Set("ExplodeHitData", Hit(1000, 4f, 24, 6, EAttackHeight.Mid))
+                    .Set("RotationSpeed", 180f));
+            });
+        }
+
+        /** Ina's tentacle rows: Light two tentacles from 1.5 ahead, Medium three from 3 ahead, EX five from 1.5 ahead;
+         * 1.5 apart, one every 6 frames. */
+        static void SetInaAssets(EHPlayableCharacter ina)
+        {
+            ina.Set("LightTentacleEffect", GetTentacleEffect("LightTentacleEffect", 2, 1.5f));
+            ina.Set("MedTentacleEffect", GetTentacleEffect("MedTentacleEffect", 3, 3f));
+            ina.Set("EXTentacleEffect", GetTentacleEffect("EXTentacleEffect", 5, 1.5f));
+        }
+
+        static EHInaTentacleEffect GetTentacleEffect(string name, int count, float offset)
+        {
+            return Cache.Get(name, () => Editor.Asset<EHInaTentacleEffect>(name)
+                .Set("DefaultTentacleCount", count)
+                .Set("InaTentaclePrefab", GetInaTentacle())
+                .Set("DefaultFrameDelay", 6)
+                .Set("DelayBetweenTentacles", 6)
+                .Set("DefaultSpawnOffset", offset)
+                .Set("OffsetBetweenTentacles", 1.5f));
+        }
+
+        /** A tentacle: rising where it comes out for 30 frames, hitting once for 400, then back to the pool. */
+        static EHBaseProjectile GetInaTentacle()
+        {
+            return Cache.Get("InaTentacle", () =>
+            {
+                FighterStates states = new FighterStates("InaTentacle");
+                AnimationClip rise = states.Add("Rise", 0.5f, false, FighterStates.AtEnd("Rise"));
+                states.Event(rise, 29, typeof(EHBaseProjectile), "OnBeginDespawnProjectile");
+                return BuildProjectile<EHBaseProjectile>("InaTentacle", states, Hit(400, 1f, 16, 2, EAttackHeight.Mid), false, (tentacle, hitbox) =>
+                {
+                    tentacle.Set("LaunchSpeed", 0f);
+                    hitbox.transform.localPosition = new Vector3(0f, 1f, 0f);
+                    hitbox.transform.localScale = new Vector3(1f, 2f, 1f);
+                });
+            });
         }
 
         /** Gura's states. */
         static void AddGuraStates(FighterStates states)
         {
-            AddCommonStates(states,
+            Transition[][] specials =
+            {
                 Special(states, "SakamataStrike", "DoubleQCF", 2, "OnGreatSakamataStrike"),
                 Special(states, "Trident", "QCF"),
-                Special(states, "DodgeRoll", "QCB"));
+                Special(states, "DodgeRoll", "QCB"),
+            };
+
+            // The trident: held up from frame 2 (Gura hanging still) while Special is held, thrown when it is let go.
+            foreach (string trident in new[] { "Trident", "TridentEX" })
+            {
+                AnimationClip clip = states.Clip(trident);
+                states.Event(clip, 0, null, "OnBeginTridentCharge");
+                states.Event(clip, 0, null, "OnTridentAttackStart");
+                states.Event(clip, 2, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 0);
+            }
+
+            // The dodge roll: rolling forward at the roll's speed (the EX spends a bar first) for 20 frames, then stopped.
+            foreach (string roll in new[] { "DodgeRoll", "DodgeRollEX" })
+            {
+                AnimationClip clip = states.Clip(roll);
+                states.Curve(clip, "", "EHMovementComponent", "AnimMovementState", AnimationCurve.Constant(0f, clip.length, (float)EHMovementComponent.EMovementState.Custom));
+                states.Curve(clip, "", "EHMovementComponent", "AnimHorizontalSpeed", new AnimationCurve(Step(0f, 1f), Step(20 / 60f, 0f)));
+                states.ClearEvents(clip);
+                states.Event(clip, 0, null, roll == "DodgeRoll" ? "OnBeginDodgeRoll" : "OnBeginDodgeRollEX");
+                states.Event(clip, 20, null, "OnEndDodgeRoll");
+            }
+
+            AddCommonStates(states, specials);
+        }
+
+        /** Gura's assets: the trident hold (half gravity, standing still, for 30 frames). */
+        static void SetGuraAssets(EHPlayableCharacter gura)
+        {
+            gura.Set("GuraTridentHoldEffect", Cache.Get("GuraTridentHoldEffect", () => Editor.Asset<EHTridentHoldEffect>("GuraTridentHoldEffect")
+                .Set("AdjustedGravityScale", 0.5f)
+                .Set("DurationFrames", 30)));
+        }
+
+        /** Gura's trident: held 10 frames at least, turning toward the opponent while held, thrown at 10 a second; held 30
+         * frames or more it flies half as fast again and hits for 1200, else for 600. */
+        static EHGuraTrident GetGuraTrident()
+        {
+            return Cache.Get("GuraTrident", () =>
+            {
+                FighterStates states = new FighterStates("GuraTrident");
+                states.Add("Fly", 1f, true);
+                return BuildProjectile<EHGuraTrident>("GuraTrident", states, Hit(600, 2f, 16, 4, EAttackHeight.Mid), false, (trident, hitbox) =>
+                {
+                    GameObject container = Editor.Object("HitboxContainer", trident.transform, false);
+                    hitbox.transform.SetParent(container.transform);
+                    SpriteRenderer outline = Editor.Object("GuraTridentOutline", trident.transform).AddComponent<SpriteRenderer>();
+                    outline.sprite = Editor.Sprite("GuraTridentOutline");
+                    outline.material = new Material { name = "Outline" };
+                    TrailRenderer trail = Editor.Object("GuraTridentTrail", trident.transform, false).AddComponent<TrailRenderer>();
+                    trident.Set("LaunchSpeed", 10f)
+                        .Set("MinimumTimeBeforeLaunch", 10)
+                        .Set("FollowSpeed", 0.2f)
+                        .Set("OutlineSpriteRenderer", outline)
+                        .Set("TridentTrail", trail)
+                        .Set("HitboxContainer", container)
+                        .Set("SpeedData", new[]
+                        {
+                            new FTridentSpeedData { FramesHeld = 30, SpeedScale = 1.5f, HitData = Hit(1200, 3f, 20, 6, EAttackHeight.Mid) },
+                            new FTridentSpeedData { FramesHeld = 0, SpeedScale = 1f, HitData = Hit(600, 2f, 16, 4, EAttackHeight.Mid) },
+                        });
+                });
+            });
+        }
+
+        /** Gura's super: as the others', and once the camera has zoomed in, the great strike rises where she stands. */
+        static EHSuperAttackEffect GetGuraSuperEffect()
+        {
+            return Cache.Get("GreatSakamataStrikeEffect", () => UnityEngine.Object.Instantiate(GetSuperEffect())
+                .Set("ProjectileToLaunch", GetGreatSakamataStrike()));
+        }
+
+        /** The great strike: a big hitbox ahead of Gura for 40 frames, hitting once for 2500, then back to the pool. */
+        static EHGreatSakamataStrike GetGreatSakamataStrike()
+        {
+            return Cache.Get("GreatSakamataStrike", () =>
+            {
+                FighterStates states = new FighterStates("GreatSakamataStrike");
+                AnimationClip strike = states.Add("Strike", 1f, false, FighterStates.AtEnd("Strike"));
+                states.Event(strike, 40, typeof(EHBaseProjectile), "OnBeginDespawnProjectile");
+                return BuildProjectile<EHGreatSakamataStrike>("GreatSakamataStrike", states, Hit(2500, 4f, 40, 8, EAttackHeight.Mid), false, (strikeProjectile, hitbox) =>
+                {
+                    strikeProjectile.Set("LaunchSpeed", 0f).Set("SetDirectionOfOwner", true);
+                    hitbox.transform.localPosition = new Vector3(2f, 1.5f, 0f);
+                    hitbox.transform.localScale = new Vector3(3f, 3f, 1f);
+                });
+            });
         }
 
         /** A special move: a plain state entered from the ground by its motion and button (Special unless named), and back
@@ -534,7 +697,23 @@ namespace ProjectHolo.Assets
                     go.AddComponent<EHProjectileLaunchComponent>().LaunchPointTransforms = new[] { launchPoint };
                     go.GetComponent<EHProjectileLaunchComponent>().Set("ValidProjectilePrefabs", new EHBaseProjectile[] { GetKiaraFireBall() });
                 }
-                character.Set(type == ECharacterType.Kiara ? "KiaraSuperEffect" : type == ECharacterType.Ina ? "SuperAttackEffect" : "GreatSakamataStrikeEffect", GetSuperEffect());
+                if (type == ECharacterType.Ina)
+                {
+                    SetInaAssets(character);
+                    Transform launchPoint = Editor.Object("LaunchPoint", go.transform).transform;
+                    launchPoint.localPosition = new Vector3(2f, 1f, 0f);
+                    go.AddComponent<EHProjectileLaunchComponent>().LaunchPointTransforms = new[] { launchPoint };
+                    go.GetComponent<EHProjectileLaunchComponent>().Set("ValidProjectilePrefabs", new EHBaseProjectile[] { GetInaPortal() });
+                }
+                if (type == ECharacterType.Gura)
+                {
+                    SetGuraAssets(character);
+                    Transform launchPoint = Editor.Object("LaunchPoint", go.transform).transform;
+                    launchPoint.localPosition = new Vector3(1f, 1.5f, 0f);
+                    go.AddComponent<EHProjectileLaunchComponent>().LaunchPointTransforms = new[] { launchPoint };
+                    go.GetComponent<EHProjectileLaunchComponent>().Set("ValidProjectilePrefabs", new EHBaseProjectile[] { GetGuraTrident() });
+                }
+                character.Set(type == ECharacterType.Kiara ? "KiaraSuperEffect" : type == ECharacterType.Ina ? "SuperAttackEffect" : "GreatSakamataStrikeEffect", type == ECharacterType.Gura ? GetGuraSuperEffect() : GetSuperEffect());
 
                 EHStateMachine stateMachine = go.AddComponent<EHStateMachine>();
                 stateMachine.Set("StateMachineJson", states.ToJson());

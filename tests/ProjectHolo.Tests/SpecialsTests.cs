@@ -92,4 +92,175 @@ public class SpecialsTests
         Assert.Contains("P2Health: 35%", pillars);
         Assert.DoesNotContain("KiaraFirePillarSprite", super.Type("wait 40"));
     }
+
+    [Fact]
+    public void InaPlacesPortalsUpToTwoThatExplodeOnCommandAndGoWhenSheIsHitRaisesTentacleRowsAndHasHerSuper()
+    {
+        // Player 1 takes Ina (one down from Kiara) on the keyboard.
+        string toIna = ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter");
+        using (GameSession game = new GameSession())
+        {
+            game.Type(toIna);
+            const string Qcb = "hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\n";
+
+            // Down, down-back, back + Special places a portal 2 ahead; walking on, a second; the third takes the first's
+            // place (two at most) and, placed on Gura, hits her for 300 and closes.
+            string one = game.Type(Qcb + "press i\nrelease a\nwait 20");
+            Assert.Equal("InaPortal_Open", Sprite(one, "InaPortal").State);
+            Assert.Equal(2, Regex.Matches(game.Type("hold d\nwait 30\nrelease d\n" + Qcb + "press i\nrelease a\nwait 20"), "sprite InaPortalSprite").Count);
+            string three = game.Type("hold d\nwait 30\nrelease d\n" + Qcb + "press i\nrelease a\nwait 20");
+            Assert.DoesNotContain("InaPortalSprite at (-0.53", three);
+            Assert.Contains("playing InaPortal_Close", three);
+            Assert.Contains("P2Health: 97%", three);
+
+            // Down, down-back, back + Light explodes the one left.
+            string explode = game.Type(Qcb + "press j\nrelease a\nwait 12");
+            Assert.Equal("InaPortal_Explode", Sprite(explode, "InaPortal").State);
+            Assert.DoesNotContain("InaPortalSprite", game.Type("wait 12"));
+
+            // Placed again, walked past, the portal goes when Gura's Light hits Ina.
+            string placed = game.Type("hold a\nwait 30\nrelease a\n" + Qcb + "press i\nrelease a\nwait 20\nhold d\nwait 50\nrelease d");
+            Assert.Equal("InaPortal_Open", Sprite(placed, "InaPortal").State);
+            string hit = game.Type("pad buttonWest\nwait 8");
+            Assert.Equal("Ina_HitStun", Sprite(hit, "Ina").State);
+            Assert.Equal("InaPortal_Close", Sprite(hit, "InaPortal").State);
+            Assert.DoesNotContain("InaPortalSprite", game.Type("wait 20"));
+        }
+
+        using (GameSession game = new GameSession())
+        {
+            game.Type(toIna);
+            const string Qcf = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\n";
+
+            // Down, down-forward, forward + Light: a row of two tentacles from 1.5 ahead, 1.5 apart, one after the other.
+            string first = game.Type(Qcf + "press j\nrelease d\nwait 14");
+            Assert.Equal("Ina_Tentacle", Sprite(first, "Ina").State);
+            Assert.Equal(("InaTentacle_Rise", -0.97f), (Sprite(first, "InaTentacle").State, Sprite(first, "InaTentacle").X));
+            Assert.Single(Regex.Matches(first, "sprite InaTentacleSprite"));
+            Assert.Equal(2, Regex.Matches(game.Type("wait 10"), "sprite InaTentacleSprite").Count);
+
+            // + Medium: three from 3 ahead; the two that reach Gura hit her for 400 each.
+            string medium = game.Type("wait 60\n" + Qcf + "press k\nrelease d\nwait 20");
+            Assert.Equal("Ina_TentacleMedium", Sprite(medium, "Ina").State);
+            Assert.Equal(0.57f, Sprite(medium, "InaTentacle").X);
+            string row = game.Type("wait 10");
+            Assert.Equal(3, Regex.Matches(row, "sprite InaTentacleSprite").Count);
+            Assert.Contains("P2Health: 92%", game.Type("wait 50"));
+
+            // With a bar, Heavy held + Light: the EX row, five tentacles, spends it.
+            Assert.Contains("P1MeterLevel: 1", game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(6)));
+            string ex = game.Type("wait 60\n" + Qcf + "hold l\npress j\nrelease d\nrelease l\nwait 20");
+            var ina = Sprite(ex, "Ina");
+            Assert.Equal("Ina_TentacleEX", ina.State);
+            Assert.Contains("P1MeterLevel: 0", ex);
+            string fifth = game.Type("wait 16");
+            Assert.Contains(string.Format(CultureInfo.InvariantCulture, "sprite InaTentacleSprite at ({0:0.00}, 0.00)", ina.X + 7.5f), fifth);
+            Assert.DoesNotContain("InaTentacleSprite", game.Type("wait 40"));
+        }
+
+        using GameSession match = new GameSession();
+        match.Type(toIna);
+
+        // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Special is Ina's super; Gura,
+        // frozen, does not start her Light, and the cinematic bars and the super's effect show.
+        Assert.Contains("P1MeterLevel: 2", match.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5)));
+        string super = match.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\npad buttonWest\nwait 3");
+        Assert.Equal("Ina_Super", Sprite(super, "Ina").State);
+        Assert.Equal("Gura_Idle", Sprite(super, "Gura").State);
+        Assert.Contains("P1MeterLevel: 0", super);
+        Assert.Contains("icon  CinematicBars: CinematicBars", super);
+        Assert.Contains("playing HitFX_SuperEffect", match.Type("wait 30"));
+    }
+
+    [Fact]
+    public void GuraRollsThrowsHerTridentAsLongAsHeldDropsItWhenHitAndHerSuperRaisesTheGreatStrike()
+    {
+        // Player 1 takes Gura (two down from Kiara) on the keyboard, player 2 Kiara on the gamepad.
+        string toGura = ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter").Replace("pad down\nwait 2\npad down\nwait 2\n", "");
+        const string Roll = "hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 10";
+        using GameSession game = new GameSession();
+        game.Type(toGura);
+
+        // Down, down-back, back + Special: Gura rolls forward (toward Kiara) for 20 frames, then stops.
+        var start = Sprite(game.Type("wait 1"), "Gura");
+        var rolling = Sprite(game.Type(Roll), "Gura");
+        Assert.Equal("Gura_DodgeRoll", rolling.State);
+        Assert.True(rolling.X > start.X + 1f, rolling.ToString());
+        var stopped = Sprite(game.Type("wait 30"), "Gura");
+        string still = game.Type("wait 10");
+        Assert.Equal(stopped.X, Sprite(still, "Gura").X);
+
+        // With a bar (after knocking Kiara out), Heavy held: the EX roll spends it.
+        Assert.Contains("P1MeterLevel: 1", game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320"));
+        string ex = game.Type(Roll.Replace("press i", "hold l\npress i").Replace("wait 10", "release l\nwait 10"));
+        Assert.Equal("Gura_DodgeRollEX", Sprite(ex, "Gura").State);
+        Assert.Contains("P1MeterLevel: 0", ex);
+        Assert.Contains("sprite EXSprite(Clone)", ex);
+
+        // Down, down-forward, forward + Special held: the trident, held up, turns toward Kiara; let go after 14 frames it
+        // flies at 10 a second and hits for 600; held 60 frames, at 15 and for 1200.
+        const string Trident = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nhold i\nrelease d\n";
+        string thrown = game.Type("wait 60\nhold a\nwait 60\nrelease a\n" + Trident + "wait 14\nrelease i\nwait 10");
+        var gura = Sprite(thrown, "Gura");
+        var fast = Sprite(thrown, "GuraTrident");
+        Assert.Equal("Gura_Trident", gura.State);
+        Assert.True(fast.Y < 1.5f, "aimed down at Kiara from the launch point's 1.5: " + thrown);
+        Assert.Contains("P2Health: 94%", game.Type("wait 20"));
+        string held = game.Type("wait 60\n" + Trident + "wait 60\nrelease i\nwait 10");
+        var faster = Sprite(held, "GuraTrident");
+        Assert.True(faster.X - Sprite(held, "Gura").X > fast.X - gura.X + 0.4f, thrown + held);
+        Assert.Contains("P2Health: 82%", game.Type("wait 20"));
+
+        // Hit while holding it (Kiara walks up and lands a Light), Gura drops it: it flies straight up, then falls.
+        string dropped = game.Type("wait 60\npadhold left\nwait 60\npadrelease left\nwait 5\n" + Trident + "wait 14\npad buttonWest\nwait 10");
+        Assert.Equal("Gura_HitStun", Sprite(dropped, "Gura").State);
+        var dropping = Sprite(dropped, "GuraTrident");
+        var up = Sprite(game.Type("wait 20"), "GuraTrident");
+        Assert.Equal(dropping.X, up.X);
+        Assert.True(up.Y > dropping.Y + 1f);
+        Assert.True(Sprite(game.Type("wait 100"), "GuraTrident").Y < up.Y - 2f);
+        Assert.Contains("P2Health: 82%", game.Type("wait 1"));
+
+        // A new match for two bars: down, down-forward, forward twice + Special, the super: once the camera has zoomed in,
+        // the great strike rises where Gura stands and hits Kiara for 2500, then goes back to the pool.
+        using GameSession super = new GameSession();
+        super.Type(toGura);
+        Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5)));
+        string begun = super.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\nwait 3");
+        Assert.Equal("Gura_SakamataStrike", Sprite(begun, "Gura").State);
+        Assert.Contains("P1MeterLevel: 0", begun);
+        Assert.Contains("P2Health: 40%", begun);
+        string strike = super.Type("wait 40");
+        Assert.Equal("GreatSakamataStrike_Strike", Sprite(strike, "GreatSakamataStrike").State);
+        Assert.Equal("Kiara_HitStun", Sprite(strike, "Kiara").State);
+        Assert.Contains("P2Health: 15%", strike);
+        Assert.DoesNotContain("GreatSakamataStrikeSprite", super.Type("wait 40"));
+    }
+
+    [Fact]
+    public void AProjectileLeavingTheWorldOrHittingGoesBackToThePoolAndFiresAgain()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Gura jumps over Kiara's fireball; it flies on past the wall (at 10) and goes at 11, back to the pool.
+        string over = game.Type(KiaraFireBall + "wait 20\npad up\nwait 10");
+        Assert.True(Sprite(over, "Gura").Y > 1f, over);
+        string flying = game.Type("wait 70");
+        Assert.InRange(Sprite(flying, "KiaraFireBall").X, 10f, 11f);
+        string gone = game.Type("wait 10");
+        Assert.DoesNotContain("KiaraFireBallSprite", gone);
+        Assert.Contains("P2Health: 100%", gone);
+
+        // Fired again, it comes out of the pool at Kiara's hand and flies again, hits three times, bursts and goes back.
+        string again = game.Type(KiaraFireBall + "wait 12");
+        var fireBall = Sprite(again, "KiaraFireBall");
+        Assert.Equal(("KiaraFireBall_Fly", 1f), (fireBall.State, fireBall.Y));
+        Assert.InRange(fireBall.X, -1.5f, -0.5f);
+        Assert.Single(Regex.Matches(again, "sprite KiaraFireBallSprite"));
+        string hit = game.Type("wait 85");
+        Assert.Contains("P2Health: 82%", hit);
+        Assert.DoesNotContain("KiaraFireBallSprite", hit);
+        Assert.Equal("KiaraFireBall_Fly", Sprite(game.Type(KiaraFireBall + "wait 12"), "KiaraFireBall").State);
+    }
 }
