@@ -747,7 +747,8 @@ namespace ProjectHolo.Assets
                 hurtbox.transform.localScale = new Vector3(1f, 2f, 1f);
                 hurtbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hurtbox);
                 GameObject hitbox = Editor.Object("Hitbox", go.transform, false);
-                hitbox.transform.localPosition = new Vector3(1f, 1f, 0f);
+                hitbox.transform.localPosition = new Vector3(1.5f, 1f, 0f);
+                hitbox.transform.localScale = new Vector3(2f, 1f, 1f);
                 hitbox.AddComponent<EHHitbox>().Set("hitboxType", EHHitbox.EHitboxType.Hitbox);
                 GameObject airHitbox = Editor.Object("AirHitbox", go.transform, false);
                 airHitbox.transform.localPosition = new Vector3(1f, -0.5f, 0f);

@@ -76,8 +76,8 @@ public class ComputerTests
         using GameSession game = new GameSession();
         game.Type(ToMatch);
 
-        string screen = game.Type("wait 5700");
-        for (int i = 0; i < 100 && !screen.Contains("Round1: RoundWon"); i++)
+        string screen = game.Type("wait 10");
+        for (int i = 0; i < 600 && !screen.Contains("Round1: RoundWon"); i++)
         {
             screen = game.Type("wait 10");
         }
