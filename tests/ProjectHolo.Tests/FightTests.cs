@@ -7,12 +7,12 @@ using Xunit;
 public class FightTests
 {
     /** As in MatchTests, then on until the first round's fight has begun. */
-    const string ToFight = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
+    internal const string ToFight = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
         + "press enter\nwait 2\npress enter\nwait 2\npad down\nwait 2\npad down\nwait 2\npad buttonSouth\nwait 2\npad buttonSouth\nwait 50\n"
         + "pad buttonSouth\nwait 70\nwait 520";
 
     /** Where the screen shows a character's sprite and the state it plays. */
-    static (float X, float Y, string State) Fighter(string screen, string name)
+    internal static (float X, float Y, string State) Fighter(string screen, string name)
     {
         Match match = Regex.Match(screen, "sprite " + name + "Sprite at \\((-?[0-9.]+), (-?[0-9.]+)\\) playing (\\S+)");
         Assert.True(match.Success, screen);
@@ -206,7 +206,7 @@ public class FightTests
     }
 
     /** Heavy, then walking back up to Gura, the given number of times. */
-    static string Heavies(int count)
+    internal static string Heavies(int count)
     {
         return string.Concat(Enumerable.Repeat("press l\nwait 60\nhold d\nwait 20\nrelease d\n", count)) + "wait 1";
     }

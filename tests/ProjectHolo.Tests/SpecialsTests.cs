@@ -1,62 +1,43 @@
 using System.Globalization;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 /** Each character's own specials and projectiles in a local match: player 1 on the keyboard against player 2 (Gura) on a gamepad. */
 public class SpecialsTests
 {
-    /** As in FightTests: Kiara against Gura, on until the first round's fight has begun. */
-    const string ToFight = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
-        + "press enter\nwait 2\npress enter\nwait 2\npad down\nwait 2\npad down\nwait 2\npad buttonSouth\nwait 2\npad buttonSouth\nwait 50\n"
-        + "pad buttonSouth\nwait 70\nwait 520";
-
     /** Down, down-forward, forward + Special, facing right. */
     const string KiaraFireBall = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\npress i\nrelease d\n";
-
-    static (float X, float Y, string State) Sprite(string screen, string name)
-    {
-        Match match = Regex.Match(screen, "sprite " + name + "Sprite at \\((-?[0-9.]+), (-?[0-9.]+)\\) playing (\\S+)");
-        Assert.True(match.Success, screen);
-        return (float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), match.Groups[3].Value);
-    }
-
-    /** Heavy, then walking back up to Gura, the given number of times. */
-    static string Heavies(int count)
-    {
-        return string.Concat(Enumerable.Repeat("press l\nwait 60\nhold d\nwait 20\nrelease d\n", count)) + "wait 1";
-    }
 
     [Fact]
     public void KiaraParriesChargesUpAndAlongThrowsFireballsAndBreathesFirePillars()
     {
         using GameSession game = new GameSession();
-        game.Type(ToFight);
+        game.Type(FightTests.ToFight);
 
         // A fireball (600 a hit, at most 3): Gura's Light hits it on the way, which counts as one, so she takes two.
         string fireBall = game.Type(KiaraFireBall + "wait 18\npad buttonWest\nwait 2");
-        Assert.Equal("KiaraFireBall_Fly", Sprite(fireBall, "KiaraFireBall").State);
+        Assert.Equal("KiaraFireBall_Fly", FightTests.Fighter(fireBall, "KiaraFireBall").State);
         string struck = game.Type("wait 70");
         Assert.Contains("P2Health: 87%", struck);
         Assert.DoesNotContain("KiaraFireBallSprite", struck);
         // The next one (from the pool again) hits her three times, then bursts and goes.
         string again = game.Type(KiaraFireBall + "wait 12");
-        Assert.Equal("KiaraFireBall_Fly", Sprite(again, "KiaraFireBall").State);
+        Assert.Equal("KiaraFireBall_Fly", FightTests.Fighter(again, "KiaraFireBall").State);
         string thrice = game.Type("wait 60");
         Assert.Contains("P2Health: 69%", thrice);
-        Assert.Equal("KiaraFireBall_Burst", Sprite(thrice, "KiaraFireBall").State);
+        Assert.Equal("KiaraFireBall_Burst", FightTests.Fighter(thrice, "KiaraFireBall").State);
         Assert.DoesNotContain("KiaraFireBallSprite", game.Type("wait 15"));
 
         // Gura walks up; Kiara parries (down, down-back, back + Special) and Gura's Light lands in the window: no damage,
         // the parry's end plays and Gura stays frozen in her Light (15 frames) for 30 frames more.
         string parried = game.Type("padhold left\nwait 90\npadrelease left\nwait 10\nhold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 2\npad buttonWest\nwait 8");
         Assert.Contains("P1Health: 100%", parried);
-        Assert.Equal("Kiara_ParryEnd", Sprite(parried, "Kiara").State);
-        Assert.Equal("Gura_Light", Sprite(game.Type("wait 30"), "Gura").State);
+        Assert.Equal("Kiara_ParryEnd", FightTests.Fighter(parried, "Kiara").State);
+        Assert.Equal("Gura_Light", FightTests.Fighter(game.Type("wait 30"), "Gura").State);
 
         // Down held, then up + Special: the rising charge launches Kiara and hits for 900.
         string rising = game.Type("wait 40\nhold s\nwait 70\nrelease s\nwait 1\nhold i\npress w\nrelease i\nwait 14");
-        var risen = Sprite(rising, "Kiara");
+        var risen = FightTests.Fighter(rising, "Kiara");
         Assert.Equal("Kiara_RisingCharge", risen.State);
         Assert.True(risen.Y > 0.5f, rising);
         Assert.Contains("P2Health: 60%", rising);
@@ -64,14 +45,14 @@ public class SpecialsTests
         // Back held (Gura following), then forward + Special: the dashing charge goes forward and hits for 1000.
         string before = game.Type("wait 90\nhold a\npadhold left\nwait 70\npadrelease left\nrelease a\nwait 1\nhold i\npress d\nrelease i\nwait 1");
         string dashing = game.Type("wait 14");
-        Assert.Equal("Kiara_DashingCharge", Sprite(dashing, "Kiara").State);
-        Assert.True(Sprite(dashing, "Kiara").X > Sprite(before, "Kiara").X + 0.8f, dashing);
+        Assert.Equal("Kiara_DashingCharge", FightTests.Fighter(dashing, "Kiara").State);
+        Assert.True(FightTests.Fighter(dashing, "Kiara").X > FightTests.Fighter(before, "Kiara").X + 0.8f, dashing);
         Assert.Contains("P2Health: 50%", dashing);
 
         // Knocked out, Gura loses the round; in the second Kiara has a bar: the EX rising charge takes it and goes higher.
-        Assert.Contains("P1MeterLevel: 1", game.Type("wait 40\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5)));
+        Assert.Contains("P1MeterLevel: 1", game.Type("wait 40\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
         string ex = game.Type("wait 60\nwait 260\nhold s\nwait 70\nrelease s\nwait 1\nhold l\nhold i\npress w\nrelease i\nrelease l\nwait 14");
-        var exRisen = Sprite(ex, "Kiara");
+        var exRisen = FightTests.Fighter(ex, "Kiara");
         Assert.Equal("Kiara_RisingChargeEX", exRisen.State);
         Assert.True(exRisen.Y > risen.Y + 0.5f, ex);
         Assert.Contains("P1MeterLevel: 0", ex);
@@ -80,15 +61,15 @@ public class SpecialsTests
         // The super takes two bars, more than one round's hits give after an EX: a new match. Back, down, forward + Special:
         // Fire Breath; once the camera has zoomed in, five fire pillars rise along the ground ahead of Kiara, one by one.
         using GameSession super = new GameSession();
-        super.Type(ToFight);
-        Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5)));
+        super.Type(FightTests.ToFight);
+        Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
         string breath = super.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nhold i\nwait 1\nrelease i\nrelease d\nwait 33");
-        Assert.Equal("Kiara_FireBreath", Sprite(breath, "Kiara").State);
-        Assert.Equal("KiaraFirePillar_Burn", Sprite(breath, "KiaraFirePillar").State);
+        Assert.Equal("Kiara_FireBreath", FightTests.Fighter(breath, "Kiara").State);
+        Assert.Equal("KiaraFirePillar_Burn", FightTests.Fighter(breath, "KiaraFirePillar").State);
         Assert.Equal(2, Regex.Matches(breath, "sprite KiaraFirePillarSprite").Count);
         string pillars = super.Type("wait 20");
         Assert.Equal(5, Regex.Matches(pillars, "sprite KiaraFirePillarSprite").Count);
-        Assert.Equal("Gura_HitStun", Sprite(pillars, "Gura").State);
+        Assert.Equal("Gura_HitStun", FightTests.Fighter(pillars, "Gura").State);
         Assert.Contains("P2Health: 35%", pillars);
         Assert.DoesNotContain("KiaraFirePillarSprite", super.Type("wait 40"));
     }
@@ -97,7 +78,7 @@ public class SpecialsTests
     public void InaPlacesPortalsUpToTwoThatExplodeOnCommandAndGoWhenSheIsHitRaisesTentacleRowsAndHasHerSuper()
     {
         // Player 1 takes Ina (one down from Kiara) on the keyboard.
-        string toIna = ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter");
+        string toIna = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter");
         using (GameSession game = new GameSession())
         {
             game.Type(toIna);
@@ -106,7 +87,7 @@ public class SpecialsTests
             // Down, down-back, back + Special places a portal 2 ahead; walking on, a second; the third takes the first's
             // place (two at most) and, placed on Gura, hits her for 300 and closes.
             string one = game.Type(Qcb + "press i\nrelease a\nwait 20");
-            Assert.Equal("InaPortal_Open", Sprite(one, "InaPortal").State);
+            Assert.Equal("InaPortal_Open", FightTests.Fighter(one, "InaPortal").State);
             Assert.Equal(2, Regex.Matches(game.Type("hold d\nwait 30\nrelease d\n" + Qcb + "press i\nrelease a\nwait 20"), "sprite InaPortalSprite").Count);
             string three = game.Type("hold d\nwait 30\nrelease d\n" + Qcb + "press i\nrelease a\nwait 20");
             Assert.DoesNotContain("InaPortalSprite at (-0.53", three);
@@ -115,15 +96,15 @@ public class SpecialsTests
 
             // Down, down-back, back + Light explodes the one left.
             string explode = game.Type(Qcb + "press j\nrelease a\nwait 12");
-            Assert.Equal("InaPortal_Explode", Sprite(explode, "InaPortal").State);
+            Assert.Equal("InaPortal_Explode", FightTests.Fighter(explode, "InaPortal").State);
             Assert.DoesNotContain("InaPortalSprite", game.Type("wait 12"));
 
             // Placed again, walked past, the portal goes when Gura's Light hits Ina.
             string placed = game.Type("hold a\nwait 30\nrelease a\n" + Qcb + "press i\nrelease a\nwait 20\nhold d\nwait 50\nrelease d");
-            Assert.Equal("InaPortal_Open", Sprite(placed, "InaPortal").State);
+            Assert.Equal("InaPortal_Open", FightTests.Fighter(placed, "InaPortal").State);
             string hit = game.Type("pad buttonWest\nwait 8");
-            Assert.Equal("Ina_HitStun", Sprite(hit, "Ina").State);
-            Assert.Equal("InaPortal_Close", Sprite(hit, "InaPortal").State);
+            Assert.Equal("Ina_HitStun", FightTests.Fighter(hit, "Ina").State);
+            Assert.Equal("InaPortal_Close", FightTests.Fighter(hit, "InaPortal").State);
             Assert.DoesNotContain("InaPortalSprite", game.Type("wait 20"));
         }
 
@@ -134,23 +115,23 @@ public class SpecialsTests
 
             // Down, down-forward, forward + Light: a row of two tentacles from 1.5 ahead, 1.5 apart, one after the other.
             string first = game.Type(Qcf + "press j\nrelease d\nwait 14");
-            Assert.Equal("Ina_Tentacle", Sprite(first, "Ina").State);
-            Assert.Equal(("InaTentacle_Rise", -0.97f), (Sprite(first, "InaTentacle").State, Sprite(first, "InaTentacle").X));
+            Assert.Equal("Ina_Tentacle", FightTests.Fighter(first, "Ina").State);
+            Assert.Equal(("InaTentacle_Rise", -0.97f), (FightTests.Fighter(first, "InaTentacle").State, FightTests.Fighter(first, "InaTentacle").X));
             Assert.Single(Regex.Matches(first, "sprite InaTentacleSprite"));
             Assert.Equal(2, Regex.Matches(game.Type("wait 10"), "sprite InaTentacleSprite").Count);
 
             // + Medium: three from 3 ahead; the two that reach Gura hit her for 400 each.
             string medium = game.Type("wait 60\n" + Qcf + "press k\nrelease d\nwait 20");
-            Assert.Equal("Ina_TentacleMedium", Sprite(medium, "Ina").State);
-            Assert.Equal(0.57f, Sprite(medium, "InaTentacle").X);
+            Assert.Equal("Ina_TentacleMedium", FightTests.Fighter(medium, "Ina").State);
+            Assert.Equal(0.57f, FightTests.Fighter(medium, "InaTentacle").X);
             string row = game.Type("wait 10");
             Assert.Equal(3, Regex.Matches(row, "sprite InaTentacleSprite").Count);
             Assert.Contains("P2Health: 92%", game.Type("wait 50"));
 
             // With a bar, Heavy held + Light: the EX row, five tentacles, spends it.
-            Assert.Contains("P1MeterLevel: 1", game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(6)));
+            Assert.Contains("P1MeterLevel: 1", game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(6)));
             string ex = game.Type("wait 60\n" + Qcf + "hold l\npress j\nrelease d\nrelease l\nwait 20");
-            var ina = Sprite(ex, "Ina");
+            var ina = FightTests.Fighter(ex, "Ina");
             Assert.Equal("Ina_TentacleEX", ina.State);
             Assert.Contains("P1MeterLevel: 0", ex);
             string fifth = game.Type("wait 16");
@@ -163,10 +144,10 @@ public class SpecialsTests
 
         // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Special is Ina's super; Gura,
         // frozen, does not start her Light, and the cinematic bars and the super's effect show.
-        Assert.Contains("P1MeterLevel: 2", match.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5)));
+        Assert.Contains("P1MeterLevel: 2", match.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
         string super = match.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\npad buttonWest\nwait 3");
-        Assert.Equal("Ina_Super", Sprite(super, "Ina").State);
-        Assert.Equal("Gura_Idle", Sprite(super, "Gura").State);
+        Assert.Equal("Ina_Super", FightTests.Fighter(super, "Ina").State);
+        Assert.Equal("Gura_Idle", FightTests.Fighter(super, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", super);
         Assert.Contains("icon  CinematicBars: CinematicBars", super);
         Assert.Contains("playing HitFX_SuperEffect", match.Type("wait 30"));
@@ -176,24 +157,24 @@ public class SpecialsTests
     public void GuraRollsThrowsHerTridentAsLongAsHeldDropsItWhenHitAndHerSuperRaisesTheGreatStrike()
     {
         // Player 1 takes Gura (two down from Kiara) on the keyboard, player 2 Kiara on the gamepad.
-        string toGura = ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter").Replace("pad down\nwait 2\npad down\nwait 2\n", "");
+        string toGura = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter").Replace("pad down\nwait 2\npad down\nwait 2\n", "");
         const string Roll = "hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 10";
         using GameSession game = new GameSession();
         game.Type(toGura);
 
         // Down, down-back, back + Special: Gura rolls forward (toward Kiara) for 20 frames, then stops.
-        var start = Sprite(game.Type("wait 1"), "Gura");
-        var rolling = Sprite(game.Type(Roll), "Gura");
+        var start = FightTests.Fighter(game.Type("wait 1"), "Gura");
+        var rolling = FightTests.Fighter(game.Type(Roll), "Gura");
         Assert.Equal("Gura_DodgeRoll", rolling.State);
         Assert.True(rolling.X > start.X + 1f, rolling.ToString());
-        var stopped = Sprite(game.Type("wait 30"), "Gura");
+        var stopped = FightTests.Fighter(game.Type("wait 30"), "Gura");
         string still = game.Type("wait 10");
-        Assert.Equal(stopped.X, Sprite(still, "Gura").X);
+        Assert.Equal(stopped.X, FightTests.Fighter(still, "Gura").X);
 
         // With a bar (after knocking Kiara out), Heavy held: the EX roll spends it.
-        Assert.Contains("P1MeterLevel: 1", game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320"));
+        Assert.Contains("P1MeterLevel: 1", game.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320"));
         string ex = game.Type(Roll.Replace("press i", "hold l\npress i").Replace("wait 10", "release l\nwait 10"));
-        Assert.Equal("Gura_DodgeRollEX", Sprite(ex, "Gura").State);
+        Assert.Equal("Gura_DodgeRollEX", FightTests.Fighter(ex, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", ex);
         Assert.Contains("sprite EXSprite(Clone)", ex);
 
@@ -201,38 +182,38 @@ public class SpecialsTests
         // flies at 10 a second and hits for 600; held 60 frames, at 15 and for 1200.
         const string Trident = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nhold i\nrelease d\n";
         string thrown = game.Type("wait 60\nhold a\nwait 60\nrelease a\n" + Trident + "wait 14\nrelease i\nwait 10");
-        var gura = Sprite(thrown, "Gura");
-        var fast = Sprite(thrown, "GuraTrident");
+        var gura = FightTests.Fighter(thrown, "Gura");
+        var fast = FightTests.Fighter(thrown, "GuraTrident");
         Assert.Equal("Gura_Trident", gura.State);
         Assert.True(fast.Y < 1.5f, "aimed down at Kiara from the launch point's 1.5: " + thrown);
         Assert.Contains("P2Health: 94%", game.Type("wait 20"));
         string held = game.Type("wait 60\n" + Trident + "wait 60\nrelease i\nwait 10");
-        var faster = Sprite(held, "GuraTrident");
-        Assert.True(faster.X - Sprite(held, "Gura").X > fast.X - gura.X + 0.4f, thrown + held);
+        var faster = FightTests.Fighter(held, "GuraTrident");
+        Assert.True(faster.X - FightTests.Fighter(held, "Gura").X > fast.X - gura.X + 0.4f, thrown + held);
         Assert.Contains("P2Health: 82%", game.Type("wait 20"));
 
         // Hit while holding it (Kiara walks up and lands a Light), Gura drops it: it flies straight up, then falls.
         string dropped = game.Type("wait 60\npadhold left\nwait 60\npadrelease left\nwait 5\n" + Trident + "wait 14\npad buttonWest\nwait 10");
-        Assert.Equal("Gura_HitStun", Sprite(dropped, "Gura").State);
-        var dropping = Sprite(dropped, "GuraTrident");
-        var up = Sprite(game.Type("wait 20"), "GuraTrident");
+        Assert.Equal("Gura_HitStun", FightTests.Fighter(dropped, "Gura").State);
+        var dropping = FightTests.Fighter(dropped, "GuraTrident");
+        var up = FightTests.Fighter(game.Type("wait 20"), "GuraTrident");
         Assert.Equal(dropping.X, up.X);
         Assert.True(up.Y > dropping.Y + 1f);
-        Assert.True(Sprite(game.Type("wait 100"), "GuraTrident").Y < up.Y - 2f);
+        Assert.True(FightTests.Fighter(game.Type("wait 100"), "GuraTrident").Y < up.Y - 2f);
         Assert.Contains("P2Health: 82%", game.Type("wait 1"));
 
         // A new match for two bars: down, down-forward, forward twice + Special, the super: once the camera has zoomed in,
         // the great strike rises where Gura stands and hits Kiara for 2500, then goes back to the pool.
         using GameSession super = new GameSession();
         super.Type(toGura);
-        Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5)));
+        Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
         string begun = super.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\nwait 3");
-        Assert.Equal("Gura_SakamataStrike", Sprite(begun, "Gura").State);
+        Assert.Equal("Gura_SakamataStrike", FightTests.Fighter(begun, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", begun);
         Assert.Contains("P2Health: 40%", begun);
         string strike = super.Type("wait 40");
-        Assert.Equal("GreatSakamataStrike_Strike", Sprite(strike, "GreatSakamataStrike").State);
-        Assert.Equal("Kiara_HitStun", Sprite(strike, "Kiara").State);
+        Assert.Equal("GreatSakamataStrike_Strike", FightTests.Fighter(strike, "GreatSakamataStrike").State);
+        Assert.Equal("Kiara_HitStun", FightTests.Fighter(strike, "Kiara").State);
         Assert.Contains("P2Health: 15%", strike);
         Assert.DoesNotContain("GreatSakamataStrikeSprite", super.Type("wait 40"));
     }
@@ -241,26 +222,26 @@ public class SpecialsTests
     public void AProjectileLeavingTheWorldOrHittingGoesBackToThePoolAndFiresAgain()
     {
         using GameSession game = new GameSession();
-        game.Type(ToFight);
+        game.Type(FightTests.ToFight);
 
         // Gura jumps over Kiara's fireball; it flies on past the wall (at 10) and goes at 11, back to the pool.
         string over = game.Type(KiaraFireBall + "wait 20\npad up\nwait 10");
-        Assert.True(Sprite(over, "Gura").Y > 1f, over);
+        Assert.True(FightTests.Fighter(over, "Gura").Y > 1f, over);
         string flying = game.Type("wait 70");
-        Assert.InRange(Sprite(flying, "KiaraFireBall").X, 10f, 11f);
+        Assert.InRange(FightTests.Fighter(flying, "KiaraFireBall").X, 10f, 11f);
         string gone = game.Type("wait 10");
         Assert.DoesNotContain("KiaraFireBallSprite", gone);
         Assert.Contains("P2Health: 100%", gone);
 
         // Fired again, it comes out of the pool at Kiara's hand and flies again, hits three times, bursts and goes back.
         string again = game.Type(KiaraFireBall + "wait 12");
-        var fireBall = Sprite(again, "KiaraFireBall");
+        var fireBall = FightTests.Fighter(again, "KiaraFireBall");
         Assert.Equal(("KiaraFireBall_Fly", 1f), (fireBall.State, fireBall.Y));
         Assert.InRange(fireBall.X, -1.5f, -0.5f);
         Assert.Single(Regex.Matches(again, "sprite KiaraFireBallSprite"));
         string hit = game.Type("wait 85");
         Assert.Contains("P2Health: 82%", hit);
         Assert.DoesNotContain("KiaraFireBallSprite", hit);
-        Assert.Equal("KiaraFireBall_Fly", Sprite(game.Type(KiaraFireBall + "wait 12"), "KiaraFireBall").State);
+        Assert.Equal("KiaraFireBall_Fly", FightTests.Fighter(game.Type(KiaraFireBall + "wait 12"), "KiaraFireBall").State);
     }
 }
