@@ -14,15 +14,15 @@ namespace ProjectHolo.Assets
 
         public static void BuildSplash()
         {
-            GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("SplashHUD", BuildsplashHud) });
+            GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("SplashHUD", BuildSplashHud) });
         }
 
         public static void BuildMainMenu()
         {
-            GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("MainMenuHUD", BuildmainMenuHud) });
+            GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("MainMenuHUD", BuildMainMenuHud) });
         }
 
-        static EHSplashScreenHUD BuildsplashHud()
+        static EHSplashScreenHUD BuildSplashHud()
         {
             EHSplashScreenHUD splashHud;
             using (Engine.AssetScope())
@@ -48,7 +48,7 @@ namespace ProjectHolo.Assets
             return image.gameObject.AddComponent<EHFadeInUI>().Set("FadeoutImage", image);
         }
 
-        static EHBaseHUD BuildmainMenuHud()
+        static EHBaseHUD BuildMainMenuHud()
         {
             EHBaseHUD mainMenuHud;
             using (Engine.AssetScope())
