@@ -338,6 +338,10 @@ namespace ProjectHolo.Assets
             states.Movement(explode, EHMovementComponent.EMovementState.Walking, 0f, false);
             states.Event(explode, 2, null, "OnExplodeAllPortals");
 
+            // The tako: sent out 2 ahead on frame 6.
+            states.Event(states.Clip("Tako"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 1);
+            states.Event(states.Clip("TakoEX"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 1);
+
             AddCommonStates(states, specials);
         }
 
@@ -358,6 +362,48 @@ namespace ProjectHolo.Assets
                     .Set("IdleHitData", Hit(300, 2f, 16, 4, EAttackHeight.Mid))
                     .Set("ExplodeHitData", Hit(1000, 4f, 24, 6, EAttackHeight.Mid))
                     .Set("RotationSpeed", 180f));
+            });
+        }
+
+        /** Ina's tako, its boxes half a unit up from its feet: it drops to the ground and walks on at 3 a second, touching for 200; within 1.5 of the opponent it stops
+         * and lunges, hitting for 800, and goes back to the pool. It has 800 health: when that runs out, it is knocked up
+         * and away, falls through the floor and goes. */
+        static EHTako GetInaTako()
+        {
+            return Cache.Get("InaTako", () =>
+            {
+                FighterStates states = new FighterStates("InaTako");
+                AnimationClip walk = states.Add("Walk", 1f, true, FighterStates.On("Dead", "IsDead"), FighterStates.On("Attack", "Attack"));
+                AnimationClip attack = states.Add("Attack", 0.5f, false, FighterStates.On("Dead", "IsDead"), FighterStates.AtEnd("Walk"));
+                AnimationClip dead = states.Add("Dead", 1f, true);
+                foreach ((AnimationClip clip, float on) in new[] { (walk, 1f), (attack, 1f), (dead, 0f) })
+                {
+                    states.Curve(clip, "Hitbox", "GameObject", "m_IsActive", on);
+                    states.Curve(clip, "Hurtbox", "GameObject", "m_IsActive", on);
+                }
+                states.Curve(walk, "Hitbox", "Transform", "m_LocalPosition.x", 0f);
+                states.Curve(attack, "Hitbox", "Transform", "m_LocalPosition.x", new AnimationCurve(Step(0f, 0f), Step(10 / 60f, 1f)));
+                states.Event(attack, 0, typeof(EHTako), "OnStartTakoAttack");
+                states.Event(attack, 29, typeof(EHTako), "OnDespawnTako");
+                return BuildProjectile<EHTako>("InaTako", states, Hit(200, 1f, 12, 2, EAttackHeight.Mid), true, (tako, hitbox) =>
+                {
+                    tako.Set("LaunchSpeed", 3f)
+                        .Set("DeadLaunchVector", new FVector2(3f, 8f))
+                        .Set("DefaultHitData", Hit(200, 1f, 12, 2, EAttackHeight.Mid))
+                        .Set("AttackHitData", Hit(800, 3f, 20, 6, EAttackHeight.Mid))
+                        .Set("ReactivateObjects", Array.Empty<GameObject>())
+                        .Set("DeactivateObjects", Array.Empty<GameObject>());
+                    hitbox.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+                    tako.transform.Find("Hurtbox").localPosition = new Vector3(0f, 0.5f, 0f);
+                    tako.GetComponent<EHPhysics2D>().Set("UseGravity", true);
+                    tako.GetComponent<EHDamageableComponent>().Set("MaxHealth", 800);
+                    EHBoxCollider2D collider = tako.gameObject.AddComponent<EHBoxCollider2D>();
+                    collider.ColliderSize = new FVector2(0.5f, 0.5f);
+                    collider.IsCharacterCollider = true;
+                    collider.IgnoreWallCollision = true;
+                    collider.ColliderType = EHBoxCollider2D.EColliderType.Physics;
+                    tako.gameObject.AddComponent<EHMovementComponentBase>();
+                });
             });
         }
 
@@ -703,7 +749,7 @@ namespace ProjectHolo.Assets
                     Transform launchPoint = Editor.Object("LaunchPoint", go.transform).transform;
                     launchPoint.localPosition = new Vector3(2f, 1f, 0f);
                     go.AddComponent<EHProjectileLaunchComponent>().LaunchPointTransforms = new[] { launchPoint };
-                    go.GetComponent<EHProjectileLaunchComponent>().Set("ValidProjectilePrefabs", new EHBaseProjectile[] { GetInaPortal() });
+                    go.GetComponent<EHProjectileLaunchComponent>().Set("ValidProjectilePrefabs", new EHBaseProjectile[] { GetInaPortal(), GetInaTako() });
                 }
                 if (type == ECharacterType.Gura)
                 {

@@ -127,6 +127,11 @@ public class EHTako : EHBaseProjectile, ITickable
     public override void OnSpawned() 
     {
         base.OnSpawned();
+        DamageComponent.ResetDamageComponent();
+        if (BoxCollider) 
+        {
+            BoxCollider.SetColliderActive(true);
+        }
 
         EHPlayableCharacter ownerCharacter = (EHPlayableCharacter)GetOwner();
         OwningIna = (EHNinomaeIna)ownerCharacter;
@@ -149,11 +154,6 @@ public class EHTako : EHBaseProjectile, ITickable
         OwningIna.RemoveTako(this);
         CachedOpponent = null;
         OwningIna = null;
-
-        if (BoxCollider) 
-        {
-            BoxCollider.SetColliderActive(true);
-        }
 
         ActorStateMachine.ResetTrigger(Anim_IsDead);
         ActorStateMachine.ResetTrigger(Anim_Attack);

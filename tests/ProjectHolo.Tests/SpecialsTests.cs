@@ -75,7 +75,7 @@ public class SpecialsTests
     }
 
     [Fact]
-    public void InaPlacesPortalsUpToTwoThatExplodeOnCommandAndGoWhenSheIsHitRaisesTentacleRowsAndHasHerSuper()
+    public void InaPlacesPortalsUpToTwoThatExplodeOnCommandAndGoWhenSheIsHitRaisesTentacleRowsCallsTakosAndHasHerSuper()
     {
         // Player 1 takes Ina (one down from Kiara) on the keyboard.
         string toIna = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter");
@@ -139,12 +139,37 @@ public class SpecialsTests
             Assert.DoesNotContain("InaTentacleSprite", game.Type("wait 40"));
         }
 
+        using (GameSession game = new GameSession())
+        {
+            game.Type(toIna);
+            const string Tako = "press s\nwait 2\nhold s\nwait 1\npress i\nrelease s\n";
+
+            // Down, down + Special: a tako drops 2 ahead and walks to Gura; it lives through her Light (500 of its 800)
+            // and her second knocks it up and away.
+            Assert.Equal("InaTako_Walk", FightTests.Fighter(game.Type(Tako + "wait 12\npad buttonWest\nwait 20"), "InaTako").State);
+            string dead = game.Type("pad buttonWest\nwait 20");
+            Assert.Equal("InaTako_Dead", FightTests.Fighter(dead, "InaTako").State);
+            Assert.True(FightTests.Fighter(dead, "InaTako").Y > 1f, dead);
+
+            // Out of the pool with its health back (and not pushing Ina as it comes), the next lives through a Light too, then stops 1.5 from Gura and
+            // lunges, hitting her for 800, and goes.
+            Assert.Equal("InaTako_Walk", FightTests.Fighter(game.Type("wait 200\n" + Tako + "wait 12\npad buttonWest\nwait 20"), "InaTako").State);
+            string attack = game.Type("wait 10");
+            Assert.Equal(("InaTako_Attack", 1f, -2.5f), (FightTests.Fighter(attack, "InaTako").State, FightTests.Fighter(attack, "InaTako").X, FightTests.Fighter(attack, "Ina").X));
+            string lunge = game.Type("wait 40");
+            Assert.Contains("P2Health: 92%", lunge);
+            Assert.DoesNotContain("InaTakoSprite", lunge);
+        }
+
         using GameSession match = new GameSession();
         match.Type(toIna);
 
         // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Special is Ina's super; Gura,
         // frozen, does not start her Light, and the cinematic bars and the super's effect show.
-        Assert.Contains("P1MeterLevel: 2", match.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
+        // A portal placed first stays through the round that Ina wins; the next round's reset clears it.
+        Assert.Contains("InaPortalSprite", match.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 20\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9)));
+        Assert.DoesNotContain("InaPortalSprite", match.Type("wait 320"));
+        Assert.Contains("P1MeterLevel: 2", match.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
         string super = match.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\npad buttonWest\nwait 3");
         Assert.Equal("Ina_Super", FightTests.Fighter(super, "Ina").State);
         Assert.Equal("Gura_Idle", FightTests.Fighter(super, "Gura").State);
