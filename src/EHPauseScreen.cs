@@ -133,6 +133,7 @@ public class EHPauseScreen : EHBaseScene
 
     public void OnQuitPressed()
     {
+        EHNetworkManager.Instance?.LeaveLobbyAndReturnToMenu();
         EHGameInstance.Instance.LoadLevel(MainMenuScene);
     }
 

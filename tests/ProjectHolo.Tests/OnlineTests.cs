@@ -216,7 +216,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public async Task InTheMatchEachPlayersKeysMoveTheirOwnCharacterInBothGames()
+    public async Task InTheMatchEachPlayersKeysMoveTheirOwnCharacterInBothGamesAndItEndsTheSameInBothThenBackSignsOut()
     {
         string services = TempDir("services");
         using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
@@ -237,6 +237,23 @@ public class OnlineTests
         Assert.Equal(ina, Sprites(walked.Client, "Ina"));
         Assert.Contains("P1Health: 100%", walked.Client);
         Assert.Contains("P2Health: 100%", walked.Client);
+
+        // Player 1's Heavies knock player 2 out twice: the match ends with the same result in both games.
+        string heavies = "hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9);
+        await Both(host, heavies + "\nwait 320", client, "wait 1106");
+        await Both(host, heavies, client, "wait 786");
+        (string Host, string Client) ended = await Both(host, "wait 100", client, "wait 100");
+        Assert.Contains("P2Health: 0%", ended.Host);
+        Assert.Contains("Winner: P1 Wins", ended.Host);
+        Assert.Equal(ended.Host, ended.Client);
+
+        // Both go back to the online menu, the session and its lobby gone; Back signs out: online play signs in again.
+        (string Host, string Client) back = await Both(host, "wait 500", client, "wait 500");
+        Assert.Contains("Title: Online\nselected Quick", back.Host);
+        Assert.Contains("Title: Online\nselected Quick", back.Client);
+        Assert.Empty(Lobbies(services));
+        Assert.Contains("Title: Main Menu", host.Type("press downArrow\npress downArrow\npress enter\nwait 10"));
+        Assert.Contains("Message: Signing in...", host.Type("press downArrow\npress downArrow\npress enter"));
     }
 
     [Fact]
@@ -253,6 +270,7 @@ public class OnlineTests
         (string Host, string Client) left = await Both(host, "press escape\nwait 5\npress downArrow\npress downArrow\npress downArrow\npress enter\nwait 120",
             client, "wait 660");
         Assert.Contains("Title: Main Menu", left.Host);
+        Assert.Empty(Lobbies(services));
         Assert.True(left.Client.Contains("Message: The opponent disconnected"), left.Client);
 
         string back = client.Type("wait 320");
