@@ -365,9 +365,9 @@ namespace ProjectHolo.Assets
             });
         }
 
-        /** Ina's tako, its boxes half a unit up from its feet: it drops to the ground and walks on at 3 a second, touching for 200; within 1.5 of the opponent it stops
-         * and lunges, hitting for 800, and goes back to the pool. It has 800 health: when that runs out, it is knocked up
-         * and away, falls through the floor and goes. */
+        /** Ina's tako, its boxes half a unit up from its feet: it drops to the ground and walks on at 3 a second, touching
+         * for 200; within 1.5 of the opponent it stops and lunges, hitting for 800, and goes back to the pool. It has 800
+         * health: when that runs out, it is knocked up and away, falls through the floor and goes. */
         static EHTako GetInaTako()
         {
             return Cache.Get("InaTako", () =>
