@@ -16,6 +16,12 @@ namespace ProjectHolo.Assets
             return Cache.Get("GameInstance", BuildPrefab);
         }
 
+        /** The music group of the settings' mixer, the output of each scene's music. */
+        public static AudioMixerGroup GetMusicGroup()
+        {
+            return Cache.Get("MusicGroup", () => new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "SoundMixer" } });
+        }
+
         static EHGameInstance BuildPrefab()
         {
             EHGameInstance prefab;
@@ -31,7 +37,7 @@ namespace ProjectHolo.Assets
                 localized.Set("LocalizedTextAssets", tables);
 
                 EHGameUserSettings settings = Editor.Asset<EHGameUserSettings>("GameUserSettings");
-                settings.Set("SoundMixer", new AudioMixer { name = "SoundMixer" });
+                settings.Set("SoundMixer", GetMusicGroup().audioMixer);
 
                 EHDataTableManager dataTables = new EHDataTableManager();
                 dataTables.Set("CharacterDataTable", DataTables.Characters());

@@ -36,11 +36,12 @@ namespace ProjectHolo.Assets
             BuildGameWorld();
         }
 
-        /** A stage: its background, behind the game scene. */
+        /** A stage: its background, behind the game scene, and its music. */
         public static void BuildStage(string stageId)
         {
             string title = char.ToUpper(stageId[0]) + stageId.Substring(1);
             Editor.Object(title).AddComponent<SpriteRenderer>().sprite = Editor.Sprite(title + "_Background");
+            SceneMusic.Place(title + "_Music");
         }
 
         internal static T Prefab<T>(string name) where T : Component

@@ -15,11 +15,13 @@ namespace ProjectHolo.Assets
         public static void BuildSplash()
         {
             GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("SplashHUD", BuildSplashHud) });
+            SceneMusic.Place("Title_Music");
         }
 
         public static void BuildMainMenu()
         {
             GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("MainMenuHUD", BuildMainMenuHud) });
+            SceneMusic.Place("MainMenu_Music");
         }
 
         static EHSplashScreenHUD BuildSplashHud()

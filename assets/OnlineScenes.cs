@@ -18,6 +18,7 @@ namespace ProjectHolo.Assets
             SelectScenes.Preview(0);
             NetworkManager();
             GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("OnlineLobbyHUD", BuildLobbyHud) });
+            SceneMusic.Place("Online_Music");
         }
 
         /** The network manager of the scene, with its transport and the player prefab; it stays across scene loads. */

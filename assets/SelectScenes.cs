@@ -40,6 +40,7 @@ namespace ProjectHolo.Assets
                 Preview(i);
             }
             GameInstance.Place(new FWorldSettings { GameHUD = Cache.Get("CharacterSelectHUD", BuildCharacterSelectHud) });
+            SceneMusic.Place("CharacterSelect_Music");
         }
 
         /** A player's character on the stage behind the menu: it plays "<id>_Idle" and takes the picked colour. */

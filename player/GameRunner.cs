@@ -139,19 +139,20 @@ namespace ProjectHolo.Player
 
         /** What the screen would show: each active UI text and the values of bars, sliders and icons (a fully
          * transparent icon shows nothing), in hierarchy order; then each visible sprite with its world position and the
-         * state its animator plays. */
+         * state its animator plays; then the clip each playing AudioSource plays, its volume and its output group. */
         public string Screen()
         {
             StringBuilder ui = new StringBuilder();
             StringBuilder sprites = new StringBuilder();
+            StringBuilder audio = new StringBuilder();
             foreach (GameObject root in Engine.RootObjects)
             {
-                Describe(root.transform, ui, sprites);
+                Describe(root.transform, ui, sprites, audio);
             }
-            return "--- screen ---\n" + ui + sprites + "--------------\n";
+            return "--- screen ---\n" + ui + sprites + audio + "--------------\n";
         }
 
-        static void Describe(Transform t, StringBuilder ui, StringBuilder sprites)
+        static void Describe(Transform t, StringBuilder ui, StringBuilder sprites, StringBuilder audio)
         {
             GameObject go = t.gameObject;
             if (!go.activeSelf)
@@ -186,11 +187,15 @@ namespace ProjectHolo.Player
                         sprites.AppendLine("sprite " + go.name + " at (" + p.x.ToString("0.00", CultureInfo.InvariantCulture) + ", " + p.y.ToString("0.00", CultureInfo.InvariantCulture) + ")"
                             + (animator && animator.CurrentStateName != null ? " playing " + animator.CurrentStateName : ""));
                         break;
+                    case AudioSource source when source.enabled && source.isPlaying:
+                        audio.AppendLine("audio  " + go.name + ": " + source.clip.name + ", volume " + source.volume.ToString("0.##", CultureInfo.InvariantCulture)
+                            + (source.outputAudioMixerGroup ? ", out " + source.outputAudioMixerGroup.audioMixer.name + "/" + source.outputAudioMixerGroup.name : ""));
+                        break;
                 }
             }
             foreach (Transform child in t.Children())
             {
-                Describe(child, ui, sprites);
+                Describe(child, ui, sprites, audio);
             }
         }
     }

@@ -64,6 +64,7 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
+        public AudioMixer audioMixer { get; set; }
     }
 
     /** Keeps each exposed parameter the game sets. */

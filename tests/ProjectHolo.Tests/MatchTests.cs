@@ -1,3 +1,4 @@
+using ProjectHolo.Assets;
 using Xunit;
 
 /** The local match: the rounds to the result, and the pause menu. Player 1 plays on the keyboard, player 2 on a gamepad. */
@@ -79,5 +80,22 @@ public class MatchTests
         string menu = game.Type("pad down\nwait 2\npad down\nwait 2\npad buttonSouth\nwait 5");
         Assert.Contains("Title: Main Menu", menu);
         Assert.DoesNotContain("Timer", menu);
+    }
+
+    [Fact]
+    public void EachSceneHandsItsMusicToTheGlobalPlayerAndThePauseLowersTheStagesMusic()
+    {
+        using GameSession game = new GameSession();
+        Assert.Contains("audio  Music: Title_Music, volume 1, out SoundMixer/Music", game.Type("screen"));
+
+        string stage = DataTables.StageIds[0];
+        string stageMusic = "audio  Music: " + char.ToUpper(stage[0]) + stage.Substring(1) + "_Music, volume ";
+        Assert.Contains(stageMusic + "1", game.Type(ToMatch + "\nwait 590"));
+        Assert.Contains(stageMusic + "0.4", game.Type("press escape\nwait 60"));
+        Assert.Contains(stageMusic + "1", game.Type("press backspace\nwait 60"));
+
+        string menu = game.Type("press escape\nwait 60\npress upArrow\npress enter\nwait 5");
+        Assert.Contains("Title: Main Menu", menu);
+        Assert.Contains("audio  Music: MainMenu_Music, volume 1", menu);
     }
 }
