@@ -8,7 +8,6 @@ namespace ProjectHolo.Assets
     public static class DataTables
     {
         public static readonly string[] CharacterIds = { "kiara", "ina", "gura" };
-        public static readonly string[] StageIds = { "beach", "ruins" };
 
         public const string LocalGameScene = "BaseGame";
         public const string TrainingGameScene = "BaseGameTraining";
@@ -48,10 +47,8 @@ namespace ProjectHolo.Assets
         {
             EHWorldTable table = Editor.Asset<EHWorldTable>("WorldTable");
             List<EHWorldDataRow> rows = new List<EHWorldDataRow>();
-            // The local stages, then the ones the online lobby draws its stage from.
-            List<string> stageIds = new List<string>(StageIds);
-            stageIds.AddRange(EHNetworkContants.StageTypes);
-            foreach (string id in stageIds)
+            // The stages the code names; the online lobby draws its stage from them too.
+            foreach (string id in EHNetworkContants.StageTypes)
             {
                 string title = char.ToUpper(id[0]) + id.Substring(1);
                 rows.Add(new EHWorldDataRow

@@ -16,10 +16,6 @@ namespace ProjectHolo.Assets
             SceneManager.RegisterScene(DataTables.TrainingGameScene, TrainingScene.BuildTrainingGame);
             SceneManager.RegisterScene(MenuScenes.OnlineMenuScene, OnlineScenes.BuildOnlineMenu);
             SceneManager.RegisterScene(DataTables.NetworkedGameScene, GameScene.BuildNetworkedGame);
-            foreach (string stageId in DataTables.StageIds)
-            {
-                SceneManager.RegisterScene(DataTables.StageScene(stageId), () => GameScene.BuildStage(stageId));
-            }
             foreach (string stageId in EHNetworkContants.StageTypes)
             {
                 SceneManager.RegisterScene(DataTables.StageScene(stageId), () => GameScene.BuildStage(stageId));

@@ -227,7 +227,7 @@ namespace ProjectHolo.Assets
             stageSelect.Set("StageNameText", Editor.LocalizedText("StageName", page, ""));
 
             List<EHSelectableUI> buttons = (List<EHSelectableUI>)stageSelect.Get("SelectableUIList");
-            foreach (string id in DataTables.StageIds)
+            foreach (string id in EHNetworkContants.StageTypes)
             {
                 buttons.Add(StageButton(id, page));
             }

@@ -8,7 +8,7 @@ using Xunit;
 public class ComputerTests
 {
     /** Local versus with the keyboard alone: it takes player 1's side, picks Kiara with her first colour, then the
-     * computer's Gura (the grid's third) with hers; the first stage, Beach. The match's pre-game has begun. */
+     * computer's Gura (the grid's third) with hers; the first stage, Atlantis. The match's pre-game has begun. */
     const string ToMatch = "press enter\nwait 90\npress enter\nwait 5\npress leftArrow\nwait 2\npress enter\nwait 60\n"
         + "press enter\nwait 2\npress enter\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2\npress enter\nwait 50\n"
         + "press enter\nwait 70";

@@ -89,17 +89,30 @@ public class LocalVersusTests
         try
         {
             string stages = game.Type(ToCharacterSelect + "\npress enter\npress enter\npad buttonSouth\npad buttonSouth\nwait 50");
-            Assert.Contains("StageName: Beach\nselected Beach", stages);
-            Assert.Contains("StageName: Ruins\nicon  Beach: Beach_Preview\nselected Ruins", game.Type("pad down\nwait 2"));
+            Assert.Contains("StageName: Atlantis\nselected Atlantis\nicon  Atlantis: Atlantis_Preview\nicon  Shrine: Shrine_Preview\n"
+                + "icon  Holotalk: Holotalk_Preview\nicon  Training: Training_Preview\nicon  Random: Random_Preview", stages);
+            Assert.Contains("StageName: Shrine\nicon  Atlantis: Atlantis_Preview\nselected Shrine", game.Type("pad down\nwait 2"));
 
             string loaded = game.Type("pad buttonSouth\nwait 70");
-            Assert.Equal("ruins", EHGameInstance.Instance.GameConfig.WorldId);
-            Assert.Contains("sprite Ruins at (0.00, 0.00)", loaded);
+            Assert.Equal("shrine", EHGameInstance.Instance.GameConfig.WorldId);
+            Assert.Contains("sprite Shrine at (0.00, 0.00)", loaded);
             Assert.Empty(errors);
         }
         finally
         {
             Debug.LogWritten -= log;
         }
+    }
+
+    [Fact]
+    public void StageSelectRandomLoadsOneOfTheNamedStages()
+    {
+        using GameSession game = new GameSession();
+        string random = game.Type(ToCharacterSelect + "\npress enter\npress enter\npad buttonSouth\npad buttonSouth\nwait 50\npad up\nwait 2");
+        Assert.Contains("StageName: Random\n", random);
+        Assert.Contains("selected Random", random);
+
+        string loaded = game.Type("pad buttonSouth\nwait 70");
+        Assert.Matches(@"sprite (Atlantis|Shrine|Holotalk|Training) at \(0\.00, 0\.00\)", loaded);
     }
 }

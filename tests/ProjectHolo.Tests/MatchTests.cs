@@ -4,7 +4,7 @@ using Xunit;
 public class MatchTests
 {
     /** Local versus: player 1 takes the keyboard's side and picks Kiara, player 2 the gamepad's and picks Gura (the grid's
-     * third), both with their first colour; the first stage, Beach. The match's pre-game has begun. */
+     * third), both with their first colour; the first stage, Atlantis. The match's pre-game has begun. */
     const string ToMatch = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
         + "press enter\nwait 2\npress enter\nwait 2\npad down\nwait 2\npad down\nwait 2\npad buttonSouth\nwait 2\npad buttonSouth\nwait 50\n"
         + "pad buttonSouth\nwait 70";
@@ -20,7 +20,7 @@ public class MatchTests
         Assert.Contains("Timer: 99", preGame);
         Assert.Contains("sprite KiaraSprite at (-2.50, 0.00) playing Kiara_Idle", preGame);
         Assert.Contains("sprite GuraSprite at (2.50, 0.00) playing Gura_Idle", preGame);
-        Assert.Contains("sprite Beach at (0.00, 0.00)", preGame);
+        Assert.Contains("sprite Atlantis at (0.00, 0.00)", preGame);
 
         string fight = game.Type("wait 590");
         Assert.Contains("RoundCount: 1", fight);
