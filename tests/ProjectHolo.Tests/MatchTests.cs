@@ -1,4 +1,3 @@
-using ProjectHolo.Assets;
 using Xunit;
 
 /** The local match: the rounds to the result, and the pause menu. Player 1 plays on the keyboard, player 2 on a gamepad. */
@@ -88,8 +87,7 @@ public class MatchTests
         using GameSession game = new GameSession();
         Assert.Contains("audio  Music: Title_Music, volume 1, out SoundMixer/Music", game.Type("screen"));
 
-        string stage = DataTables.StageIds[0];
-        string stageMusic = "audio  Music: " + char.ToUpper(stage[0]) + stage.Substring(1) + "_Music, volume ";
+        string stageMusic = "audio  Music: Atlantis_Music, volume ";
         Assert.Contains(stageMusic + "1", game.Type(ToMatch + "\nwait 590"));
         Assert.Contains(stageMusic + "0.4", game.Type("press escape\nwait 60"));
         Assert.Contains(stageMusic + "1", game.Type("press backspace\nwait 60"));
