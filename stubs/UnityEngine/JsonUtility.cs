@@ -24,7 +24,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            using JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            using JsonDocument doc = Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             object target = Activator.CreateInstance(type, true);
             Fill(target, doc.RootElement);
             return target;
@@ -32,8 +32,21 @@ namespace UnityEngine
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
-            using JsonDocument doc = JsonDocument.Parse(json);
+            using JsonDocument doc = Parse(json, default);
             Fill(objectToOverwrite, doc.RootElement);
+        }
+
+        /** Unity reports bad JSON as an ArgumentException. */
+        static JsonDocument Parse(string json, JsonDocumentOptions options)
+        {
+            try
+            {
+                return JsonDocument.Parse(json, options);
+            }
+            catch (JsonException exception)
+            {
+                throw new ArgumentException("JSON parse error: " + exception.Message, exception);
+            }
         }
 
         static FieldInfo[] Fields(Type type)

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 /** The start: the title screen, the main menu, the credits and the exit. */
@@ -38,6 +41,35 @@ public class MenuTests
 
         string pastLast = game.Type("press s\nwait 2");
         Assert.Contains("selected Local", pastLast);
+    }
+
+    [Fact]
+    public void CutShortSaveFileIsRewrittenAndReadBackSilently()
+    {
+        string dataDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "holo-test-" + Guid.NewGuid().ToString("N"))).FullName;
+        string save = Path.Combine(dataDir, "ProjectHoloSave.dat");
+        File.WriteAllText(save, "{\"CharacterSelection\":");
+        List<string> logs = new List<string>();
+        Action<LogType, string> log = (type, message) => logs.Add(message);
+        Debug.LogWritten += log;
+        try
+        {
+            using (GameSession game = new GameSession(dataDir))
+            {
+                Assert.StartsWith("Error deserializing save file", logs[0]);
+                Assert.Contains("\"CharacterId\":\"labrys\"", File.ReadAllText(save));
+            }
+            logs.Clear();
+            using (GameSession game = new GameSession(dataDir))
+            {
+                Assert.Empty(logs);
+            }
+        }
+        finally
+        {
+            Debug.LogWritten -= log;
+            Directory.Delete(dataDir, true);
+        }
     }
 
     [Fact]
