@@ -48,12 +48,12 @@ namespace ProjectHolo.Assets
             return image.gameObject.AddComponent<EHFadeInUI>().Set("FadeoutImage", image);
         }
 
-        static EHBaseHUD BuildMainMenuHud()
+        static EHLobbyHUD BuildMainMenuHud()
         {
-            EHBaseHUD mainMenuHud;
+            EHLobbyHUD mainMenuHud;
             using (Engine.AssetScope())
             {
-                mainMenuHud = Hud.Create<EHBaseHUD>("MainMenuHUD");
+                mainMenuHud = Hud.Create<EHLobbyHUD>("MainMenuHUD");
                 Transform root = mainMenuHud.transform;
                 EHMainMenuScene menu = Hud.Scene<EHMainMenuScene>("MainMenu", root);
                 menu.gameObject.SetActive(true);
@@ -88,6 +88,7 @@ namespace ProjectHolo.Assets
                 menu.Set("OptionIcon", Editor.Image("OptionIcon", page));
                 menu.Set("OnlineLobbyScene", Editor.Scene(OnlineMenuScene));
                 menu.Set("OnBackScene", Editor.Scene(SplashScene));
+                mainMenuHud.Set("VersionText", Editor.Text("Version", page));
                 mainMenuHud.InitialScene = menu;
 
                 EHCreditsScene credits = Hud.Scene<EHCreditsScene>("Credits", root, true);

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine (Unity's engine): Time (frames of 1/60 s), Application, Debug (to standard output), PlayerPrefs.
+// Stand-in for UnityEngine (Unity's engine): Time (frames of 1/60 s), Application (version from Directory.Build.props), Debug (to standard output), PlayerPrefs.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -50,7 +51,7 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string version => "1.0";
+        public static string version => typeof(Application).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 

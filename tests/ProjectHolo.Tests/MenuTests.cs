@@ -44,6 +44,17 @@ public class MenuTests
     }
 
     [Fact]
+    public void GamepadPluggedAtTheMainMenuGoesOnToCharacterSelect()
+    {
+        using GameSession game = new GameSession();
+        Assert.Contains("Version: Ver. " + Application.version, game.Type(ToMainMenu));
+
+        Assert.Contains("selected Training", game.Type("plug gamepad\npad down\nwait 2"));
+        game.Type("pad up\nwait 2\npad buttonSouth\nwait 5\npad left\nwait 20");
+        Assert.Contains("Title: Character Select", game.Type("pad buttonSouth\nwait 60"));
+    }
+
+    [Fact]
     public void CutShortSaveFileIsRewrittenAndReadBackSilently()
     {
         string dataDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "holo-test-" + Guid.NewGuid().ToString("N"))).FullName;
