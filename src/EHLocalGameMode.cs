@@ -510,7 +510,7 @@ public class EHLocalGameMode : EHBaseGameMode, ISerializable
 
         for (int i = 0; i < GameState.PlayerControllers.Count; i++)
         {
-            if (GameState.PlayerControllers[i].PossessedCharacter.CharacterDamageComponent.r_Health < 0)
+            if (GameState.PlayerControllers[i].PossessedCharacter.CharacterDamageComponent.r_Health <= 0)
             {
                 OnRoundEnded();
             }

@@ -251,6 +251,19 @@ public class FightTests
     }
 
     [Fact]
+    public void AKnockOutToExactlyZeroEndsTheRound()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Light, Medium, Heavy: 500 + 800 + 1200, a quarter of Gura's 10000; the fourth string leaves her at exactly 0.
+        string knockOut = game.Type("hold d\nwait 45\nrelease d\nwait 20\n"
+            + string.Concat(Enumerable.Repeat("press j\nwait 6\npress k\nwait 10\npress l\nwait 60\nhold d\nwait 30\nrelease d\n", 4)));
+        Assert.Contains("P2Health: 0%", knockOut);
+        Assert.Contains("P1Round1: RoundWon", knockOut);
+    }
+
+    [Fact]
     public void KnockOutsWinTheRoundsAndTheMatchWithASuperFromTheMeterKept()
     {
         using GameSession game = new GameSession();
