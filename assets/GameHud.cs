@@ -36,10 +36,14 @@ namespace ProjectHolo.Assets
                 GameObject cinematic = Editor.UIObject("CinematicUI", root);
                 Editor.Image("CinematicBars", cinematic.transform, Editor.Sprite("CinematicBars")).gameObject.SetActive(false);
                 AnimationClip intro = new AnimationClip { name = "Cinematic_Intro", length = 0.5f };
-                AnimationClip outro = new AnimationClip { name = "Cinematic_Outro", length = 0.5f };
+                AnimationClip outro = new AnimationClip { name = "Cinematic_Outro", length = 20f / 60f };
                 intro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 0f, 1f / 60f, 1f) });
-                outro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 1f, 0.5f, 0f) });
-                cinematic.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { intro, outro } };
+                outro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 1f, outro.length, 0f) });
+                // Driven by hand, as the characters are: the super's effect plays the intro for 30 frames and the outro for 20, and
+                // each round's reset plays the intro's first frame, which a running Animator would play on.
+                Animator bars = cinematic.AddComponent<Animator>();
+                bars.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { intro, outro } };
+                bars.enabled = false;
                 hud.Set("CinematicUI", cinematic.AddComponent<EHCinematicUI>().Set("IntroAnimationClip", intro).Set("OutroAnimationClip", outro));
 
                 EHUIOverlay overlay = Overlay(root);
@@ -98,7 +102,8 @@ namespace ProjectHolo.Assets
             ui.Set("RoundIconContainer", rounds);
 
             GameObject combo = Editor.UIObject(player + "Combo", root);
-            combo.AddComponent<Animator>();
+            AnimationClip onHit = Shows(new AnimationClip { name = "OnHitAnimation", length = 1f }, player + "ComboCount", player + "ComboDamage");
+            combo.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { onHit } };
             ui.Set("ComboCounter", combo.AddComponent<EHComboCounter>()
                 .Set("ComboCountText", Editor.Text(player + "ComboCount", combo.transform))
                 .Set("DamageText", Editor.Text(player + "ComboDamage", combo.transform))
@@ -129,6 +134,16 @@ namespace ProjectHolo.Assets
             return new AnimationCurve(new Keyframe(time0, value0, 0f, float.PositiveInfinity), new Keyframe(time1, value1, float.PositiveInfinity, 0f));
         }
 
+        /** The clip shows the named children for its length, then hides them. */
+        static AnimationClip Shows(AnimationClip clip, params string[] paths)
+        {
+            foreach (string path in paths)
+            {
+                clip.Curves.Add(new AnimationClipCurve { Path = path, Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 1f, clip.length, 0f) });
+            }
+            return clip;
+        }
+
         static EHUIOverlay Overlay(Transform parent)
         {
             GameObject go = Editor.UIObject("Overlay", parent);
@@ -140,12 +155,14 @@ namespace ProjectHolo.Assets
             {
                 clips.Add(new AnimationClip { name = clip, length = 1f });
             }
+            Shows(clips[0], "P1Frame", "P2Frame");
+            Shows(clips[1], "RoundLabel", "RoundCount");
             animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips.ToArray() };
             EHUIOverlay overlay = go.AddComponent<EHUIOverlay>();
             overlay.Set("anim", animator);
 
             Transform root = go.transform;
-            Editor.LocalizedText("RoundLabel", root, "Gam_Round");
+            Editor.LocalizedText("RoundLabel", root, "Gam_Round").gameObject.SetActive(false);
             overlay.Set("RoundCountText", Editor.Text("RoundCount", root));
             overlay.Set("CharFrames", new[] { CharFrame("P1Frame", root, false), CharFrame("P2Frame", root, true) });
             overlay.Set("WinnerText", Editor.LocalizedText("Winner", root, ""));
@@ -160,6 +177,7 @@ namespace ProjectHolo.Assets
         {
             Transform root = Editor.UIObject(name, parent).transform;
             EHMatchIntroCharFrame frame = root.gameObject.AddComponent<EHMatchIntroCharFrame>();
+            root.gameObject.SetActive(false);
             frame.IsPlayer2 = isPlayer2;
             return frame
                 .Set("CharacterPortrait", Editor.Image(name + "Portrait", root))

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine (Unity's engine): the player loop. It sends the lifecycle messages that Unity finds by
 // reflection (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit),
-// runs coroutines, destroys objects at the end of the frame and runs the awaited continuations on the frame loop.
-// One frame is 1/60 s and FixedUpdate runs once per frame. player/ and the tests drive it with RunFrame.
+// runs coroutines, advances the enabled Animators after Update, destroys objects at the end of the frame and runs the
+// awaited continuations on the frame loop. One frame is 1/60 s and FixedUpdate runs once per frame. player/ and the
+// tests drive it with RunFrame.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -105,6 +106,10 @@ namespace UnityEngine
             RunStarts();
             Broadcast("Update");
             StepCoroutines();
+            foreach (Animator animator in SceneObjects.SelectMany(g => g.Components.OfType<Animator>()).Where(a => a.isActiveAndEnabled).ToArray())
+            {
+                animator.Update(Time.deltaTime);
+            }
             Broadcast("LateUpdate");
             Context.Drain();
             ProcessDestroys();

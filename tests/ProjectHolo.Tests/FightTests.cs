@@ -234,7 +234,7 @@ public class FightTests
     }
 
     [Fact]
-    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheThirdAndResetsWhenHitstunEnds()
+    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheThirdResetsWhenHitstunEndsAndGoesAfterTheCombo()
     {
         using GameSession game = new GameSession();
         game.Type(ToFight);
@@ -248,6 +248,7 @@ public class FightTests
         string again = game.Type("wait 40\nhold d\nwait 30\nrelease d\npress j\nwait 6\npress j\nwait 12");
         Assert.Contains("P1ComboCount: 2", again);
         Assert.Contains("P1ComboDamage: 1000", again);
+        Assert.DoesNotContain("P1Combo", game.Type("wait 60"));
     }
 
     [Fact]
@@ -290,9 +291,10 @@ public class FightTests
         Assert.Contains("icon  CinematicBars: CinematicBars", super);
         Assert.Contains("playing HitFX_SuperEffect", game.Type("wait 30"));
         Assert.True(UnityEngine.Camera.main.orthographicSize < wide);
+        Assert.DoesNotContain("CinematicBars", game.Type("wait 30"));
 
         // Knocked out again, Gura loses the match.
-        string result = game.Type("wait 60\n" + Heavies(5));
+        string result = game.Type("wait 30\n" + Heavies(5));
         Assert.Contains("P1Round2: RoundWon", result);
         Assert.Contains("P2Round2: RoundNotWon", result);
         Assert.Contains("Winner: P1 Wins", result);

@@ -10,7 +10,7 @@ public class MatchTests
         + "pad buttonSouth\nwait 70";
 
     [Fact]
-    public void TwoTimedOutRoundsWithEvenHealthGiveBothPlayersTheRoundsAndEndInADraw()
+    public void TheIntroAndRoundOverlaysShowAndGoAndTwoTimedOutRoundsWithEvenHealthGiveBothTheRoundsAndADraw()
     {
         using GameSession game = new GameSession();
 
@@ -22,8 +22,17 @@ public class MatchTests
         Assert.Contains("sprite GuraSprite at (2.50, 0.00) playing Gura_Idle", preGame);
         Assert.Contains("sprite Beach at (0.00, 0.00)", preGame);
 
-        string fight = game.Type("wait 590");
-        Assert.Contains("RoundCount: 1", fight);
+        // The intro shows both fighters' frames, then the round's label its number; both go before the fight begins.
+        string intro = game.Type("wait 310");
+        Assert.Contains("P1FrameName: Kiara", intro);
+        Assert.Contains("P2FrameName: Gura", intro);
+        Assert.DoesNotContain("RoundLabel", intro);
+        string roundStart = game.Type("wait 90");
+        Assert.Contains("RoundLabel: Round", roundStart);
+        Assert.Contains("RoundCount: 1", roundStart);
+        Assert.DoesNotContain("FrameName", roundStart);
+        string fight = game.Type("wait 190");
+        Assert.DoesNotContain("RoundLabel", fight);
         Assert.Contains("Timer: 97", fight);
 
         string timeOut = game.Type("wait 5840");
@@ -32,8 +41,9 @@ public class MatchTests
         Assert.Contains("P2Round1: RoundWon", timeOut);
         Assert.Contains("P1Round2: RoundNotWon", timeOut);
 
-        string nextRound = game.Type("wait 200");
-        Assert.Contains("RoundCount: 2", nextRound);
+        Assert.Contains("RoundCount: 2", game.Type("wait 100"));
+        string nextRound = game.Type("wait 100");
+        Assert.DoesNotContain("RoundCount", nextRound);
         Assert.Contains("Timer: 98", nextRound);
 
         string result = game.Type("wait 6000");
