@@ -777,7 +777,7 @@ namespace ProjectHolo.Assets
                     .Set("JumpVelocity", 15f)
                     .Set("JumpAcceleration", 37.5f / 9.8f)
                     .Set("DashForwardEffect", GetDashEffect("DashForwardEffect", 10f, 4f))
-                    .Set("DashBackEffect", GetDashEffect("DashBackEffect", 8f, 3f));
+                    .Set("DashBackEffect", GetDashEffect("DashBackEffect", -8f, -3f));
                 go.AddComponent<TInput>();
 
                 EHCharacterAttackComponent attack = go.AddComponent<EHCharacterAttackComponent>();

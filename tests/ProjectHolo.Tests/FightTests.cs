@@ -59,6 +59,22 @@ public class FightTests
     }
 
     [Fact]
+    public void TheAirBackDashGoesBackFacingEitherWay()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Both jump and dash holding back: Kiara, facing right, to the left; Gura, facing left, to the right.
+        string dashed = game.Type("press w\npad up\nwait 12\nhold a\npadhold right\npress o\npad rightShoulder\nwait 10");
+        var kiara = Fighter(dashed, "Kiara");
+        var gura = Fighter(dashed, "Gura");
+        Assert.Equal("Kiara_AirBackDash", kiara.State);
+        Assert.True(kiara.X < -3f, dashed);
+        Assert.Equal("Gura_AirBackDash", gura.State);
+        Assert.True(gura.X > 3f, dashed);
+    }
+
+    [Fact]
     public void LightMediumAndHeavyStandingCrouchingAndInTheAirHitInReachForTheirDamageWithHitFreezeHitstunKnockbackAndCornerPush()
     {
         using GameSession game = new GameSession();
