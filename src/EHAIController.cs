@@ -354,7 +354,7 @@ public class EHAIController : EHBaseController
         if (UnityEngine.Random.Range(0, 100) > 10)
         {
             bool IsOnLeft = IsOpponentOnLeft();
-            EButtonInput Input = CurrentInput;
+            EButtonInput Input = CurrentInput & ~(EButtonInput.Left | EButtonInput.Right);
             Input |= IsOnLeft ? EButtonInput.Right : EButtonInput.Left;
             if (HitData.AttackHeight == EAttackHeight.Low)
             {

@@ -71,6 +71,28 @@ public class ComputerTests
     }
 
     [Fact]
+    public void WalkingInTheComputerBlocksMostOfThePlayersHits()
+    {
+        using GameSession game = new GameSession();
+        string screen = game.Type(ToMatch);
+
+        // Each time Gura walks in on Kiara, Kiara walks in too with a Light: Gura holds back and blocks most of them.
+        int blocked = 0, hit = 0;
+        for (int i = 0; i < 6000 && blocked + hit < 20 && screen.Contains("GuraSprite"); i++)
+        {
+            screen = game.Type("wait 1");
+            var gura = Fighter(screen, "Gura");
+            if (gura.State == "Gura_WalkForward" && gura.X - Fighter(screen, "Kiara").X is > 0f and < 3.2f)
+            {
+                string state = Fighter(game.Type("hold d\npress j\nwait 8\nrelease d"), "Gura").State;
+                blocked += state == "Gura_Block" ? 1 : 0;
+                hit += state == "Gura_HitStun" ? 1 : 0;
+            }
+        }
+        Assert.True(blocked > hit, blocked + " blocked, " + hit + " hit");
+    }
+
+    [Fact]
     public void StandingStillTheComputerTakesThePlayersHealthDownAndWinsTheRound()
     {
         using GameSession game = new GameSession();
