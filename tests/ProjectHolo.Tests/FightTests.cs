@@ -59,6 +59,22 @@ public class FightTests
     }
 
     [Fact]
+    public void TheAirBackDashGoesBackFacingEitherWay()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Both jump and dash holding back: Kiara, facing right, to the left; Gura, facing left, to the right.
+        string dashed = game.Type("press w\npad up\nwait 12\nhold a\npadhold right\npress o\npad rightShoulder\nwait 10");
+        var kiara = Fighter(dashed, "Kiara");
+        var gura = Fighter(dashed, "Gura");
+        Assert.Equal("Kiara_AirBackDash", kiara.State);
+        Assert.True(kiara.X < -3f, dashed);
+        Assert.Equal("Gura_AirBackDash", gura.State);
+        Assert.True(gura.X > 3f, dashed);
+    }
+
+    [Fact]
     public void LightMediumAndHeavyStandingCrouchingAndInTheAirHitInReachForTheirDamageWithHitFreezeHitstunKnockbackAndCornerPush()
     {
         using GameSession game = new GameSession();
@@ -234,7 +250,7 @@ public class FightTests
     }
 
     [Fact]
-    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheThirdAndResetsWhenHitstunEnds()
+    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheThirdResetsWhenHitstunEndsAndGoesAfterTheCombo()
     {
         using GameSession game = new GameSession();
         game.Type(ToFight);
@@ -248,6 +264,20 @@ public class FightTests
         string again = game.Type("wait 40\nhold d\nwait 30\nrelease d\npress j\nwait 6\npress j\nwait 12");
         Assert.Contains("P1ComboCount: 2", again);
         Assert.Contains("P1ComboDamage: 1000", again);
+        Assert.DoesNotContain("P1Combo", game.Type("wait 60"));
+    }
+
+    [Fact]
+    public void AKnockOutToExactlyZeroEndsTheRound()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToFight);
+
+        // Light, Medium, Heavy: 500 + 800 + 1200, a quarter of Gura's 10000; the fourth string leaves her at exactly 0.
+        string knockOut = game.Type("hold d\nwait 45\nrelease d\nwait 20\n"
+            + string.Concat(Enumerable.Repeat("press j\nwait 6\npress k\nwait 10\npress l\nwait 60\nhold d\nwait 30\nrelease d\n", 4)));
+        Assert.Contains("P2Health: 0%", knockOut);
+        Assert.Contains("P1Round1: RoundWon", knockOut);
     }
 
     [Fact]
@@ -277,9 +307,10 @@ public class FightTests
         Assert.Contains("icon  CinematicBars: CinematicBars", super);
         Assert.Contains("playing HitFX_SuperEffect", game.Type("wait 30"));
         Assert.True(UnityEngine.Camera.main.orthographicSize < wide);
+        Assert.DoesNotContain("CinematicBars", game.Type("wait 30"));
 
         // Knocked out again, Gura loses the match.
-        string result = game.Type("wait 60\n" + Heavies(5));
+        string result = game.Type("wait 30\n" + Heavies(5));
         Assert.Contains("P1Round2: RoundWon", result);
         Assert.Contains("P2Round2: RoundNotWon", result);
         Assert.Contains("Winner: P1 Wins", result);
