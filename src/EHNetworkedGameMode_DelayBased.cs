@@ -109,6 +109,10 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         // Do nothing
     }
 
+    public override void PauseGame(int PlayerNum)
+    {
+    }
+
     protected override void InitializeInputDelay()
     {
         EHBaseController.InputButtonDelay = DelayBetweenSends;

@@ -133,7 +133,6 @@ public class EHPauseScreen : EHBaseScene
 
     public void OnQuitPressed()
     {
-        EHNetworkManager.Instance?.LeaveLobbyAndReturnToMenu();
         EHGameInstance.Instance.LoadLevel(MainMenuScene);
     }
 

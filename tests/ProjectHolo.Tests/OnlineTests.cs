@@ -257,7 +257,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public async Task WhenOnePlayerLeavesTheMatchTheOtherIsToldAndGoesBackToTheOnlineMenu()
+    public async Task ThePauseKeyInAnOnlineMatchLeavesItRunningOnBothGames()
     {
         string services = TempDir("services");
         using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
@@ -266,12 +266,27 @@ public class OnlineTests
         client.Type(ToOnline + "\nwait 5");
         await Both(host, "wait 900", client, "press enter\nwait 900");
 
-        // Player 1 pauses and quits to the main menu; player 2's game waits for inputs that no longer come.
-        (string Host, string Client) left = await Both(host, "press escape\nwait 5\npress downArrow\npress downArrow\npress downArrow\npress enter\nwait 120",
-            client, "wait 660");
-        Assert.Contains("Title: Main Menu", left.Host);
-        Assert.Empty(Lobbies(services));
-        Assert.True(left.Client.Contains("Message: The opponent disconnected"), left.Client);
+        // Player 1 presses the pause key twice, then walks: no pause online, the walk shows in both games.
+        (string Host, string Client) walked = await Both(host, "press escape\nwait 5\npress escape\nwait 5\nhold d\nwait 40\nrelease d\nwait 100",
+            client, "wait 154");
+        Assert.DoesNotContain("Paused", walked.Host);
+        Assert.Matches(@"GuraSprite at \((-[01]|0)\.\d\d, 0\.00\) playing Gura_Idle", Sprites(walked.Client, "Gura"));
+        Assert.Equal(Sprites(walked.Host, "Gura"), Sprites(walked.Client, "Gura"));
+    }
+
+    [Fact]
+    public async Task WhenOnePlayerQuitsTheGameMidMatchTheOtherIsToldAndGoesBackToTheOnlineMenu()
+    {
+        string services = TempDir("services");
+        OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
+        client.Type(ToOnline + "\nwait 5");
+        await Both(host, "wait 900", client, "press enter\nwait 900");
+
+        // Player 1 quits the game (Dispose types quit); player 2's game waits for inputs that no longer come.
+        host.Dispose();
+        Assert.Contains("Message: The opponent disconnected", client.Type("wait 660"));
 
         string back = client.Type("wait 320");
         Assert.Contains("Title: Online\nselected Quick", back);
