@@ -15,7 +15,7 @@ public class EHNetworkedLobbyHUD : EHBaseHUD
         {
             FOnlineData OnlineData = GameUserSettings.GetOnlineData();
 
-            GameStatText.text = $"Games Won: {OnlineData.GamesPlayed - OnlineData.GamesWon}\nGames Played: {OnlineData.GamesPlayed}";
+            GameStatText.text = $"Games Won: {OnlineData.GamesWon}\nGames Played: {OnlineData.GamesPlayed}";
         }
     }
 }

@@ -247,10 +247,11 @@ public class OnlineTests
         Assert.Contains("Winner: P1 Wins", ended.Host);
         Assert.Equal(ended.Host, ended.Client);
 
-        // Both go back to the online menu, the session and its lobby gone; Back signs out: online play signs in again.
+        // Both go back to the online menu, the session and its lobby gone; the winner's counts one game won, the loser's
+        // none. Back signs out: online play signs in again.
         (string Host, string Client) back = await Both(host, "wait 500", client, "wait 500");
-        Assert.Contains("Title: Online\nselected Quick", back.Host);
-        Assert.Contains("Title: Online\nselected Quick", back.Client);
+        Assert.Contains("Games Won: 1 | Games Played: 1\ntext  Title: Online\nselected Quick", back.Host);
+        Assert.Contains("Games Won: 0 | Games Played: 1\ntext  Title: Online\nselected Quick", back.Client);
         Assert.Empty(Lobbies(services));
         Assert.Contains("Title: Main Menu", host.Type("press downArrow\npress downArrow\npress enter\nwait 10"));
         Assert.Contains("Message: Signing in...", host.Type("press downArrow\npress downArrow\npress enter"));
