@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -215,8 +216,21 @@ public class OnlineTests
         return Regex.Match(screen, "sprite " + character + @"Sprite at \([^)]*\) playing \w+").Value;
     }
 
+    /** One round's knock-out from the walk: forward held over nine Heavies and the knock-out, then the next round starts. */
+    static string KnockOut(string forward)
+    {
+        return "hold " + forward + "\nwait 45\n" + string.Concat(Enumerable.Repeat("press l\nwait 80\n", 9)) + "release " + forward + "\nwait 200";
+    }
+
+    const string KnockOutWait = "wait 983";
+
+    static void SameButTheTimer((string Host, string Client) screens)
+    {
+        Assert.Equal(Regex.Replace(screens.Host, @"Timer: \d+", ""), Regex.Replace(screens.Client, @"Timer: \d+", ""));
+    }
+
     [Fact]
-    public async Task InTheMatchEachPlayersKeysMoveTheirOwnCharacterInBothGamesAndItEndsTheSameInBothThenBackSignsOut()
+    public async Task InTheMatchEachPlayersKeysMoveTheirOwnCharacterAndThreeRoundsGoTheSameInBothGamesThenTheWinIsCounted()
     {
         string services = TempDir("services");
         using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
@@ -238,18 +252,25 @@ public class OnlineTests
         Assert.Contains("P1Health: 100%", walked.Client);
         Assert.Contains("P2Health: 100%", walked.Client);
 
-        // Player 1's Heavies knock player 2 out twice: the match ends with the same result in both games.
-        string heavies = "hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9);
-        await Both(host, heavies + "\nwait 320", client, "wait 1106");
-        await Both(host, heavies, client, "wait 786");
-        (string Host, string Client) ended = await Both(host, "wait 100", client, "wait 100");
+        // Player 1 wins the first round, player 2 the second, player 1 the third: the inputs sent over each knock-out stay in
+        // its round, so each next round starts alike in both games and the match ends with the same result in both.
+        (string Host, string Client) second = await Both(host, KnockOut("d"), client, KnockOutWait);
+        Assert.Contains("P1Round1: RoundWon", second.Host);
+        Assert.Contains("sprite GuraSprite at (-2.50, 0.00) playing Gura_Idle", second.Host);
+        SameButTheTimer(second);
+        (string Host, string Client) third = await Both(host, KnockOutWait, client, KnockOut("a"));
+        Assert.Contains("P2Round1: RoundWon", third.Client);
+        Assert.Contains("sprite InaSprite at (2.50, 0.00) playing Ina_Idle", third.Client);
+        SameButTheTimer(third);
+        (string Host, string Client) ended = await Both(host, KnockOut("d"), client, KnockOutWait);
         Assert.Contains("P2Health: 0%", ended.Host);
+        Assert.Contains("P1Round2: RoundWon", ended.Host);
         Assert.Contains("Winner: P1 Wins", ended.Host);
         Assert.Equal(ended.Host, ended.Client);
 
         // Both go back to the online menu, the session and its lobby gone; the winner's counts one game won, the loser's
         // none. Back signs out: online play signs in again.
-        (string Host, string Client) back = await Both(host, "wait 500", client, "wait 500");
+        (string Host, string Client) back = await Both(host, "wait 300", client, "wait 300");
         Assert.Contains("Games Won: 1 | Games Played: 1\ntext  Title: Online\nselected Quick", back.Host);
         Assert.Contains("Games Won: 0 | Games Played: 1\ntext  Title: Online\nselected Quick", back.Client);
         Assert.Empty(Lobbies(services));

@@ -13,7 +13,8 @@ public partial class EHNetworkedPlayer
         var Controller = EHGameInstance.Instance.GameState.GetPlayerControllerByIndex(PlayerData.Value.PlayerId - 1);
         int FirstFrame = InputData.LastInputFrame - InputData.Inputs.Length + 1;
 
-        for (int i = 0; i < InputData.Inputs.Length; i++)
+        // Inputs from before this round's offset come late from the last round: they must not land in this one.
+        for (int i = System.Math.Max(0, GameMode.RoundFrameOffset - FirstFrame); i < InputData.Inputs.Length; i++)
         {
             Controller.AssignTrueButtonInputAtFrame(FirstFrame + i - GameMode.RoundFrameOffset, (EHBaseController.EButtonInput)InputData.Inputs[i]);
         }
