@@ -271,7 +271,8 @@ namespace ProjectHolo.Assets
                     .Set("LaunchSpeed", 8f)
                     .Set("MaxHits", 3)
                     .Set("DelayBetweenHits", 10)
-                    .Set("Hitboxes", new[] { hitbox }));
+                    .Set("Hitboxes", new[] { hitbox })
+                    .Set("SetDirectionOfOwner", true));
             });
         }
 
@@ -437,7 +438,7 @@ namespace ProjectHolo.Assets
                 states.Event(rise, 29, typeof(EHBaseProjectile), "OnBeginDespawnProjectile");
                 return BuildProjectile<EHBaseProjectile>("InaTentacle", states, Hit(400, 1f, 16, 2, EAttackHeight.Mid), false, (tentacle, hitbox) =>
                 {
-                    tentacle.Set("LaunchSpeed", 0f);
+                    tentacle.Set("LaunchSpeed", 0f).Set("SetDirectionOfOwner", true);
                     hitbox.transform.localPosition = new Vector3(0f, 1f, 0f);
                     hitbox.transform.localScale = new Vector3(1f, 2f, 1f);
                 });

@@ -8,6 +8,18 @@ public class SpecialsTests
     /** Down, down-forward, forward + Special, facing right. */
     const string KiaraFireBall = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\npress i\nrelease d\n";
 
+    /** Down, down + Special: Ina's tako. */
+    const string Tako = "press s\nwait 2\nhold s\nwait 1\npress i\nrelease s\n";
+
+    /** Down, down-forward, forward + Special held: Gura's trident, facing right. */
+    const string Trident = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nhold i\nrelease d\n";
+
+    /** Player 1 takes Ina (one down from Kiara) on the keyboard. */
+    static readonly string ToIna = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter");
+
+    /** Player 1 takes Gura (two down from Kiara) on the keyboard, player 2 Kiara on the gamepad. */
+    static readonly string ToGura = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter").Replace("pad down\nwait 2\npad down\nwait 2\n", "");
+
     [Fact]
     public void KiaraParriesChargesUpAndAlongThrowsFireballsAndBreathesFirePillars()
     {
@@ -77,11 +89,9 @@ public class SpecialsTests
     [Fact]
     public void InaPlacesPortalsUpToTwoThatExplodeOnCommandAndGoWhenSheIsHitRaisesTentacleRowsCallsTakosAndHasHerSuper()
     {
-        // Player 1 takes Ina (one down from Kiara) on the keyboard.
-        string toIna = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter");
         using (GameSession game = new GameSession())
         {
-            game.Type(toIna);
+            game.Type(ToIna);
             const string Qcb = "hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\n";
 
             // Down, down-back, back + Special places a portal 2 ahead; walking on, a second; the third takes the first's
@@ -110,7 +120,7 @@ public class SpecialsTests
 
         using (GameSession game = new GameSession())
         {
-            game.Type(toIna);
+            game.Type(ToIna);
             const string Qcf = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\n";
 
             // Down, down-forward, forward + Light: a row of two tentacles from 1.5 ahead, 1.5 apart, one after the other.
@@ -141,8 +151,7 @@ public class SpecialsTests
 
         using (GameSession game = new GameSession())
         {
-            game.Type(toIna);
-            const string Tako = "press s\nwait 2\nhold s\nwait 1\npress i\nrelease s\n";
+            game.Type(ToIna);
 
             // Down, down + Special: a tako drops 2 ahead and walks to Gura; it lives through her Light (500 of its 800)
             // and her second knocks it up and away.
@@ -162,7 +171,7 @@ public class SpecialsTests
         }
 
         using GameSession match = new GameSession();
-        match.Type(toIna);
+        match.Type(ToIna);
 
         // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Special is Ina's super; Gura,
         // frozen, does not start her Light, and the cinematic bars and the super's effect show.
@@ -181,11 +190,9 @@ public class SpecialsTests
     [Fact]
     public void GuraRollsThrowsHerTridentAsLongAsHeldDropsItWhenHitAndHerSuperRaisesTheGreatStrike()
     {
-        // Player 1 takes Gura (two down from Kiara) on the keyboard, player 2 Kiara on the gamepad.
-        string toGura = FightTests.ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter").Replace("pad down\nwait 2\npad down\nwait 2\n", "");
         const string Roll = "hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 10";
         using GameSession game = new GameSession();
-        game.Type(toGura);
+        game.Type(ToGura);
 
         // Down, down-back, back + Special: Gura rolls forward (toward Kiara) for 20 frames, then stops.
         var start = FightTests.Fighter(game.Type("wait 1"), "Gura");
@@ -205,7 +212,6 @@ public class SpecialsTests
 
         // Down, down-forward, forward + Special held: the trident, held up, turns toward Kiara; let go after 14 frames it
         // flies at 10 a second and hits for 600; held 60 frames, at 15 and for 1200.
-        const string Trident = "hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nhold i\nrelease d\n";
         string thrown = game.Type("wait 60\nhold a\nwait 60\nrelease a\n" + Trident + "wait 14\nrelease i\nwait 10");
         var gura = FightTests.Fighter(thrown, "Gura");
         var fast = FightTests.Fighter(thrown, "GuraTrident");
@@ -230,7 +236,7 @@ public class SpecialsTests
         // A new match for two bars: down, down-forward, forward twice + Special, the super: once the camera has zoomed in,
         // the great strike rises where Gura stands and hits Kiara for 2500, then goes back to the pool.
         using GameSession super = new GameSession();
-        super.Type(toGura);
+        super.Type(ToGura);
         Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
         string begun = super.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\nwait 3");
         Assert.Equal("Gura_SakamataStrike", FightTests.Fighter(begun, "Gura").State);
@@ -268,5 +274,28 @@ public class SpecialsTests
         Assert.Contains("P2Health: 82%", hit);
         Assert.DoesNotContain("KiaraFireBallSprite", hit);
         Assert.Equal("KiaraFireBall_Fly", FightTests.Fighter(game.Type(KiaraFireBall + "wait 12"), "KiaraFireBall").State);
+    }
+
+    [Fact]
+    public void AFireballOrATentacleFromTheRightPushesGuraAwayFromItsOwner()
+    {
+        // Jumped over Gura, Kiara faces left: her fireball (down, down-back, back + Special) pushes Gura on to the left.
+        const string OverGura = "hold d\nwait 50\npress w\nwait 60\nrelease d\nwait 30";
+        using (GameSession game = new GameSession())
+        {
+            game.Type(FightTests.ToFight);
+            float before = FightTests.Fighter(game.Type(OverGura), "Gura").X;
+            string hit = game.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 48");
+            Assert.Contains("P2Health: 82%", hit);
+            Assert.True(FightTests.Fighter(hit, "Gura").X < before - 0.5f, hit);
+        }
+
+        // Ina's tentacle (down, down-back, back + Light) likewise.
+        using GameSession ina = new GameSession();
+        ina.Type(ToIna);
+        float start = FightTests.Fighter(ina.Type(OverGura), "Gura").X;
+        string struck = ina.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress j\nrelease a\nwait 30");
+        Assert.Contains("P2Health: 96%", struck);
+        Assert.True(FightTests.Fighter(struck, "Gura").X < start, struck);
     }
 }
