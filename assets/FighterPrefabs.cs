@@ -343,6 +343,9 @@ namespace ProjectHolo.Assets
             states.Event(states.Clip("Tako"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 1);
             states.Event(states.Clip("TakoEX"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 1);
 
+            // The super: once the camera has zoomed in, her hitbox is on from frame 25 to 29 and hits for 2500.
+            states.Hits(states.Clip("Super"), 25, 29, Hit(2500, 4f, 40, 8, EAttackHeight.Mid));
+
             AddCommonStates(states, specials);
         }
 

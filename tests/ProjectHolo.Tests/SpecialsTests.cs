@@ -174,7 +174,7 @@ public class SpecialsTests
         match.Type(ToIna);
 
         // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Special is Ina's super; Gura,
-        // frozen, does not start her Light, and the cinematic bars and the super's effect show.
+        // frozen, does not start her Light, and the cinematic bars and the super's effect show; it hits Gura for 2500.
         // A portal placed first stays through the round that Ina wins; the next round's reset clears it.
         Assert.Contains("InaPortalSprite", match.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 20\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9)));
         Assert.DoesNotContain("InaPortalSprite", match.Type("wait 320"));
@@ -184,7 +184,9 @@ public class SpecialsTests
         Assert.Equal("Gura_Idle", FightTests.Fighter(super, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", super);
         Assert.Contains("icon  CinematicBars: CinematicBars", super);
-        Assert.Contains("playing HitFX_SuperEffect", match.Type("wait 30"));
+        string landed = match.Type("wait 30");
+        Assert.Contains("playing HitFX_SuperEffect", landed);
+        Assert.Contains("P2Health: 15%", landed);
     }
 
     [Fact]
