@@ -131,6 +131,7 @@ public class EHTako : EHBaseProjectile, ITickable
         if (BoxCollider) 
         {
             BoxCollider.SetColliderActive(true);
+            BoxCollider.UpdateColliderSize();
         }
 
         EHPlayableCharacter ownerCharacter = (EHPlayableCharacter)GetOwner();

@@ -300,4 +300,18 @@ public class SpecialsTests
         Assert.Contains("P2Health: 96%", struck);
         Assert.True(FightTests.Fighter(struck, "Gura").X < start, struck);
     }
+
+    [Fact]
+    public void ATakoComesOutWhereItIsSentAndDragsNothingOnItsWay()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToIna);
+
+        // Ina walks past the middle (Gura backing away); her tako, made at the origin, comes out 2 ahead of her and does
+        // not drag her along.
+        var before = FightTests.Fighter(game.Type("hold d\npadhold right\nwait 50\nrelease d\npadrelease right\nwait 10\n" + Tako + "wait 4"), "Ina");
+        string called = game.Type("wait 8");
+        Assert.Equal(before.X, FightTests.Fighter(called, "Ina").X);
+        Assert.InRange(FightTests.Fighter(called, "InaTako").X, before.X + 2f, before.X + 2.1f);
+    }
 }
