@@ -247,14 +247,14 @@ public class EHGuraTrident : EHBaseProjectile, ITickable
 
     public override void OnDespawned()
     {
-        base.OnDespawned();
-
         if(r_WasInitialized && r_OwningGuraCharacter)
         {
             r_WasInitialized = false;
             r_OwningGuraCharacter.CharacterInputComponent.OnButtonInputPressed -= OnSpecialInputReleasedButton;
             r_OwningGuraCharacter.CharacterDamageComponent.r_OnCharacterWasHit -= OnCharacterHitEvent;
         }
+
+        base.OnDespawned();
 
         r_CachedOpponent = null;
     }

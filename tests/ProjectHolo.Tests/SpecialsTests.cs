@@ -314,4 +314,19 @@ public class SpecialsTests
         Assert.Equal(before.X, FightTests.Fighter(called, "Ina").X);
         Assert.InRange(FightTests.Fighter(called, "InaTako").X, before.X + 2f, before.X + 2.1f);
     }
+
+    [Fact]
+    public void ATridentBackFromThePoolIsHeldItsTenFramesBeforeItFlies()
+    {
+        using GameSession game = new GameSession();
+        game.Type(ToGura);
+
+        // Thrown, the trident flies out of the world and back to the pool; out again, with Special let go as soon as it
+        // shows, it stays in Gura's hand for its 10 frames, then flies.
+        Assert.DoesNotContain("GuraTridentSprite", game.Type(Trident + "wait 14\nrelease i\nwait 150"));
+        var shown = FightTests.Fighter(game.Type(Trident + "wait 6"), "GuraTrident");
+        var held = FightTests.Fighter(game.Type("release i\nwait 6"), "GuraTrident");
+        Assert.Equal(shown.X, held.X);
+        Assert.True(FightTests.Fighter(game.Type("wait 6"), "GuraTrident").X > held.X + 0.5f);
+    }
 }
