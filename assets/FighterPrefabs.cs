@@ -111,7 +111,7 @@ namespace ProjectHolo.Assets
                     Command(commands, title, "Parry", "Parry: back, down-back, down + Special", "QCB");
                     Command(commands, title, "RisingCharge", "Rising Charge: hold down, then up + Special", "ChargeV");
                     Command(commands, title, "DashingCharge", "Dashing Charge: hold back, then forward + Special", "ChargeH");
-                    Command(commands, title, "FireBreath", "Fire Breath (2 bars): back, down, forward + Special", "HCF");
+                    Command(commands, title, "FireBreath", "Fire Breath (2 bars): back, down-back, down, down-forward, forward + Light", "HCF");
                     Command(commands, title, "FireBall", "Fire Ball: down, down-forward, forward + Special", "QCF");
                     break;
                 case "ina":
@@ -119,12 +119,12 @@ namespace ProjectHolo.Assets
                     Command(commands, title, "Portal", "Portal: down, down-back, back + Special", "QCB");
                     Command(commands, title, "PortalExplode", "Portal Explode: down, down-back, back + Light", "QCB");
                     Command(commands, title, "Tako", "Tako: down, down + Special", "DoubleD");
-                    Command(commands, title, "Super", "Super (2 bars): down, forward, down, forward + Special", "DoubleQCF");
+                    Command(commands, title, "Super", "Super (2 bars): down, down-forward, forward, down, down-forward, forward + Light", "DoubleQCF");
                     break;
                 case "gura":
                     Command(commands, title, "Trident", "Trident: down, down-forward, forward + Special (hold to charge)", "QCF");
                     Command(commands, title, "DodgeRoll", "Dodge Roll: down, down-back, back + Special", "QCB");
-                    Command(commands, title, "SakamataStrike", "Great Sakamata Strike (2 bars): down, forward, down, forward + Special", "DoubleQCF");
+                    Command(commands, title, "SakamataStrike", "Great Sakamata Strike (2 bars): down, down-forward, forward + Light + Special", "QCF");
                     break;
             }
             Command(commands, title, "Dash", "Dash: forward, forward or Medium + Heavy", "DoubleF");
@@ -156,7 +156,7 @@ namespace ProjectHolo.Assets
                 Special(states, "Parry", "QCB"),
                 Special(states, "RisingCharge", "ChargeV"),
                 Special(states, "DashingCharge", "ChargeH"),
-                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack"),
+                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack", "LightPress"),
                 Special(states, "FireBall", "QCF"),
             };
 
@@ -318,7 +318,7 @@ namespace ProjectHolo.Assets
         {
             Transition[][] specials =
             {
-                Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper"),
+                Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper", "LightPress"),
                 Special(states, "Tentacle", "QCF", button: "LightPress"),
                 new[] { FighterStates.On("TentacleMedium", "QCF", "MediumPress"), FighterStates.On("PortalExplode", "QCB", "LightPress") },
                 Special(states, "Portal", "QCB"),
@@ -453,7 +453,8 @@ namespace ProjectHolo.Assets
         {
             Transition[][] specials =
             {
-                Special(states, "SakamataStrike", "DoubleQCF", 2, "OnGreatSakamataStrike"),
+                // The super: the motion with Light and Special pressed together, as for a grab.
+                Special(states, "SakamataStrike", "QCF", 2, "OnGreatSakamataStrike", "Grab"),
                 Special(states, "Trident", "QCF"),
                 Special(states, "DodgeRoll", "QCB"),
             };

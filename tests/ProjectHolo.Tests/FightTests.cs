@@ -265,12 +265,12 @@ public class FightTests
         Assert.Contains("RoundCount: 2", second);
         Assert.Contains("P2Health: 100%", second);
 
-        // The meter is kept: five more Heavies make two bars. Back, down, forward + Special: Fire Breath, Kiara's super,
+        // The meter is kept: five more Heavies make two bars. Back, down-back, down, down-forward, forward + Light: Fire Breath, Kiara's super,
         // spends them; Gura is frozen (her Light does not start), the cinematic bars and the super's effect show and the camera zooms in.
         string bars = game.Type("wait 260\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5));
         Assert.Contains("P1MeterLevel: 2", bars);
         float wide = UnityEngine.Camera.main.orthographicSize;
-        string super = game.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nhold i\nwait 1\nrelease i\nrelease d\npad buttonWest\nwait 3");
+        string super = game.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\nhold j\nwait 1\nrelease j\nrelease d\npad buttonWest\nwait 3");
         Assert.Equal("Kiara_FireBreath", Fighter(super, "Kiara").State);
         Assert.Equal("Gura_Idle", Fighter(super, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", super);

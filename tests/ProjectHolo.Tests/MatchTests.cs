@@ -69,8 +69,13 @@ public class MatchTests
         Assert.Contains("CommandTitle: Gura: Command List", commands);
         Assert.Contains("Command: Trident: down, down-forward, forward + Special (hold to charge)", commands);
         Assert.Contains("Command: Grab: Light + Special", commands);
+        Assert.Contains("Command: Great Sakamata Strike (2 bars): down, down-forward, forward + Light + Special", commands);
 
-        Assert.Contains("CommandTitle: Ina: Command List", game.Type("pad buttonNorth\nwait 2"));
+        string ina = game.Type("pad buttonNorth\nwait 2");
+        Assert.Contains("CommandTitle: Ina: Command List", ina);
+        Assert.Contains("Command: Super (2 bars): down, down-forward, forward, down, down-forward, forward + Light", ina);
+        string kiara = game.Type("pad buttonNorth\nwait 2");
+        Assert.Contains("Command: Fire Breath (2 bars): back, down-back, down, down-forward, forward + Light", kiara);
 
         string back = game.Type("pad buttonEast\nwait 2");
         Assert.DoesNotContain("CommandTitle", back);

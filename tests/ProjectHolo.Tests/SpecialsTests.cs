@@ -70,12 +70,13 @@ public class SpecialsTests
         Assert.Contains("P1MeterLevel: 0", ex);
         Assert.Contains("sprite EXSprite(Clone)", ex);
 
-        // The super takes two bars, more than one round's hits give after an EX: a new match. Back, down, forward + Special:
-        // Fire Breath; once the camera has zoomed in, five fire pillars rise along the ground ahead of Kiara, one by one.
+        // The super takes two bars, more than one round's hits give after an EX: a new match. Back, down-back, down,
+        // down-forward, forward + Light: Fire Breath; once the camera has zoomed in, five fire pillars rise along the
+        // ground ahead of Kiara, one by one.
         using GameSession super = new GameSession();
         super.Type(FightTests.ToFight);
         Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
-        string breath = super.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nhold i\nwait 1\nrelease i\nrelease d\nwait 33");
+        string breath = super.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\nhold j\nwait 1\nrelease j\nrelease d\nwait 33");
         Assert.Equal("Kiara_FireBreath", FightTests.Fighter(breath, "Kiara").State);
         Assert.Equal("KiaraFirePillar_Burn", FightTests.Fighter(breath, "KiaraFirePillar").State);
         Assert.Equal(2, Regex.Matches(breath, "sprite KiaraFirePillarSprite").Count);
@@ -173,13 +174,13 @@ public class SpecialsTests
         using GameSession match = new GameSession();
         match.Type(ToIna);
 
-        // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Special is Ina's super; Gura,
+        // Two bars (a round won and five Heavies more): down, down-forward, forward twice + Light is Ina's super; Gura,
         // frozen, does not start her Light, and the cinematic bars and the super's effect show; it hits Gura for 2500.
         // A portal placed first stays through the round that Ina wins; the next round's reset clears it.
         Assert.Contains("InaPortalSprite", match.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 20\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9)));
         Assert.DoesNotContain("InaPortalSprite", match.Type("wait 320"));
         Assert.Contains("P1MeterLevel: 2", match.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
-        string super = match.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\npad buttonWest\nwait 3");
+        string super = match.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress j\nrelease d\npad buttonWest\nwait 3");
         Assert.Equal("Ina_Super", FightTests.Fighter(super, "Ina").State);
         Assert.Equal("Gura_Idle", FightTests.Fighter(super, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", super);
@@ -235,12 +236,12 @@ public class SpecialsTests
         Assert.True(FightTests.Fighter(game.Type("wait 100"), "GuraTrident").Y < up.Y - 2f);
         Assert.Contains("P2Health: 82%", game.Type("wait 1"));
 
-        // A new match for two bars: down, down-forward, forward twice + Special, the super: once the camera has zoomed in,
+        // A new match for two bars: down, down-forward, forward + Light + Special, the super: once the camera has zoomed in,
         // the great strike rises where Gura stands and hits Kiara for 2500, then goes back to the pool.
         using GameSession super = new GameSession();
         super.Type(ToGura);
         Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
-        string begun = super.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\nrelease d\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\npress i\nrelease d\nwait 3");
+        string begun = super.Type("hold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\nhold j\nhold i\nwait 1\nrelease i\nrelease j\nrelease d\nwait 3");
         Assert.Equal("Gura_SakamataStrike", FightTests.Fighter(begun, "Gura").State);
         Assert.Contains("P1MeterLevel: 0", begun);
         Assert.Contains("P2Health: 40%", begun);

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -74,6 +75,22 @@ public class TrainingTests
         string wakeUp = game.Type("wait 24");
         Assert.Equal("Gura_Light", Fighter(wakeUp, "Gura").State);
         Assert.Equal("Kiara_HitStun", Fighter(wakeUp, "Kiara").State);
+    }
+
+    [Fact]
+    public void WithTheWakeUpActionSuperTheDummyAnswersAHitWithItsCharactersSuper()
+    {
+        // The dummy's mark stays on Kiara, or goes one down to Ina or two to Gura; with the meter full, the dummy comes out
+        // of the Light's hitstun into its character's super.
+        foreach ((string downs, string super) in new[] { ("", "Kiara_FireBreath"), ("press downArrow\nwait 2\n", "Ina_Super"), ("press downArrow\nwait 2\npress downArrow\nwait 2\n", "Gura_SakamataStrike") })
+        {
+            using GameSession game = new GameSession();
+            game.Type(ToTraining.Replace("press downArrow\nwait 2\npress downArrow\nwait 2\n", downs));
+            string settings = game.Type(ToSettings + "press downArrow\nwait 2\npress downArrow\nwait 2" + string.Concat(Enumerable.Repeat("\npress rightArrow\nwait 2", 5)));
+            Assert.Contains("Title: Wake-up Action\ntext  Value: Super", settings);
+            game.Type(Back + "\n" + Hit);
+            Assert.Contains("playing " + super, game.Type("wait 40"));
+        }
     }
 
     [Fact]
