@@ -108,7 +108,7 @@ namespace ProjectHolo.Assets
             switch (id)
             {
                 case "kiara":
-                    Command(commands, title, "Parry", "Parry: back, down-back, down + Special", "QCB");
+                    Command(commands, title, "Parry", "Parry: down, down-back, back + Special", "QCB");
                     Command(commands, title, "RisingCharge", "Rising Charge: hold down, then up + Special", "ChargeV");
                     Command(commands, title, "DashingCharge", "Dashing Charge: hold back, then forward + Special", "ChargeH");
                     Command(commands, title, "FireBreath", "Fire Breath (2 bars): back, down-back, down, down-forward, forward + Light", "HCF");

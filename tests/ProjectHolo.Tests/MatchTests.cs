@@ -75,6 +75,7 @@ public class MatchTests
         Assert.Contains("CommandTitle: Ina: Command List", ina);
         Assert.Contains("Command: Super (2 bars): down, down-forward, forward, down, down-forward, forward + Light", ina);
         string kiara = game.Type("pad buttonNorth\nwait 2");
+        Assert.Contains("Command: Parry: down, down-back, back + Special", kiara);
         Assert.Contains("Command: Fire Breath (2 bars): back, down-back, down, down-forward, forward + Light", kiara);
 
         string back = game.Type("pad buttonEast\nwait 2");
