@@ -108,10 +108,10 @@ namespace ProjectHolo.Assets
             switch (id)
             {
                 case "kiara":
-                    Command(commands, title, "Parry", "Parry: back, down-back, down + Special", "QCB");
+                    Command(commands, title, "Parry", "Parry: down, down-back, back + Special", "QCB");
                     Command(commands, title, "RisingCharge", "Rising Charge: hold down, then up + Special", "ChargeV");
                     Command(commands, title, "DashingCharge", "Dashing Charge: hold back, then forward + Special", "ChargeH");
-                    Command(commands, title, "FireBreath", "Fire Breath (2 bars): back, down, forward + Special", "HCF");
+                    Command(commands, title, "FireBreath", "Fire Breath (2 bars): back, down-back, down, down-forward, forward + Light", "HCF");
                     Command(commands, title, "FireBall", "Fire Ball: down, down-forward, forward + Special", "QCF");
                     break;
                 case "ina":
@@ -119,12 +119,12 @@ namespace ProjectHolo.Assets
                     Command(commands, title, "Portal", "Portal: down, down-back, back + Special", "QCB");
                     Command(commands, title, "PortalExplode", "Portal Explode: down, down-back, back + Light", "QCB");
                     Command(commands, title, "Tako", "Tako: down, down + Special", "DoubleD");
-                    Command(commands, title, "Super", "Super (2 bars): down, forward, down, forward + Special", "DoubleQCF");
+                    Command(commands, title, "Super", "Super (2 bars): down, down-forward, forward, down, down-forward, forward + Light", "DoubleQCF");
                     break;
                 case "gura":
                     Command(commands, title, "Trident", "Trident: down, down-forward, forward + Special (hold to charge)", "QCF");
                     Command(commands, title, "DodgeRoll", "Dodge Roll: down, down-back, back + Special", "QCB");
-                    Command(commands, title, "SakamataStrike", "Great Sakamata Strike (2 bars): down, forward, down, forward + Special", "DoubleQCF");
+                    Command(commands, title, "SakamataStrike", "Great Sakamata Strike (2 bars): down, down-forward, forward + Light + Special", "QCF");
                     break;
             }
             Command(commands, title, "Dash", "Dash: forward, forward or Medium + Heavy", "DoubleF");
@@ -156,7 +156,7 @@ namespace ProjectHolo.Assets
                 Special(states, "Parry", "QCB"),
                 Special(states, "RisingCharge", "ChargeV"),
                 Special(states, "DashingCharge", "ChargeH"),
-                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack"),
+                Special(states, "FireBreath", "HCF", 2, "OnKiaraSuperAttack", "LightPress"),
                 Special(states, "FireBall", "QCF"),
             };
 
@@ -271,7 +271,8 @@ namespace ProjectHolo.Assets
                     .Set("LaunchSpeed", 8f)
                     .Set("MaxHits", 3)
                     .Set("DelayBetweenHits", 10)
-                    .Set("Hitboxes", new[] { hitbox }));
+                    .Set("Hitboxes", new[] { hitbox })
+                    .Set("SetDirectionOfOwner", true));
             });
         }
 
@@ -317,7 +318,7 @@ namespace ProjectHolo.Assets
         {
             Transition[][] specials =
             {
-                Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper"),
+                Special(states, "Super", "DoubleQCF", 2, "OnBeginInaSuper", "LightPress"),
                 Special(states, "Tentacle", "QCF", button: "LightPress"),
                 new[] { FighterStates.On("TentacleMedium", "QCF", "MediumPress"), FighterStates.On("PortalExplode", "QCB", "LightPress") },
                 Special(states, "Portal", "QCB"),
@@ -341,6 +342,9 @@ namespace ProjectHolo.Assets
             // The tako: sent out 2 ahead on frame 6.
             states.Event(states.Clip("Tako"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 1);
             states.Event(states.Clip("TakoEX"), 6, typeof(EHProjectileLaunchComponent), "OnLaunchProjectile", 1);
+
+            // The super: once the camera has zoomed in, her hitbox is on from frame 25 to 29 and hits for 2500.
+            states.Hits(states.Clip("Super"), 25, 29, Hit(2500, 4f, 40, 8, EAttackHeight.Mid));
 
             AddCommonStates(states, specials);
         }
@@ -437,7 +441,7 @@ namespace ProjectHolo.Assets
                 states.Event(rise, 29, typeof(EHBaseProjectile), "OnBeginDespawnProjectile");
                 return BuildProjectile<EHBaseProjectile>("InaTentacle", states, Hit(400, 1f, 16, 2, EAttackHeight.Mid), false, (tentacle, hitbox) =>
                 {
-                    tentacle.Set("LaunchSpeed", 0f);
+                    tentacle.Set("LaunchSpeed", 0f).Set("SetDirectionOfOwner", true);
                     hitbox.transform.localPosition = new Vector3(0f, 1f, 0f);
                     hitbox.transform.localScale = new Vector3(1f, 2f, 1f);
                 });
@@ -449,7 +453,8 @@ namespace ProjectHolo.Assets
         {
             Transition[][] specials =
             {
-                Special(states, "SakamataStrike", "DoubleQCF", 2, "OnGreatSakamataStrike"),
+                // The super: the motion with Light and Special pressed together, as for a grab.
+                Special(states, "SakamataStrike", "QCF", 2, "OnGreatSakamataStrike", "Grab"),
                 Special(states, "Trident", "QCF"),
                 Special(states, "DodgeRoll", "QCB"),
             };
