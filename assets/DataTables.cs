@@ -100,7 +100,6 @@ namespace ProjectHolo.Assets
                 collection.OldAIController = Editor.Object("AIController").AddComponent<EHAIController>();
                 collection.DefaultController = Editor.Object("DefaultController").AddComponent<EHBaseController>();
             }
-            collection.Set("AIControllers", Editor.NewArrayOfFieldType(collection, "AIControllers", 0));
             return collection;
         }
     }

@@ -95,7 +95,19 @@ public class EHEffect : ScriptableObject, ISerializable
     }
 }
 
-/** Named in using lines beside the effects; it holds no types yet */
+/** Named in using lines; they hold no types yet */
 namespace VeldeTra.ProjectHolo.Effects
+{
+}
+
+namespace VeldeTra.ProjectHolo.Mods
+{
+}
+
+namespace VeldeTra.ProjectHolo.Core.Input
+{
+}
+
+namespace VeldeTra.ProjectHolo.Interaction
 {
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using VeldeTra.ProjectHolo.Core.Input;
 using VeldeTra.ProjectHolo.UI;
 using UnityEngine;
 using Unity.Netcode;

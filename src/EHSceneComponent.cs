@@ -1,5 +1,6 @@
 using VeldeTra.ProjectHolo;
 using VeldeTra.ProjectHolo.Core;
+using VeldeTra.ProjectHolo.Mods;
 using UnityEngine;
 
 /** Bare Minimum scene component that gets treated as the scene component for our game.

@@ -65,11 +65,6 @@ public partial class HoloGameInput : IDisposable
         asset.Enable();
     }
 
-    public void Disable()
-    {
-        asset.Disable();
-    }
-
     public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
     {
         return asset.FindAction(actionNameOrId, throwIfNotFound);
