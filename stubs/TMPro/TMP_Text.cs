@@ -3,38 +3,15 @@ namespace TMPro
 {
     public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028 }
 
-    public class TMP_FontAsset : UnityEngine.Object
-    {
-    }
-
     public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         public string text { get; set; } = "";
         public float fontSize { get; set; } = 36f;
         public TextAlignmentOptions alignment { get; set; }
-        public TMP_FontAsset font { get; set; }
         public int maxVisibleCharacters { get; set; } = 99999;
-
-        public void SetText(string sourceText)
-        {
-            text = sourceText;
-        }
-
-        public void SetText(string sourceText, float arg0)
-        {
-            text = string.Format(sourceText.Replace("{0}", "{0:0}"), arg0);
-        }
-
-        public void ForceMeshUpdate()
-        {
-        }
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -22,10 +21,5 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler
     {
         void OnPointerUp(PointerEventData eventData);
-    }
-
-    public class EventSystem : Behaviour
-    {
-        public static EventSystem current { get; set; }
     }
 }

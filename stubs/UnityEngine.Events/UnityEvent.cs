@@ -11,7 +11,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public class PersistentCall
@@ -77,8 +76,6 @@ namespace UnityEngine.Events
             return call;
         }
 
-        public int GetPersistentEventCount() => PersistentCalls.Count;
-
         protected void InvokePersistent(params object[] args)
         {
             foreach (PersistentCall call in PersistentCalls.ToArray())
@@ -94,8 +91,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> Listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => Listeners.Add(call);
-        public void RemoveListener(UnityAction call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
 
         public void Invoke()
         {
@@ -113,8 +108,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> Listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => Listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -122,24 +115,6 @@ namespace UnityEngine.Events
             foreach (UnityAction<T0> listener in Listeners.ToArray())
             {
                 listener(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0, T1>> Listeners = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call) => Listeners.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Listeners.Remove(call);
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            InvokePersistent(arg0, arg1);
-            foreach (UnityAction<T0, T1> listener in Listeners.ToArray())
-            {
-                listener(arg0, arg1);
             }
         }
     }

@@ -61,9 +61,6 @@ namespace UnityEngine.InputSystem
 
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
 
-        /** The control that drives the action now, or null. */
-        public InputControl activeControl => m_ActiveControl;
-
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
@@ -426,12 +423,8 @@ namespace UnityEngine.InputSystem
                 m_Phase = phase;
             }
 
-            public InputAction action => m_Action;
-
             /** The control that triggered the callback (for a composite, the part's key); .device is its device. */
             public InputControl control => m_Control;
-
-            public InputActionPhase phase => m_Phase;
 
             public TValue ReadValue<TValue>() where TValue : struct
             {

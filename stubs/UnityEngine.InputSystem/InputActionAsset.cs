@@ -10,16 +10,12 @@ namespace UnityEngine.InputSystem
         [NonSerialized] readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         [NonSerialized] internal InputDevice[] DeviceRestriction;
 
-        public ReadOnlyArray<InputActionMap> actionMaps => m_ActionMaps.ToArray();
-
         /** When set, the actions listen only to these devices (a map's own restriction wins); null: every device. */
         public ReadOnlyArray<InputDevice>? devices
         {
             get { return DeviceRestriction == null ? (ReadOnlyArray<InputDevice>?)null : new ReadOnlyArray<InputDevice>(DeviceRestriction); }
             set { DeviceRestriction = value?.ToArray(); }
         }
-
-        public bool enabled => m_ActionMaps.Exists(m => m.enabled);
 
         /** The action by name ("Move" or "Map/Move"); throws KeyNotFoundException if there is none. */
         public InputAction this[string actionNameOrId]

@@ -18,18 +18,7 @@ namespace UnityEngine.InputSystem
 
         public InputActionAsset asset { get; internal set; }
 
-        public ReadOnlyArray<InputAction> actions => m_Actions.ToArray();
-
         internal InputDevice[] DeviceRestriction;
-
-        /** When set, the map's actions listen only to these devices (null: the asset's restriction, else every device). */
-        public ReadOnlyArray<InputDevice>? devices
-        {
-            get { return DeviceRestriction == null ? (ReadOnlyArray<InputDevice>?)null : new ReadOnlyArray<InputDevice>(DeviceRestriction); }
-            set { DeviceRestriction = value?.ToArray(); }
-        }
-
-        public bool enabled => m_Actions.Exists(a => a.enabled);
 
         public void Enable()
         {

@@ -26,17 +26,11 @@ namespace UnityEngine.InputSystem
         /** A composite's part name ("up", "down", "left", "right"); null for a plain binding. */
         public string name => m_Name;
 
-        /** "<Keyboard>/space", "<Gamepad>/buttonSouth"; for a composite, its kind ("2DVector"). */
-        public string path => m_Path;
-
         public string overridePath
         {
             get { return m_OverridePath; }
             internal set { m_OverridePath = value; }
         }
-
-        /** The name of the action the binding belongs to. */
-        public string action => m_Action;
 
         public bool isComposite => m_IsComposite;
 

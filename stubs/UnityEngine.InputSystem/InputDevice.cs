@@ -160,21 +160,6 @@ namespace UnityEngine.InputSystem
             return true;
         }
 
-        /** Puts every key up. */
-        public void ReleaseAllKeys()
-        {
-            foreach (KeyControl control in Keys.Values)
-            {
-                control.Value = 0f;
-            }
-        }
-
-        /** Whether a key is down now, as player/ last set it. */
-        public bool IsKeyDown(Key key)
-        {
-            return Keys.TryGetValue(key, out KeyControl control) && control.Value >= 0.5f;
-        }
-
         /** Reads a key by its control name ("upArrow", "1") or its Key name ("UpArrow", "Digit1"), case ignored. */
         public static bool TryParseKey(string keyName, out Key key)
         {
@@ -315,22 +300,6 @@ namespace UnityEngine.InputSystem
                 return true;
             }
             return false;
-        }
-
-        /** Lets every button go and centres the sticks. */
-        public void ReleaseAll()
-        {
-            foreach (InputControl control in AllControls())
-            {
-                if (control is ButtonControl button)
-                {
-                    button.Value = 0f;
-                }
-                else if (control is StickControl stick)
-                {
-                    stick.Value = Vector2.zero;
-                }
-            }
         }
     }
 }

@@ -65,37 +65,6 @@ namespace UnityEngine.InputSystem
             return device;
         }
 
-        /** Unplugs a device and raises onDeviceChange with Removed. */
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (device == null || !Devices.Remove(device))
-            {
-                return;
-            }
-            device.added = false;
-            if (Keyboard.current == device)
-            {
-                Keyboard.current = LastOf<Keyboard>();
-            }
-            if (Gamepad.current == device)
-            {
-                Gamepad.current = LastOf<Gamepad>();
-            }
-            onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-        }
-
-        static T LastOf<T>() where T : InputDevice
-        {
-            for (int i = Devices.Count - 1; i >= 0; i--)
-            {
-                if (Devices[i] is T found)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
         /**
          * One input frame (Engine.RunFrame runs it before the scripts' updates):
          * rebinding operations see the controls pressed since the last update, then every enabled action samples its bound

@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
@@ -31,21 +30,6 @@ namespace UnityEngine.SceneManagement
         public static bool IsRegistered(string sceneName)
         {
             return sceneName != null && Builders.ContainsKey(sceneName);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return ActiveScene;
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Queue(sceneName, mode);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (uGUI): plain value holders (sprite, color, fillAmount, text, value, onClick); nothing is drawn.
+// Stand-in for UnityEngine.UI (uGUI): plain value holders (sprite, color, fillAmount, text, value); nothing is drawn.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -10,10 +10,6 @@ namespace UnityEngine.UI
         public Material material { get; set; }
         public virtual Material materialForRendering => material ?? new Material();
         public RectTransform rectTransform => transform as RectTransform;
-
-        public void SetAllDirty()
-        {
-        }
     }
 
     public class MaskableGraphic : Graphic
@@ -27,16 +23,6 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
         public Type type { get; set; }
-        public bool preserveAspect { get; set; }
-
-        public void SetNativeSize()
-        {
-        }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -48,16 +34,6 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable { get; set; } = true;
-    }
-
-    public class Button : Selectable
-    {
-        [System.Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
@@ -87,27 +63,13 @@ namespace UnityEngine.UI
                 }
             }
         }
-
-        public float normalizedValue => maxValue == minValue ? 0f : (Value - minValue) / (maxValue - minValue);
-
-        public void SetValueWithoutNotify(float input)
-        {
-            Value = Mathf.Clamp(input, minValue, maxValue);
-        }
-    }
-
-    public class Toggle : Selectable
-    {
-        public bool isOn { get; set; }
     }
 
     public class ScrollRect : Behaviour
     {
         public RectTransform content { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1f;
-        public float horizontalNormalizedPosition { get; set; }
         public float scrollSensitivity { get; set; } = 1f;
-        public Vector2 normalizedPosition { get; set; }
     }
 
     public abstract class LayoutGroup : Behaviour
@@ -117,14 +79,9 @@ namespace UnityEngine.UI
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing { get; set; }
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 
@@ -135,16 +92,5 @@ namespace UnityEngine.UI
         public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
         public float matchWidthOrHeight { get; set; }
-    }
-
-    public class Mask : Behaviour
-    {
-    }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-        }
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public class AudioSource : Behaviour
@@ -12,11 +11,8 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
-        public float time { get; set; }
 
         public void Play()
         {
@@ -28,33 +24,10 @@ namespace UnityEngine
             Play();
         }
 
-        public void PlayDelayed(float delay)
-        {
-            Play();
-        }
-
-        public void PlayOneShot(AudioClip oneShot)
-        {
-        }
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale)
-        {
-        }
-
         public void Stop()
         {
             isPlaying = false;
         }
-
-        public void Pause()
-        {
-            isPlaying = false;
-        }
-    }
-
-    public static class AudioSettings
-    {
-        public static double dspTime => Time.unscaledTime;
     }
 }
 

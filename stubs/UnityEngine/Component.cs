@@ -17,22 +17,14 @@ namespace UnityEngine
 
         public GameObject gameObject => Owner;
         public Transform transform => Owner.transform;
-        public string tag
-        {
-            get { return Owner.tag; }
-            set { Owner.tag = value; }
-        }
 
         public T GetComponent<T>() => Owner.GetComponent<T>();
         public Component GetComponent(Type type) => Owner.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => Owner.TryGetComponent(out component);
-        public T[] GetComponents<T>() => Owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => Owner.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => Owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => Owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => Owner.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>() => Owner.GetComponentsInParent<T>();
         public bool CompareTag(string tagName) => Owner.CompareTag(tagName);
     }
 
@@ -84,8 +76,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> Coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             Coroutine coroutine = new Coroutine(this, routine);
@@ -116,22 +106,6 @@ namespace UnityEngine
             }
             Coroutines.Clear();
         }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.SendMessage(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class YieldInstruction
@@ -158,14 +132,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => Time.realtimeSinceStartup < EndTime;
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -205,7 +171,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 

@@ -18,7 +18,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
         public GameObject() : this("New Game Object")
         {
@@ -126,12 +125,6 @@ namespace UnityEngine
             return Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c);
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return Components.Where(c => c).OfType<T>().ToArray();
@@ -175,29 +168,9 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> found = new List<T>();
-            for (Transform t = transform; t != null; t = t.ParentTransform)
-            {
-                found.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
-        }
-
         public bool CompareTag(string tagName)
         {
             return tag == tagName;
-        }
-
-        public static GameObject Find(string name)
-        {
-            return Engine.SceneObjects.FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);
-        }
-
-        public static GameObject FindWithTag(string tagName)
-        {
-            return Engine.SceneObjects.FirstOrDefault(g => g && g.activeInHierarchy && g.tag == tagName);
         }
     }
 }

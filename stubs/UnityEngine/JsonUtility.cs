@@ -30,12 +30,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            using JsonDocument doc = Parse(json, default);
-            Fill(objectToOverwrite, doc.RootElement);
-        }
-
         /** Unity reports bad JSON as an ArgumentException. */
         static JsonDocument Parse(string json, JsonDocumentOptions options)
         {

@@ -28,9 +28,6 @@ namespace UnityEngine.Device
 {
     public static class Screen
     {
-        public static int width => UnityEngine.Screen.width;
-        public static int height => UnityEngine.Screen.height;
-        public static Resolution currentResolution => UnityEngine.Screen.currentResolution;
     }
 }
 

@@ -20,8 +20,6 @@ namespace UnityEngine
             set { ObjectName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID()
         {
             return InstanceId;
@@ -77,14 +75,6 @@ namespace UnityEngine
             if (obj)
             {
                 Engine.QueueDestroy(obj);
-            }
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-            {
-                Engine.DestroyNow(obj);
             }
         }
 

@@ -28,17 +28,8 @@ namespace UnityEngine
             set { SharedMaterial = value; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return SharedMaterial; }
-            set { SharedMaterial = value; }
-        }
-
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-        public bool isVisible => Enabled && gameObject.activeInHierarchy;
     }
 
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
@@ -48,9 +39,7 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
-        public SpriteDrawMode drawMode { get; set; }
     }
 
     public class TrailRenderer : Renderer
@@ -117,15 +106,7 @@ namespace UnityEngine
     /** Art is a blank placeholder: a name and a size. */
     public class Sprite : Object
     {
-        public Texture2D texture { get; set; }
-        public Rect rect { get; set; }
-        public Vector2 pivot { get; set; }
         public float pixelsPerUnit { get; set; } = 100f;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
     }
 
     public class Shader : Object
@@ -140,11 +121,6 @@ namespace UnityEngine
                 Ids[name] = id;
             }
             return id;
-        }
-
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
         }
     }
 
@@ -170,22 +146,12 @@ namespace UnityEngine
             name = source.name;
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int id, Color value) => Colors[id] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int id) => Colors.TryGetValue(id, out Color c) ? c : Color.white;
         public void SetTexture(string name, Texture value) => Textures[Shader.PropertyToID(name)] = value;
         public void SetTexture(int id, Texture value) => Textures[id] = value;
-        public Texture GetTexture(string name) => Textures.TryGetValue(Shader.PropertyToID(name), out Texture t) ? t : null;
-        public void SetFloat(string name, float value) => Floats[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int id, float value) => Floats[id] = value;
-        public float GetFloat(string name) => Floats.TryGetValue(Shader.PropertyToID(name), out float f) ? f : 0f;
         public void SetInt(string name, int value) => Floats[Shader.PropertyToID(name)] = value;
     }
 
@@ -197,8 +163,6 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float fieldOfView { get; set; } = 60f;
         public Color backgroundColor { get; set; }
-        public float aspect => 16f / 9f;
-        public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         /** The first enabled camera tagged MainCamera. */
@@ -216,10 +180,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
-        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToViewportPoint(Vector3 position) => position;
     }
 
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
@@ -230,7 +190,6 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public bool overrideSorting { get; set; }
         public float planeDistance { get; set; } = 100f;
     }
 
@@ -255,27 +214,16 @@ namespace UnityEngine
         }
 
         public string text => Text;
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(Text);
     }
 
     public struct LayerMask
     {
         static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "Character1", "Character2", "GameFX" };
 
-        public int value { get; set; }
-
         public static int NameToLayer(string layerName)
         {
             return Array.IndexOf(Names, layerName);
         }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < Names.Length ? Names[layer] : "";
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 
     /** The layer collision matrix: every pair collides unless the project set it to ignore. */
@@ -287,43 +235,11 @@ namespace UnityEngine
         {
             return Ignored.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
         }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            (int, int) key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
-            if (ignore)
-            {
-                Ignored.Add(key);
-            }
-            else
-            {
-                Ignored.Remove(key);
-            }
-        }
-    }
-
-    public static class Gizmos
-    {
-        public static Color color { get; set; }
-        public static void DrawLine(Vector3 from, Vector3 to)
-        {
-        }
-        public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-        public static void DrawCube(Vector3 center, Vector3 size)
-        {
-        }
-        public static void DrawSphere(Vector3 center, float radius)
-        {
-        }
     }
 
     [Serializable]
     public class RectOffset
     {
-        public int left;
-        public int right;
         public int top;
         public int bottom;
     }
@@ -331,7 +247,6 @@ namespace UnityEngine
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

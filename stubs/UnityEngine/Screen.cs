@@ -33,7 +33,6 @@ namespace UnityEngine
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static Resolution currentResolution => Current;
         public static DisplayInfo mainWindowDisplayInfo { get; private set; } = Layout[0];
-        public static float dpi => 96f;
 
         public static Resolution[] resolutions => new[]
         {
@@ -91,10 +90,6 @@ namespace UnityEngine
         }
 
         public Vector3 center => (Min + Max) / 2f;
-        public Vector3 size => Max - Min;
-        public Vector3 extents => size / 2f;
-        public Vector3 min => Min;
-        public Vector3 max => Max;
 
         public void Encapsulate(Vector3 point)
         {
@@ -106,12 +101,5 @@ namespace UnityEngine
     public class Display
     {
         public static Display[] displays { get; } = { new Display() };
-        public static Display main => displays[0];
-        public int systemWidth => 1920;
-        public int systemHeight => 1080;
-
-        public void Activate()
-        {
-        }
     }
 }

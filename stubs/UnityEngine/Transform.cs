@@ -61,47 +61,9 @@ namespace UnityEngine
             return Children.ToArray().GetEnumerator();
         }
 
-        public int GetSiblingIndex()
-        {
-            return ParentTransform == null ? 0 : ParentTransform.Children.IndexOf(this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (ParentTransform == null)
-            {
-                return;
-            }
-            List<Transform> siblings = ParentTransform.Children;
-            siblings.Remove(this);
-            siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
         public Transform Find(string childName)
         {
             return Children.Find(c => c.gameObject.name == childName);
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.ParentTransform)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public void SetParent(Transform newParent)
@@ -176,20 +138,11 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
             set { rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
         }
-
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -201,16 +154,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (point - position);
             Vector3 scale = lossyScale;
             return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position += translation;
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            localRotation = localRotation * Quaternion.Euler(x, y, z);
         }
     }
 
