@@ -44,11 +44,8 @@ namespace Unity.Netcode
         public NetworkVariable(T value = default, NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
         {
             InternalValue = value;
-            ReadPerm = readPerm;
             WritePerm = writePerm;
         }
-
-        public NetworkVariableReadPermission ReadPerm { get; }
 
         public NetworkVariableWritePermission WritePerm { get; }
 

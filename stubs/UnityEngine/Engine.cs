@@ -202,11 +202,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void SendMessage(Object target, string method)
-        {
-            Send(target, method);
-        }
-
         internal static void Wake(Component component)
         {
             if (component is Behaviour b && !b.IsDestroyed)
