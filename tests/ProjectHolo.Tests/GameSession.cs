@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ProjectHolo.Player;
 using UnityEngine;
@@ -9,7 +10,8 @@ using Xunit;
 /** The game started as player/ starts it, with its own data folder; the tests type commands into it. */
 public sealed class GameSession : IDisposable
 {
-    public readonly string DataDir = Path.Combine(Path.GetTempPath(), "holo-test-" + Guid.NewGuid().ToString("N"));
+    static readonly List<string> TempDirs = new List<string>();
+    public readonly string DataDir = TempDir("data");
     readonly StringWriter Output = new StringWriter();
     readonly GameRunner Runner;
 
@@ -20,6 +22,20 @@ public sealed class GameSession : IDisposable
         Runner = new GameRunner(Output);
         Runner.Start();
         Runner.Wait(10);
+    }
+
+    /** A new folder name under the temp folder; the folders are deleted when the test run ends. */
+    public static string TempDir(string name)
+    {
+        lock (TempDirs)
+        {
+            if (TempDirs.Count == 0)
+            {
+                AppDomain.CurrentDomain.ProcessExit += (sender, args) => TempDirs.ForEach(dir => { if (Directory.Exists(dir)) Directory.Delete(dir, true); });
+            }
+            TempDirs.Add(Path.Combine(Path.GetTempPath(), "holo-test-" + name + "-" + Guid.NewGuid().ToString("N")));
+            return TempDirs[TempDirs.Count - 1];
+        }
     }
 
     /** Runs the commands, one per line, and returns what the screen shows afterwards. */

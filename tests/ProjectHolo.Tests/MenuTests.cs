@@ -57,7 +57,7 @@ public class MenuTests
     [Fact]
     public void CutShortSaveFileIsRewrittenAndReadBackSilently()
     {
-        string dataDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "holo-test-" + Guid.NewGuid().ToString("N"))).FullName;
+        string dataDir = Directory.CreateDirectory(GameSession.TempDir("data")).FullName;
         string save = Path.Combine(dataDir, "ProjectHoloSave.dat");
         File.WriteAllText(save, "{\"CharacterSelection\":");
         List<string> logs = new List<string>();
@@ -79,7 +79,6 @@ public class MenuTests
         finally
         {
             Debug.LogWritten -= log;
-            Directory.Delete(dataDir, true);
         }
     }
 

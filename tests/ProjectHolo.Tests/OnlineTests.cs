@@ -88,11 +88,6 @@ public class OnlineTests
         }
     }
 
-    static string TempDir(string name)
-    {
-        return Path.Combine(Path.GetTempPath(), "holo-test-" + name + "-" + Guid.NewGuid().ToString("N"));
-    }
-
     static string[] Lobbies(string servicesDir)
     {
         string folder = Path.Combine(servicesDir, "lobbies");
@@ -102,7 +97,7 @@ public class OnlineTests
     [Fact]
     public void OpeningOnlinePlaySignsInWhileTheNoticeShows()
     {
-        using OnlinePlayer player = new OnlinePlayer(TempDir("services"), TempDir("p1"));
+        using OnlinePlayer player = new OnlinePlayer(GameSession.TempDir("services"), GameSession.TempDir("p1"));
         string signingIn = player.Type(ToOnline);
         Assert.Contains("Message: Signing in...", signingIn);
         Assert.Contains("Title: Online\nselected Quick", signingIn);
@@ -115,8 +110,8 @@ public class OnlineTests
     [Fact]
     public void TheOnlineCharacterColourAndControlsAreKeptInTheSettings()
     {
-        string services = TempDir("services");
-        string data = TempDir("p1");
+        string services = GameSession.TempDir("services");
+        string data = GameSession.TempDir("p1");
         using (OnlinePlayer player = new OnlinePlayer(services, data))
         {
             player.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\nwait 2");
@@ -144,8 +139,8 @@ public class OnlineTests
     [Fact]
     public void QuickMatchWithNoLobbyOpenHostsOneAndBackingOutDeletesIt()
     {
-        string services = TempDir("services");
-        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
+        string services = GameSession.TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, GameSession.TempDir("p1"));
         host.Type(ToOnline + "\nwait 5");
 
         string searching = host.Type("press enter\nwait 1");
@@ -169,9 +164,9 @@ public class OnlineTests
     [Fact]
     public async Task QuickMatchOnTheSecondPlayerJoinsTheLobbyAndBothStartTheMatchOnItsStage()
     {
-        string services = TempDir("services");
-        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
-        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        string services = GameSession.TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, GameSession.TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, GameSession.TempDir("p2"));
         Assert.Contains("Waiting for an opponent...", host.Type(ToOnline + "\nwait 5\npress enter\nwait 10"));
         Assert.Contains("Value: Ina", client.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\npress rightArrow"));
         client.Type("press backspace\npress upArrow");
@@ -232,9 +227,9 @@ public class OnlineTests
     [Fact]
     public async Task InTheMatchEachPlayersKeysMoveTheirOwnCharacterAndThreeRoundsGoTheSameInBothGamesThenTheWinIsCounted()
     {
-        string services = TempDir("services");
-        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
-        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        string services = GameSession.TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, GameSession.TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, GameSession.TempDir("p2"));
         host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
         client.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\npress rightArrow\npress backspace\npress upArrow");
         (string Host, string Client) started = await Both(host, "wait 900", client, "press enter\nwait 900");
@@ -281,9 +276,9 @@ public class OnlineTests
     [Fact]
     public async Task ThePauseKeyInAnOnlineMatchLeavesItRunningOnBothGames()
     {
-        string services = TempDir("services");
-        using OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
-        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        string services = GameSession.TempDir("services");
+        using OnlinePlayer host = new OnlinePlayer(services, GameSession.TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, GameSession.TempDir("p2"));
         host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
         client.Type(ToOnline + "\nwait 5");
         await Both(host, "wait 900", client, "press enter\nwait 900");
@@ -299,9 +294,9 @@ public class OnlineTests
     [Fact]
     public async Task WhenOnePlayerQuitsTheGameMidMatchTheOtherIsToldAndGoesBackToTheOnlineMenu()
     {
-        string services = TempDir("services");
-        OnlinePlayer host = new OnlinePlayer(services, TempDir("p1"));
-        using OnlinePlayer client = new OnlinePlayer(services, TempDir("p2"));
+        string services = GameSession.TempDir("services");
+        OnlinePlayer host = new OnlinePlayer(services, GameSession.TempDir("p1"));
+        using OnlinePlayer client = new OnlinePlayer(services, GameSession.TempDir("p2"));
         host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
         client.Type(ToOnline + "\nwait 5");
         await Both(host, "wait 900", client, "press enter\nwait 900");
