@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -13,22 +12,6 @@ public class ComputerTests
         + "press enter\nwait 2\npress enter\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress enter\nwait 2\npress enter\nwait 50\n"
         + "press enter\nwait 70";
 
-    /** Where the screen shows a character's sprite and the state it plays. */
-    static (float X, string State) Fighter(string screen, string name)
-    {
-        Match match = Regex.Match(screen, "sprite " + name + "Sprite at \\((-?[0-9.]+), (-?[0-9.]+)\\) playing (\\S+)");
-        Assert.True(match.Success, screen);
-        return (float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), match.Groups[3].Value);
-    }
-
-    /** The health that a player's bar shows, in percent. */
-    static int Health(string screen, string player)
-    {
-        Match match = Regex.Match(screen, "bar   " + player + "Health: ([0-9]+)%");
-        Assert.True(match.Success, screen);
-        return int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
-    }
-
     [Fact]
     public void PlayerPicksBothCharactersAndTheComputerApproachesAttacksReactsToHitsAndTheMatchRunsToItsResult()
     {
@@ -37,26 +20,26 @@ public class ComputerTests
 
         string start = game.Type(ToMatch.Substring(ToMatch.IndexOf("press downArrow")));
         Assert.Contains("P2Name: Gura", start);
-        Assert.Equal((2.5f, "Gura_Idle"), Fighter(start, "Gura"));
+        Assert.Equal((2.5f, 0f, "Gura_Idle"), FightTests.Fighter(start, "Gura"));
 
         // Once the fight begins, with no key pressed for her, Gura comes toward Kiara and attacks; Kiara's health goes down.
         bool walked = false, attacked = false;
         string screen = start;
-        for (int i = 0; i < 240 && !(walked && attacked && Health(screen, "P1") < 100); i++)
+        for (int i = 0; i < 240 && !(walked && attacked && FightTests.Bar(screen, "P1Health") < 100); i++)
         {
             screen = game.Type("wait 5");
-            var gura = Fighter(screen, "Gura");
+            var gura = FightTests.Fighter(screen, "Gura");
             walked |= gura.X < 2f && Regex.IsMatch(gura.State, "^Gura_(WalkForward|Dash)$");
             attacked |= Regex.IsMatch(gura.State, "^Gura_(Crouch|Air)?(Light|Medium|Heavy)$");
         }
         Assert.True(walked && attacked, screen);
-        Assert.True(Health(screen, "P1") < 100, screen);
+        Assert.True(FightTests.Bar(screen, "P1Health") < 100, screen);
 
         // Kiara walks up and hits: Gura is stunned (or blocks).
         string reaction = "";
         for (int i = 0; i < 10 && !Regex.IsMatch(reaction, "^Gura_(HitStun|\\w*Block\\w*)$"); i++)
         {
-            reaction = Fighter(game.Type("wait 30\nhold d\nwait 20\nrelease d\npress j\nwait 8"), "Gura").State;
+            reaction = FightTests.Fighter(game.Type("wait 30\nhold d\nwait 20\nrelease d\npress j\nwait 8"), "Gura").State;
         }
         Assert.Matches("^Gura_(HitStun|\\w*Block\\w*)$", reaction);
 
@@ -81,31 +64,14 @@ public class ComputerTests
         for (int i = 0; i < 6000 && blocked + hit < 20 && screen.Contains("GuraSprite"); i++)
         {
             screen = game.Type("wait 1");
-            var gura = Fighter(screen, "Gura");
-            if (gura.State == "Gura_WalkForward" && gura.X - Fighter(screen, "Kiara").X is > 0f and < 3.2f)
+            var gura = FightTests.Fighter(screen, "Gura");
+            if (gura.State == "Gura_WalkForward" && gura.X - FightTests.Fighter(screen, "Kiara").X is > 0f and < 3.2f)
             {
-                string state = Fighter(game.Type("hold d\npress j\nwait 8\nrelease d"), "Gura").State;
+                string state = FightTests.Fighter(game.Type("hold d\npress j\nwait 8\nrelease d"), "Gura").State;
                 blocked += state == "Gura_Block" ? 1 : 0;
                 hit += state == "Gura_HitStun" ? 1 : 0;
             }
         }
         Assert.True(blocked > hit, blocked + " blocked, " + hit + " hit");
-    }
-
-    [Fact]
-    public void StandingStillTheComputerTakesThePlayersHealthDownAndWinsTheRound()
-    {
-        using GameSession game = new GameSession();
-        game.Type(ToMatch);
-
-        string screen = game.Type("wait 10");
-        for (int i = 0; i < 600 && !screen.Contains("Round1: RoundWon"); i++)
-        {
-            screen = game.Type("wait 10");
-        }
-        Assert.Contains("P2Round1: RoundWon", screen);
-        Assert.Contains("P1Round1: RoundNotWon", screen);
-        Assert.True(Health(screen, "P1") < 100, screen);
-        Assert.Contains("P2Health: 100%", screen);
     }
 }

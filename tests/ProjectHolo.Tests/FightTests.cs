@@ -214,7 +214,7 @@ public class FightTests
     }
 
     /** What a bar on the screen shows, in percent. */
-    static int Bar(string screen, string name)
+    internal static int Bar(string screen, string name)
     {
         Match match = Regex.Match(screen, "bar   " + name + ": ([0-9]+)%");
         Assert.True(match.Success, screen);

@@ -161,43 +161,6 @@ public class OnlineTests
         Assert.NotEqual(first[0], second[0]);
     }
 
-    [Fact]
-    public async Task QuickMatchOnTheSecondPlayerJoinsTheLobbyAndBothStartTheMatchOnItsStage()
-    {
-        string services = GameSession.TempDir("services");
-        using OnlinePlayer host = new OnlinePlayer(services, GameSession.TempDir("p1"));
-        using OnlinePlayer client = new OnlinePlayer(services, GameSession.TempDir("p2"));
-        Assert.Contains("Waiting for an opponent...", host.Type(ToOnline + "\nwait 5\npress enter\nwait 10"));
-        Assert.Contains("Value: Ina", client.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\npress rightArrow"));
-        client.Type("press backspace\npress upArrow");
-
-        // Both run their frames at once from here: the host's waits let the client connect.
-        Task<string> hostLoaded = Task.Run(() => host.Type("wait 300"));
-        string clientLoaded = client.Type("press enter\nwait 300");
-        string hostScreen = await hostLoaded;
-        foreach (string screen in new[] { hostScreen, clientLoaded })
-        {
-            Assert.Contains("P1Name: Gura", screen);
-            Assert.Contains("P2Name: Ina", screen);
-            Assert.Contains("sprite GuraSprite at (-2.50, 0.00) playing Gura_Idle", screen);
-            Assert.Contains("sprite InaSprite at (2.50, 0.00) playing Ina_Idle", screen);
-        }
-        string stage = Regex.Match(clientLoaded, @"sprite (\w+) at \(0\.00, 0\.00\)\n").Value;
-        Assert.NotEqual("", stage);
-        Assert.Contains(stage, hostScreen);
-        // The host's lobby learnt that the second player joined, and locked itself.
-        Assert.Contains("\"IsLocked\":true", File.ReadAllText(Assert.Single(Lobbies(services))));
-
-        // The hand-shake done, the match's clock runs on both.
-        Task<string> hostStarted = Task.Run(() => host.Type("wait 500"));
-        string clientStarted = client.Type("wait 500");
-        foreach (string screen in new[] { await hostStarted, clientStarted })
-        {
-            int timer = int.Parse(Regex.Match(screen, @"Timer: (\d+)").Groups[1].Value);
-            Assert.InRange(timer, 90, 98);
-        }
-    }
-
     /** Runs both players' commands at the same time (a player stalls while the other one does not run its frames). */
     static async Task<(string Host, string Client)> Both(OnlinePlayer host, string hostCommands, OnlinePlayer client, string clientCommands)
     {
@@ -233,8 +196,14 @@ public class OnlineTests
         host.Type(ToOnline + "\nwait 5\npress enter\nwait 10");
         client.Type(ToOnline + "\nwait 5\npress downArrow\npress enter\npress rightArrow\npress backspace\npress upArrow");
         (string Host, string Client) started = await Both(host, "wait 900", client, "press enter\nwait 900");
+        // Both show both players' online characters (player 1 is the host's) on the lobby's stage.
+        Assert.Contains("P1Name: Gura", started.Client);
+        Assert.Contains("P2Name: Ina", started.Host);
         Assert.Contains("sprite GuraSprite at (-2.50, 0.00) playing Gura_Idle", started.Host);
         Assert.Contains("sprite InaSprite at (2.50, 0.00) playing Ina_Idle", started.Client);
+        string stage = Regex.Match(started.Client, @"sprite (\w+) at \(0\.00, 0\.00\)\n").Value;
+        Assert.NotEqual("", stage);
+        Assert.Contains(stage, started.Host);
 
         // Player 1 walks forward on the host's keyboard, player 2 on the client's; then both stand.
         (string Host, string Client) walked = await Both(host, "hold d\nwait 40\nrelease d\nwait 100", client, "wait 10\nhold a\nwait 30\nrelease a\nwait 100");
