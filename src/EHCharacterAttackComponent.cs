@@ -101,6 +101,9 @@ public class EHCharacterAttackComponent : EHAttackComponent
     public override bool ApplyDamageToOpponent(EHDamageableComponent DamageComponent, ref FHitData CharacterHitData, out bool WasHitIgnored)
     {
         
+        //Do some combo damage calculation here
+        var damageScale = CachedCharacter.CharacterController.PlayerState.GetComboHitScale();
+        CharacterHitData.Damage = (int)(damageScale * CharacterHitData.Damage);
         var willDie = base.ApplyDamageToOpponent(DamageComponent, ref CharacterHitData, out WasHitIgnored);
         CharacterAnimator.SetTrigger(AnimHitConfirm, CharacterHitData.HitFreezeFrames + 5);
 

@@ -57,13 +57,13 @@ public class ComputerTests
     public void WalkingInTheComputerBlocksMostOfThePlayersHits()
     {
         using GameSession game = new GameSession();
-        string screen = game.Type(ToMatch);
+        string screen = game.Type(ToMatch + "\nwait 1");
 
-        // Each time Gura walks in on Kiara, Kiara walks in too with a Light: Gura holds back and blocks most of them.
+        // Each time Gura walks in on Kiara, Kiara walks in too with a Light: Gura holds back and blocks most of them, until
+        // the match is over.
         int blocked = 0, hit = 0;
-        for (int i = 0; i < 6000 && blocked + hit < 20 && screen.Contains("GuraSprite"); i++)
+        for (int i = 0; i < 6000 && blocked + hit < 20 && screen.Contains("GuraSprite"); i++, screen = game.Type("wait 1"))
         {
-            screen = game.Type("wait 1");
             var gura = FightTests.Fighter(screen, "Gura");
             if (gura.State == "Gura_WalkForward" && gura.X - FightTests.Fighter(screen, "Kiara").X is > 0f and < 3.2f)
             {

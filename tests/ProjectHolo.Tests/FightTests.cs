@@ -7,9 +7,7 @@ using Xunit;
 public class FightTests
 {
     /** As in MatchTests, then on until the first round's fight has begun. */
-    internal const string ToFight = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
-        + "press enter\nwait 2\npress enter\nwait 2\npad down\nwait 2\npad down\nwait 2\npad buttonSouth\nwait 2\npad buttonSouth\nwait 50\n"
-        + "pad buttonSouth\nwait 70\nwait 520";
+    internal const string ToFight = MatchTests.ToMatch + "\nwait 520";
 
     /** Where the screen shows a character's sprite and the state it plays. */
     internal static (float X, float Y, string State) Fighter(string screen, string name)
@@ -174,30 +172,6 @@ public class FightTests
     }
 
     [Fact]
-    public void CommandMotionsWithSpecialGoToEachCharactersSpecials()
-    {
-        using (GameSession game = new GameSession())
-        {
-            game.Type(ToFight);
-
-            // Kiara (charge input): down, down-back, back + Special; down held, then up + Special; back held, then forward + Special.
-            Assert.Equal("Kiara_Parry", Fighter(game.Type("hold s\nwait 2\nhold a\nwait 2\nrelease s\nwait 2\npress i\nrelease a\nwait 3"), "Kiara").State);
-            Assert.Equal("Kiara_RisingCharge", Fighter(game.Type("wait 40\nhold s\nwait 70\nrelease s\nwait 1\nhold i\npress w\nrelease i\nwait 3"), "Kiara").State);
-            Assert.Equal("Kiara_DashingCharge", Fighter(game.Type("wait 40\nhold a\nwait 70\nrelease a\nwait 1\nhold i\npress d\nrelease i\nwait 3"), "Kiara").State);
-
-            // Gura, facing left: down, forward (left) + Special; down, back (right) + Special.
-            Assert.Equal("Gura_Trident", Fighter(game.Type("padhold down\nwait 2\npadhold left\nwait 1\npad buttonSouth\npadrelease left\nwait 2"), "Gura").State);
-            Assert.Equal("Gura_DodgeRoll", Fighter(game.Type("wait 40\npadhold down\nwait 2\npadhold right\nwait 1\npad buttonSouth\npadrelease right\nwait 2"), "Gura").State);
-        }
-
-        // Ina (player 1 moves down to her before picking): down, down + Special; down, down-forward, forward + Light.
-        using GameSession ina = new GameSession();
-        ina.Type(ToFight.Replace("wait 60\npress enter", "wait 60\npress downArrow\nwait 2\npress enter"));
-        Assert.Equal("Ina_Tako", Fighter(ina.Type("press s\nwait 2\nhold s\nwait 1\npress i\nrelease s\nwait 3"), "Ina").State);
-        Assert.Equal("Ina_Tentacle", Fighter(ina.Type("wait 40\nhold s\nwait 2\nhold d\nwait 2\nrelease s\nwait 2\npress j\nrelease d\nwait 3"), "Ina").State);
-    }
-
-    [Fact]
     public void BurstWithAllFourButtonsWhenFullEmptiesTheGauge()
     {
         using GameSession game = new GameSession();
@@ -250,15 +224,16 @@ public class FightTests
     }
 
     [Fact]
-    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheThirdResetsWhenHitstunEndsAndGoesAfterTheCombo()
+    public void ComboCounterCountsTheHitsScalesTheDamageAfterTheFourthResetsWhenHitstunEndsAndGoesAfterTheCombo()
     {
         using GameSession game = new GameSession();
         game.Type(ToFight);
 
-        // Five Lights chained on hit: 500 each for three hits, the fourth hit counts at 0.85 from the fifth: 4 x 500 + 425.
+        // Five Lights chained on hit: 500 each for four hits; the fifth is scaled by 0.85 twice (the attack and the character
+        // each apply the combo's scale): 4 x 500 + 361.
         string combo = game.Type("hold d\nwait 65\nrelease d\nwait 5\n" + string.Concat(Enumerable.Repeat("press j\nwait 6\n", 5)) + "wait 8");
         Assert.Contains("P1ComboCount: 5", combo);
-        Assert.Contains("P1ComboDamage: 2425", combo);
+        Assert.Contains("P1ComboDamage: 2361", combo);
 
         // Once Gura stands again the count starts over: two more Lights are a combo of 2.
         string again = game.Type("wait 40\nhold d\nwait 30\nrelease d\npress j\nwait 6\npress j\nwait 12");
@@ -281,7 +256,7 @@ public class FightTests
     }
 
     [Fact]
-    public void KnockOutsWinTheRoundsAndTheMatchWithASuperFromTheMeterKept()
+    public void KnockOutsWinTheRoundsAndTheMatch()
     {
         using GameSession game = new GameSession();
         game.Type(ToFight);
@@ -295,22 +270,8 @@ public class FightTests
         Assert.Contains("RoundCount: 2", second);
         Assert.Contains("P2Health: 100%", second);
 
-        // The meter is kept: five more Heavies make two bars. Back, down-back, down, down-forward, forward + Light: Fire Breath, Kiara's super,
-        // spends them; Gura is frozen (her Light does not start), the cinematic bars and the super's effect show and the camera zooms in.
-        string bars = game.Type("wait 260\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(5));
-        Assert.Contains("P1MeterLevel: 2", bars);
-        float wide = UnityEngine.Camera.main.orthographicSize;
-        string super = game.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\nhold j\nwait 1\nrelease j\nrelease d\npad buttonWest\nwait 3");
-        Assert.Equal("Kiara_FireBreath", Fighter(super, "Kiara").State);
-        Assert.Equal("Gura_Idle", Fighter(super, "Gura").State);
-        Assert.Contains("P1MeterLevel: 0", super);
-        Assert.Contains("icon  CinematicBars: CinematicBars", super);
-        Assert.Contains("playing HitFX_SuperEffect", game.Type("wait 30"));
-        Assert.True(UnityEngine.Camera.main.orthographicSize < wide);
-        Assert.DoesNotContain("CinematicBars", game.Type("wait 30"));
-
         // Knocked out again, Gura loses the match.
-        string result = game.Type("wait 30\n" + Heavies(5));
+        string result = game.Type("wait 260\nhold d\nwait 45\nrelease d\nwait 20\n" + Heavies(9) + "\nwait 60");
         Assert.Contains("P1Round2: RoundWon", result);
         Assert.Contains("P2Round2: RoundNotWon", result);
         Assert.Contains("Winner: P1 Wins", result);

@@ -5,7 +5,7 @@ public class MatchTests
 {
     /** Local versus: player 1 takes the keyboard's side and picks Kiara, player 2 the gamepad's and picks Gura (the grid's
      * third), both with their first colour; the first stage, Atlantis. The match's pre-game has begun. */
-    const string ToMatch = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
+    internal const string ToMatch = "plug gamepad\npress enter\nwait 90\npress enter\nwait 5\npress leftArrow\npad right\npress enter\nwait 60\n"
         + "press enter\nwait 2\npress enter\nwait 2\npad down\nwait 2\npad down\nwait 2\npad buttonSouth\nwait 2\npad buttonSouth\nwait 50\n"
         + "pad buttonSouth\nwait 70";
 

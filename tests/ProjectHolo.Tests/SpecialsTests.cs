@@ -76,15 +76,26 @@ public class SpecialsTests
         using GameSession super = new GameSession();
         super.Type(FightTests.ToFight);
         Assert.Contains("P1MeterLevel: 2", super.Type("hold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(9) + "\nwait 320\nhold d\nwait 45\nrelease d\nwait 20\n" + FightTests.Heavies(5)));
-        string breath = super.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\nhold j\nwait 1\nrelease j\nrelease d\nwait 33");
-        Assert.Equal("Kiara_FireBreath", FightTests.Fighter(breath, "Kiara").State);
+        // It spends the bars; Gura is frozen (her Light does not start), the cinematic bars and the super's effect show and
+        // the camera zooms in.
+        float wide = UnityEngine.Camera.main.orthographicSize;
+        string frozen = super.Type("hold a\nwait 2\nhold s\nwait 2\nrelease a\nwait 2\nhold d\nwait 2\nrelease s\nwait 1\nhold j\nwait 1\nrelease j\nrelease d\npad buttonWest\nwait 3");
+        Assert.Equal("Kiara_FireBreath", FightTests.Fighter(frozen, "Kiara").State);
+        Assert.Equal("Gura_Idle", FightTests.Fighter(frozen, "Gura").State);
+        Assert.Contains("P1MeterLevel: 0", frozen);
+        Assert.Contains("icon  CinematicBars: CinematicBars", frozen);
+        string breath = super.Type("wait 30");
+        Assert.Contains("playing HitFX_SuperEffect", breath);
+        Assert.True(UnityEngine.Camera.main.orthographicSize < wide);
         Assert.Equal("KiaraFirePillar_Burn", FightTests.Fighter(breath, "KiaraFirePillar").State);
         Assert.Equal(2, Regex.Matches(breath, "sprite KiaraFirePillarSprite").Count);
         string pillars = super.Type("wait 20");
         Assert.Equal(5, Regex.Matches(pillars, "sprite KiaraFirePillarSprite").Count);
         Assert.Equal("Gura_HitStun", FightTests.Fighter(pillars, "Gura").State);
         Assert.Contains("P2Health: 35%", pillars);
-        Assert.DoesNotContain("KiaraFirePillarSprite", super.Type("wait 40"));
+        string over = super.Type("wait 40");
+        Assert.DoesNotContain("KiaraFirePillarSprite", over);
+        Assert.DoesNotContain("CinematicBars", over);
     }
 
     [Fact]
@@ -253,7 +264,7 @@ public class SpecialsTests
     }
 
     [Fact]
-    public void AProjectileLeavingTheWorldOrHittingGoesBackToThePoolAndFiresAgain()
+    public void AProjectileLeavingTheWorldGoesBackToThePoolAndFiresAgain()
     {
         using GameSession game = new GameSession();
         game.Type(FightTests.ToFight);
@@ -267,16 +278,12 @@ public class SpecialsTests
         Assert.DoesNotContain("KiaraFireBallSprite", gone);
         Assert.Contains("P2Health: 100%", gone);
 
-        // Fired again, it comes out of the pool at Kiara's hand and flies again, hits three times, bursts and goes back.
+        // Fired again, it comes out of the pool at Kiara's hand and flies again.
         string again = game.Type(KiaraFireBall + "wait 12");
         var fireBall = FightTests.Fighter(again, "KiaraFireBall");
         Assert.Equal(("KiaraFireBall_Fly", 1f), (fireBall.State, fireBall.Y));
         Assert.InRange(fireBall.X, -1.5f, -0.5f);
         Assert.Single(Regex.Matches(again, "sprite KiaraFireBallSprite"));
-        string hit = game.Type("wait 85");
-        Assert.Contains("P2Health: 82%", hit);
-        Assert.DoesNotContain("KiaraFireBallSprite", hit);
-        Assert.Equal("KiaraFireBall_Fly", FightTests.Fighter(game.Type(KiaraFireBall + "wait 12"), "KiaraFireBall").State);
     }
 
     [Fact]

@@ -1,6 +1,4 @@
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /** Training: player 1 (Kiara) on the keyboard against the training dummy (Gura), through the menus as the jobs go. */
@@ -24,13 +22,6 @@ public class TrainingTests
     /** Kiara walks up to the dummy and hits it with Light. */
     const string Hit = "hold d\nwait 45\nrelease d\nwait 20\npress j\nwait 6";
 
-    static (float X, float Y, string State) Fighter(string screen, string name)
-    {
-        Match match = Regex.Match(screen, "sprite " + name + "Sprite at \\((-?[0-9.]+), (-?[0-9.]+)\\) playing (\\S+)");
-        Assert.True(match.Success, screen);
-        return (float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), match.Groups[3].Value);
-    }
-
     [Fact]
     public void TrainingNeverTimesOutKeepsMeterAndBurstFullAndGivesTheDummyItsHealthBackAfterEachCombo()
     {
@@ -46,13 +37,13 @@ public class TrainingTests
 
         // The combo ended with the dummy's hitstun: its health came back, so the next Light leaves it at 95% again.
         string again = game.Type("wait 60\npress j\nwait 6");
-        Assert.Equal("Gura_HitStun", Fighter(again, "Gura").State);
+        Assert.Equal("Gura_HitStun", FightTests.Fighter(again, "Gura").State);
         Assert.Contains("P2Health: 95%", again);
 
         string later = game.Type("wait 6000");
         Assert.Contains("Timer: ∞", later);
         Assert.Contains("P2MeterFill: 100%", later);
-        Assert.Equal("Kiara_Idle", Fighter(later, "Kiara").State);
+        Assert.Equal("Kiara_Idle", FightTests.Fighter(later, "Kiara").State);
     }
 
     [Fact]
@@ -62,19 +53,19 @@ public class TrainingTests
         game.Type(ToTraining);
 
         Assert.Contains("Title: Dummy Stance\ntext  Value: Jumping", game.Type(ToSettings + "press rightArrow\nwait 2\npress rightArrow\nwait 2"));
-        var jumping = Fighter(game.Type(Back + "\nwait 10"), "Gura");
+        var jumping = FightTests.Fighter(game.Type(Back + "\nwait 10"), "Gura");
         Assert.True(jumping.Y > 1f, "jumping: " + jumping);
 
         string settings = game.Type("wait 60" + ToSettingsAgain + "press leftArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2");
         Assert.Contains("Title: Dummy Stance\ntext  Value: Crouching", settings);
         Assert.Contains("Title: Wake-up Action\ntext  Value: Attack", settings);
-        Assert.Equal("Gura_Crouch", Fighter(game.Type(Back + "\nwait 10"), "Gura").State);
+        Assert.Equal("Gura_Crouch", FightTests.Fighter(game.Type(Back + "\nwait 10"), "Gura").State);
 
         // Hit out of its crouch, the dummy answers with Light as soon as its hitstun ends.
-        Assert.Equal("Gura_HitStun", Fighter(game.Type(Hit), "Gura").State);
+        Assert.Equal("Gura_HitStun", FightTests.Fighter(game.Type(Hit), "Gura").State);
         string wakeUp = game.Type("wait 24");
-        Assert.Equal("Gura_Light", Fighter(wakeUp, "Gura").State);
-        Assert.Equal("Kiara_HitStun", Fighter(wakeUp, "Kiara").State);
+        Assert.Equal("Gura_Light", FightTests.Fighter(wakeUp, "Gura").State);
+        Assert.Equal("Kiara_HitStun", FightTests.Fighter(wakeUp, "Kiara").State);
     }
 
     [Fact]
@@ -101,19 +92,19 @@ public class TrainingTests
 
         Assert.Contains("Title: Dummy Block\ntext  Value: Block All", game.Type(ToSettings + "press downArrow\nwait 2\npress rightArrow\nwait 2"));
         string all = game.Type(Back + "\n" + Hit);
-        Assert.Equal("Gura_Block", Fighter(all, "Gura").State);
+        Assert.Equal("Gura_Block", FightTests.Fighter(all, "Gura").State);
         Assert.Contains("P2Health: 100%", all);
 
         // R puts both back; the next row, Block First Hit: the first hit is blocked too.
         Assert.Contains("Title: Dummy Block\ntext  Value: Block First Hit", game.Type("press r\nwait 5" + ToSettingsAgain + "press downArrow\nwait 2\npress rightArrow\nwait 2"));
-        Assert.Equal("Gura_Block", Fighter(game.Type(Back + "\n" + Hit), "Gura").State);
+        Assert.Equal("Gura_Block", FightTests.Fighter(game.Type(Back + "\n" + Hit), "Gura").State);
 
         // Block After First Hit: the first Light hits, the next one, just after the hitstun, is blocked.
         Assert.Contains("Title: Dummy Block\ntext  Value: Block After First Hit", game.Type("press r\nwait 5" + ToSettingsAgain + "press downArrow\nwait 2\npress rightArrow\nwait 2"));
         string first = game.Type(Back + "\n" + Hit);
-        Assert.Equal("Gura_HitStun", Fighter(first, "Gura").State);
+        Assert.Equal("Gura_HitStun", FightTests.Fighter(first, "Gura").State);
         Assert.Contains("P2Health: 95%", first);
-        Assert.Equal("Gura_Block", Fighter(game.Type("wait 20\npress j\nwait 6"), "Gura").State);
+        Assert.Equal("Gura_Block", FightTests.Fighter(game.Type("wait 20\npress j\nwait 6"), "Gura").State);
     }
 
     [Fact]
@@ -122,18 +113,18 @@ public class TrainingTests
         using GameSession game = new GameSession();
         game.Type(ToTraining);
 
-        float start = Fighter(game.Type("wait 2"), "Kiara").X;
-        float full = Fighter(game.Type("hold a\nwait 20\nrelease a\nwait 20"), "Kiara").X;
+        float start = FightTests.Fighter(game.Type("wait 2"), "Kiara").X;
+        float full = FightTests.Fighter(game.Type("hold a\nwait 20\nrelease a\nwait 20"), "Kiara").X;
         Assert.True(full < start - 0.5f, "walked back: " + full);
 
         string settings = game.Type(ToSettings + "press downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2");
         Assert.Contains("Title: Game Speed\ntext  Value: 1/2X", settings);
-        float half = Fighter(game.Type(Back + "\nhold a\nwait 40\nrelease a\nwait 40"), "Kiara").X;
+        float half = FightTests.Fighter(game.Type(Back + "\nhold a\nwait 40\nrelease a\nwait 40"), "Kiara").X;
         Assert.InRange(full - half, start - full - 0.1f, start - full + 0.1f);
 
         settings = game.Type(ToSettingsAgain + "press downArrow\nwait 2\npress downArrow\nwait 2\npress downArrow\nwait 2\npress rightArrow\nwait 2");
         Assert.Contains("Title: Game Speed\ntext  Value: 1/4X", settings);
-        float quarter = Fighter(game.Type(Back + "\nhold a\nwait 80\nrelease a\nwait 80"), "Kiara").X;
+        float quarter = FightTests.Fighter(game.Type(Back + "\nhold a\nwait 80\nrelease a\nwait 80"), "Kiara").X;
         Assert.InRange(half - quarter, start - full - 0.1f, start - full + 0.1f);
     }
 
@@ -147,30 +138,30 @@ public class TrainingTests
         string recording = game.Type("press t\nwait 5\nhold a\nwait 30\nrelease a");
         Assert.Contains("RecordingState: Recording", recording);
         Assert.Matches("RecordingFrames: 0[0-9][0-9]/600", recording);
-        Assert.Equal("Gura_WalkForward", Fighter(recording, "Gura").State);
-        Assert.Equal((-2.5f, "Kiara_Idle"), (Fighter(recording, "Kiara").X, Fighter(recording, "Kiara").State));
-        float walkedTo = Fighter(game.Type("wait 10\npress t\nwait 5"), "Gura").X;
+        Assert.Equal("Gura_WalkForward", FightTests.Fighter(recording, "Gura").State);
+        Assert.Equal((-2.5f, "Kiara_Idle"), (FightTests.Fighter(recording, "Kiara").X, FightTests.Fighter(recording, "Kiara").State));
+        float walkedTo = FightTests.Fighter(game.Type("wait 10\npress t\nwait 5"), "Gura").X;
         Assert.True(walkedTo < 1f, "walked to " + walkedTo);
 
         // R puts both back where they started; Y plays the recording back on the dummy.
         string reset = game.Type("press r\nwait 5");
         Assert.DoesNotContain("RecordingState", reset);
-        Assert.Equal(2.5f, Fighter(reset, "Gura").X);
+        Assert.Equal(2.5f, FightTests.Fighter(reset, "Gura").X);
         string playback = game.Type("press y\nwait 20");
         Assert.Contains("RecordingState: Playback", playback);
-        Assert.Equal("Gura_WalkForward", Fighter(playback, "Gura").State);
+        Assert.Equal("Gura_WalkForward", FightTests.Fighter(playback, "Gura").State);
         string played = game.Type("wait 40");
         Assert.DoesNotContain("RecordingState", played);
-        Assert.Equal(walkedTo, Fighter(played, "Gura").X);
+        Assert.Equal(walkedTo, FightTests.Fighter(played, "Gura").X);
 
         // Holding left, down or up while pressing R: the left region, the center, the sides swapped.
         string left = game.Type("hold a\nwait 5\npress r\nrelease a\nwait 5");
-        Assert.InRange(Fighter(left, "Kiara").X, -7.8f, -7.4f);
-        Assert.Equal(-2.5f, Fighter(left, "Gura").X);
+        Assert.InRange(FightTests.Fighter(left, "Kiara").X, -7.8f, -7.4f);
+        Assert.Equal(-2.5f, FightTests.Fighter(left, "Gura").X);
         string center = game.Type("hold s\nwait 5\npress r\nrelease s\nwait 5");
-        Assert.Equal((-2.5f, 2.5f), (Fighter(center, "Kiara").X, Fighter(center, "Gura").X));
+        Assert.Equal((-2.5f, 2.5f), (FightTests.Fighter(center, "Kiara").X, FightTests.Fighter(center, "Gura").X));
         string flipped = game.Type("hold w\nwait 5\npress r\nrelease w\nwait 5");
-        Assert.Equal((2.5f, -2.5f), (Fighter(flipped, "Kiara").X, Fighter(flipped, "Gura").X));
+        Assert.Equal((2.5f, -2.5f), (FightTests.Fighter(flipped, "Kiara").X, FightTests.Fighter(flipped, "Gura").X));
     }
 
     [Fact]
@@ -216,7 +207,7 @@ public class TrainingTests
         using (GameSession game = new GameSession(dataDir))
         {
             string start = game.Type(ToTraining + "\nwait 10");
-            Assert.Equal("Gura_Crouch", Fighter(start, "Gura").State);
+            Assert.Equal("Gura_Crouch", FightTests.Fighter(start, "Gura").State);
             Assert.Contains("sprite TrainingHitbox(Clone)", start);
             string settings = game.Type(ToSettings);
             Assert.Contains("Title: Dummy Stance\ntext  Value: Crouching", settings);
