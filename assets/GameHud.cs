@@ -38,7 +38,7 @@ namespace ProjectHolo.Assets
                 AnimationClip intro = new AnimationClip { name = "Cinematic_Intro", length = 0.5f };
                 AnimationClip outro = new AnimationClip { name = "Cinematic_Outro", length = 20f / 60f };
                 intro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 0f, 1f / 60f, 1f) });
-                outro.Curves.Add(new AnimationClipCurve { Path = "CinematicBars", Component = "GameObject", Field = "m_IsActive", Curve = Stepped(0f, 1f, outro.length, 0f) });
+                Shows(outro, "CinematicBars");
                 // Driven by hand, as the characters are: the super's effect plays the intro for 30 frames and the outro for 20, and
                 // each round's reset plays the intro's first frame, which a running Animator would play on.
                 Animator bars = cinematic.AddComponent<Animator>();

@@ -24,18 +24,18 @@ namespace UnityEngine
             {
                 return null;
             }
-            using JsonDocument doc = Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            using JsonDocument doc = Parse(json);
             object target = Activator.CreateInstance(type, true);
             Fill(target, doc.RootElement);
             return target;
         }
 
         /** Unity reports bad JSON as an ArgumentException. */
-        static JsonDocument Parse(string json, JsonDocumentOptions options)
+        static JsonDocument Parse(string json)
         {
             try
             {
-                return JsonDocument.Parse(json, options);
+                return JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             }
             catch (JsonException exception)
             {
