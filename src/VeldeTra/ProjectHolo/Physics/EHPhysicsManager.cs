@@ -62,7 +62,8 @@ namespace VeldeTra.ProjectHolo.Physics
                 if (BoxCollider.GetActorPosition().Y < 0f)
                 {
                     BoxCollider.SetActorPosition(new FVector2(BoxCollider.GetActorPosition().X, 0f));
-                    BoxCollider.CachedPhysics.r_Velocity = new FVector2(BoxCollider.CachedPhysics.r_Velocity.X, 0f);
+                    if (BoxCollider.CachedPhysics != null)
+                        BoxCollider.CachedPhysics.r_Velocity = new FVector2(BoxCollider.CachedPhysics.r_Velocity.X, 0f);
                     Adjusted = true;
                 }
 
@@ -71,9 +72,10 @@ namespace VeldeTra.ProjectHolo.Physics
                 {
                     if (BoxCollider.r_BoxRect.MinBounds.X <= MinX)
                     {
-                        BoxCollider.SetActorPosition(new FVector2(MinX + (BoxCollider.ColliderSize.X / 2f),
+                        BoxCollider.SetActorPosition(new FVector2(MinX + (BoxCollider.r_BoxRect.RectSize.X / 2f) - BoxCollider.ColliderPosition.X,
                             BoxCollider.GetActorPosition().Y));
-                        BoxCollider.CachedPhysics.r_Velocity =
+                        if (BoxCollider.CachedPhysics != null)
+                            BoxCollider.CachedPhysics.r_Velocity =
                             new FVector2(0f, BoxCollider.CachedPhysics.r_Velocity.Y);
 
                         Adjusted = true;
@@ -82,9 +84,10 @@ namespace VeldeTra.ProjectHolo.Physics
                     //Right Collider
                     else if (BoxCollider.r_BoxRect.MaxBounds.X >= MaxX)
                     {
-                        BoxCollider.SetActorPosition(new FVector2(MaxX - (BoxCollider.ColliderSize.X / 2f),
+                        BoxCollider.SetActorPosition(new FVector2(MaxX - (BoxCollider.r_BoxRect.RectSize.X / 2f) - BoxCollider.ColliderPosition.X,
                             BoxCollider.GetActorPosition().Y));
-                        BoxCollider.CachedPhysics.r_Velocity =
+                        if (BoxCollider.CachedPhysics != null)
+                            BoxCollider.CachedPhysics.r_Velocity =
                             new FVector2(0f, BoxCollider.CachedPhysics.r_Velocity.Y);
 
                         Adjusted = true;
