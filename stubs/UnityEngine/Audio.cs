@@ -5,6 +5,12 @@ namespace UnityEngine
     {
     }
 
+    public static class AudioSettings
+    {
+        /** The audio clock: seconds since the start, as the frames run. */
+        public static double dspTime => Time.realtimeSinceStartup;
+    }
+
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }

@@ -42,7 +42,7 @@ namespace VeldeTra.ProjectHolo.Music
                 return;
             }
             Source.clip = MusicClip;
-            Source.PlayScheduled(ScheduledTimeDelay);
+            Source.PlayScheduled(AudioSettings.dspTime + ScheduledTimeDelay);
         }
 
         public void StopMusic()
