@@ -11,6 +11,7 @@ using UnityEngine;
 public class EHCharacterPalette : MonoBehaviour
 {
     private Texture2D AltColorPalette;
+    private Texture2D SwapTexture;
     public void AssignColorPalette(string CharacterId, int Index)
     {
         if (GetColorPalettesForCharacter(CharacterId, Index, out var DefaultTexture, out var AltTexture) == false)
@@ -29,7 +30,11 @@ public class EHCharacterPalette : MonoBehaviour
         
         // 256x256 covers every 8-bit red/green pair; point filtering and clamping keep lookups
         // from blending neighbouring entries.
-        Texture2D SwapTexture = new Texture2D(256, 256, TextureFormat.ARGB32, false, false);
+        if (SwapTexture != null)
+        {
+            Destroy(SwapTexture);
+        }
+        SwapTexture = new Texture2D(256, 256, TextureFormat.ARGB32, false, false);
 
         SwapTexture.filterMode = FilterMode.Point;
         SwapTexture.wrapMode = TextureWrapMode.Clamp;
