@@ -84,7 +84,7 @@ public class EHAudioSoundFX : ScriptableObject
         foreach (EHAudioClipFrequency Audio in AudioClipList)
         {
             RandomIndex -= Audio.Frequency;
-            if (RandomIndex <= 0)
+            if (RandomIndex < 0)
             {
                 return Audio.Clip;
             }
