@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
@@ -216,9 +217,10 @@ public class EHBaseHUD : MonoBehaviour
             Scene.gameObject.SetActive(false);
             Scene.OnHideScene();
             
-            SceneStack.Pop();
+            bool WasOnTop = SceneStack.Peek() == Scene;
+            SceneStack = new Stack<EHBaseScene>(SceneStack.Where(StackedScene => StackedScene != Scene).Reverse());
             
-            if(SceneStack.TryPeek(out EHBaseScene CurrentScene))
+            if(WasOnTop && SceneStack.TryPeek(out EHBaseScene CurrentScene))
             {
                 CurrentScene.OnShowScene();
             }
