@@ -114,6 +114,9 @@ public class EHButton : EHSelectableUI
     private IEnumerator EnableHighLightAfterOneFrame()
     {
         yield return null;
-        UI_ButtonImage.color = SelectedColor;
+        if (IsSelected)
+        {
+            UI_ButtonImage.color = SelectedColor;
+        }
     }
 }
