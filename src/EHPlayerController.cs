@@ -39,7 +39,7 @@ public class EHPlayerController : EHBaseController
     private void OnDestroy()
     {
         UninitializePlayerInputs();
-        InGamePlayerInput.Dispose();
+        InGamePlayerInput?.Dispose();
     }
 
     protected override EButtonInput GetCurrentInputState()
