@@ -101,6 +101,8 @@ public class EHStageSelectScene : EHBaseScene
 
         if (WorldData == null)
         {
+            IsTransitioning = false;
+            FadeInUI.FadeOut(LoadTime);
             yield break;
         }
 
