@@ -283,7 +283,7 @@ public class EHUIController : MonoBehaviour
 
 		if(InitialInput == CachedDirectionalInput)
 		{
-			OnDirectionalEvent((FVector2Int)CachedDirectionalInput, Index);
+			OnDirectionalEvent?.Invoke((FVector2Int)CachedDirectionalInput, Index);
 		}
 
 		TimeThatHasPassed -= DelayBeforeRepeat;
@@ -295,7 +295,7 @@ public class EHUIController : MonoBehaviour
 			{
 				//Fire first then decrement, we want to prioritise responsiveness
 				TimeThatHasPassed -= TimeBetweenRepeat;
-				OnDirectionalEvent((FVector2Int)CachedDirectionalInput, Index);
+				OnDirectionalEvent?.Invoke((FVector2Int)CachedDirectionalInput, Index);
 			}
 
 			TimeThatHasPassed += Time.deltaTime;
