@@ -488,6 +488,12 @@ namespace VeldeTra.ProjectHolo.UI
         {
             yield return new WaitForSeconds(0.6f);
 
+            if (SelectedCount < 2)
+            {
+                SetCharacterSelectionState(ECharacterSelectState.Selecting);
+                yield break;
+            }
+
             List<FPlayerMatchConfig> PlayerMatchConfigs = new List<FPlayerMatchConfig>();
             EHMatchConfig gameConfig = EHGameInstance.Instance.GameConfig;
 
