@@ -51,7 +51,7 @@ public class EHGameUserSettings : ScriptableObject
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = new FileStream(userSettingPath, FileMode.Open);
+                using FileStream file = new FileStream(userSettingPath, FileMode.Open);
                 CurrentSettings = bf.Deserialize(file) as EHSettingsSave;
                 file.Close();
                 if (CurrentSettings == null)
