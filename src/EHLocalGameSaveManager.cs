@@ -65,9 +65,10 @@ public class EHLocalGameSaveManager : EHBaseGameManager
         {
             LocalSaveData = new EHLocalSaveData();
             Debug.Log("Save File Was Empty, Generating New Local Save File");
+            return false;
         }
 
-        return false;
+        return true;
     }
 
     public void SaveGameFile()
