@@ -65,11 +65,11 @@ public class EHSlider : MonoBehaviour, ISerializable
     {
         r_Value = Mathf.Clamp(Value, MinValue, MaxValue);
 
-        float currAlpha = ((float)r_Value / (float)(MaxValue - MinValue));
+        float currAlpha = ((float)(r_Value - MinValue) / (float)(MaxValue - MinValue));
 
         FillImage.fillAmount = currAlpha;
 
-        OnValueChanged?.Invoke(Value);
+        OnValueChanged?.Invoke(r_Value);
     }
 
     public int GetValue() { return r_Value; }

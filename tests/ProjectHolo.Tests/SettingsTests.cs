@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ProjectHolo.Assets;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -84,6 +86,11 @@ public class SettingsTests
     {
         using GameSession game = new GameSession();
         game.Type(ToSettings);
+        List<int> shown = new List<int>();
+        foreach (EHSlider slider in Object.FindObjectsOfType<EHSlider>())
+        {
+            slider.OnValueChanged.AddListener(shown.Add);
+        }
 
         string pushed = game.Type("press rightArrow\npress rightArrow\npress downArrow\npress downArrow"
             + "\npress leftArrow\npress leftArrow\npress leftArrow\npress leftArrow\npress leftArrow\npress leftArrow"
@@ -92,5 +99,8 @@ public class SettingsTests
         Assert.Contains("Title: Sound Effects Volume\ntext  Value: 0\nbar   Bar: 0%", pushed);
         Assert.Equal(0f, Mixer("MasterVolume"));
         Assert.Equal(-80f, Mixer("SoundFxVolume"));
+        Assert.Equal(10, shown.Max());
+        Assert.Equal(0, shown.Min());
+
     }
 }
