@@ -137,7 +137,10 @@ public class EHBaseScene : MonoBehaviour
         EHSelectableUI SelectedUI = GetCurrentlySelectedUI();
         if (SelectedUI && SelectedUI.GetIsDisabled())
         {
-            OnDirectionalInput(InputDirection, Index);
+            if (InputDirection.Y != 0 && SelectableUIList.Exists(UI => !UI.GetIsDisabled()))
+            {
+                OnDirectionalInput(InputDirection, Index);
+            }
             return;
         }
         

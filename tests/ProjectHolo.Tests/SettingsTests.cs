@@ -102,5 +102,12 @@ public class SettingsTests
         Assert.Equal(10, shown.Max());
         Assert.Equal(0, shown.Min());
 
+        // A row that the platform leaves out is disabled (EHSettingsMenu.OnShowScene): Left/Right on it change nothing,
+        // and with every row disabled Up/Down keep the selection.
+        List<EHSelectableUI> rows = (List<EHSelectableUI>)Object.FindObjectOfType<EHSettingsMenu>().Get("SelectableUIList");
+        rows[2].SetDisabled(true);
+        Assert.Contains("Title: Sound Effects Volume\ntext  Value: 0", game.Type("press rightArrow\nwait 2"));
+        rows.ForEach(row => row.SetDisabled(true));
+        Assert.Contains("Title: Music Volume\ntext  Value: 10", game.Type("press upArrow\npress rightArrow\nwait 2"));
     }
 }
