@@ -93,7 +93,7 @@ public class EHUIController : MonoBehaviour
 
 		InputAction RebindAction = AssociatedPlayerInput.actions[RebindActionName];
 		RebindAction.started += OnRebindAction;
-		RebindAction.canceled -= OnRebindAction;
+		RebindAction.canceled += OnRebindAction;
 		
 		InputAction ResetDefaultsAction = AssociatedPlayerInput.actions[ResetDefaultsActionName];
 		ResetDefaultsAction.started += OnResetDefaultsAction;

@@ -87,6 +87,10 @@ public class MenuTests
     {
         using GameSession game = new GameSession();
         game.Type(ToMainMenu);
+        List<EHUIController.EUIButtonInput> released = new List<EHUIController.EUIButtonInput>();
+        EHGameInstance.Instance.GameHUD.UIPlayerController.OnButtonReleasedEvent += (button, index) => released.Add(button);
+        game.Type("press r\nwait 2");
+        Assert.Equal(new[] { EHUIController.EUIButtonInput.Rebind }, released);
 
         Assert.Contains("CreditsTitle: Credits", game.Type("press c\nwait 2"));
         string back = game.Type("press backspace\nwait 2");
