@@ -48,6 +48,15 @@ public class LocalVersusTests
 
             string reset = game.Type("press delete\nwait 3");
             Assert.Contains("Label: Light\nicon  Glyph: KeyCap\ntext  Key: J", reset);
+
+            // Up is a part of Move (its binding index is its own, not the keyboard's): Reset defaults brings W back.
+            Func<string, bool> upIs = key => EHGameInstance.Instance.GetGameUserSettings().GetPlayerGamepadInputBindings(0)
+                .Exists(data => data.ActionName == "Move" && data.KeybindPath == "<Keyboard>/" + key);
+            game.Type("press r\nwait 3\npress h\nwait 3\n" + string.Concat(System.Linq.Enumerable.Repeat("press escape\nwait 3\n", 10)));
+            Assert.True(upIs("h"));
+            game.Type("press delete\nwait 3");
+            Assert.False(upIs("h"));
+            Assert.True(upIs("w"));
             game.Type(RebindLight("g") + "press backspace\nwait 3");
         }
 
