@@ -114,7 +114,7 @@ public class EHCommandScene : EHBaseScene
 
     void SetupCharacterCommands(string CharacterId)
     {
-        CommandScroll.content.position = Vector2.zero;
+        CommandScroll.content.anchoredPosition = Vector2.zero;
 
         EHCharacterData CharacterData = EHGameInstance.Instance.DataTableManager.GetCharacterDataById(CharacterId);
 
