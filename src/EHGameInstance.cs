@@ -56,7 +56,7 @@ public class EHGameInstance : MonoBehaviour
 
 	public float SceneLoadProgress { get; private set; }
 	private SceneField ActiveScene { get; set; } // The level the players are currently on
-	private List<SceneField> BackgroundScenes { get; set; } // Any scene that is loaded currently but not visible
+	private List<SceneField> BackgroundScenes { get; set; } = new List<SceneField>(); // Any scene that is loaded currently but not visible
 	public InputDevice Player1InputDevice { get; set; }
 	public InputDevice Player2InputDevice { get; set; }
 
@@ -230,6 +230,8 @@ public class EHGameInstance : MonoBehaviour
 	System.Collections.IEnumerator AsyncLoadScene(SceneField Scene, SceneField BackgroundScene = null)
 	{
         AsyncOperation LoadLevelTask = SceneManager.LoadSceneAsync(Scene.SceneName, LoadSceneMode.Single);
+        ActiveScene = Scene;
+        BackgroundScenes.Clear();
 
         while (!LoadLevelTask.isDone)
         {
@@ -239,6 +241,7 @@ public class EHGameInstance : MonoBehaviour
         if (BackgroundScene != null)
         {
             AsyncOperation BackgroundLevelTask = SceneManager.LoadSceneAsync(BackgroundScene.SceneName, LoadSceneMode.Additive);
+            BackgroundScenes.Add(BackgroundScene);
 
             while (!BackgroundLevelTask.isDone)
             {
