@@ -17,7 +17,7 @@ public class EHScrollBox<T> : MonoBehaviour where T : MonoBehaviour
 
     public T AddItem(T ItemPrefab)
     {
-        T SpawnedItem = Instantiate(ItemPrefab);
+        T SpawnedItem = Instantiate(ItemPrefab, ContentTransform.transform);
         Items.Add(SpawnedItem);
 
         return SpawnedItem;
