@@ -10,6 +10,10 @@ namespace UnityEngine.UI
         public Material material { get; set; }
         public virtual Material materialForRendering => material ?? new Material();
         public RectTransform rectTransform => transform as RectTransform;
+
+        protected virtual void OnDestroy()
+        {
+        }
     }
 
     public class MaskableGraphic : Graphic
