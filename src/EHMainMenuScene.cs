@@ -84,7 +84,10 @@ public class EHMainMenuScene : EHBaseScene
     public override void OnCreditsButtonPressed(bool IsDown, int Index)
     {
         base.OnCreditsButtonPressed(IsDown, Index);
-        AssociatedHUD.PushScene("Credits");
+        if (IsDown)
+        {
+            AssociatedHUD.PushScene("Credits");
+        }
     }
 
     public override void OnDirectionalInput(FVector2Int InputDirection, int Index)
