@@ -156,7 +156,7 @@ public class EHLocalGameMode : EHBaseGameMode, ISerializable
                     GameState.SetMatchState(EMatchState.RoundStart);
                 }
                 
-                if (FramesPassed == EndRoundFrameCount / 2)
+                if (FramesPassed == EndRoundTransitionFrameCount / 2)
                 {
                     ResetGameForRound();
                 }
@@ -513,6 +513,7 @@ public class EHLocalGameMode : EHBaseGameMode, ISerializable
             if (GameState.PlayerControllers[i].PossessedCharacter.CharacterDamageComponent.r_Health <= 0)
             {
                 OnRoundEnded();
+                return;
             }
         }
     }
