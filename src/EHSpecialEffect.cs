@@ -39,7 +39,7 @@ public class EHSpecialEffect : EHEffect
         set => specialEffectStateHolder.CachedStateId = value;
     }
 
-    private FAfterEffectTrailingData[] r_AfterEffectTrailingData;
+    private FAfterEffectTrailingData[] r_AfterEffectTrailingData = Array.Empty<FAfterEffectTrailingData>();
     private bool r_IsActive {
         get => specialEffectStateHolder.IsActive;
         set => specialEffectStateHolder.IsActive = value;
@@ -125,7 +125,7 @@ public class EHSpecialEffect : EHEffect
 
         int CurrentFrame = EHGameInstance.Instance.GameState.r_CurrentFrame;
 
-        if(r_FramesPassed++ % DelayBetweenSprites == 0)
+        if(r_FramesPassed++ % DelayBetweenSprites == 0 && ShowFadedAfterEffect)
         {
             UpdateNextTrailingEffectSprite();
         }
