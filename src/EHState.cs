@@ -144,7 +144,7 @@ public class EHState : ScriptableObject
     private void CheckMoveToNextClip()
     {
         // more clips to go
-        if (ClipDataList[CurrentIndex].IsEndOfClip())
+        if (CurrentIndex < ClipDataList.Length - 1 && ClipDataList[CurrentIndex].IsEndOfClip())
         {
             SetClipIndex(CurrentIndex + 1);
         }
@@ -224,6 +224,6 @@ public class EHState : ScriptableObject
 
     public virtual string DebugString()
     {
-        return $"State Name: {DebugStringName}\nState Hash: {0}\nState Time: {0:0.000}";
+        return $"State Name: {DebugStringName}\nState Hash: {StateId}\nState Time: {ClipDataList[CurrentIndex].CurrentTime * 0.016666668f:0.000}";
     }
 }
