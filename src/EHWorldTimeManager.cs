@@ -11,13 +11,13 @@ public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
 
     private WorldTimerState worldTimerState = new WorldTimerState();
 
-    EHPriorityQueue<FWorldTimerNode> TimedEventNodeList = new EHPriorityQueue<FWorldTimerNode>();
+    EHPriorityQueue<FWorldTimerNode> TimedEventNodeList = new EHPriorityQueue<FWorldTimerNode>(true);
 
     public void Tick()
     {
         if (!TimedEventNodeList.IsEmpty())
         {
-            if (TimedEventNodeList.Peek().EndFrame <= 5940)
+            if (TimedEventNodeList.Peek().EndFrame <= EHGameInstance.Instance.GameState.r_CurrentFrame)
             {
                 var Pop = TimedEventNodeList.Pop();
                 Pop.OnTimerEndEvent();
@@ -49,6 +49,7 @@ public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
         FWorldTimerNode NewNode;
         NewNode.EndFrame = EHGameInstance.Instance.GameState.r_CurrentFrame + Mathf.RoundToInt(TimerInSeconds / 0.016666668f);
         NewNode.OnTimerEndEvent = OnTimerEndEvent;
+        TimedEventNodeList.Push(NewNode);
     }
 
     public void CancelTimedEvent()
