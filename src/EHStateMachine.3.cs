@@ -142,6 +142,8 @@ public class EHStateMachine : EHActorComponent, ITickable, ISerializable
     private void OnDestroy()
     {
      
+        AssociatedActor.OnActorEnabled -= OnActorEnabled;
+        Destroy(AnyState);
         foreach (KeyValuePair<int, EHState> MapValue in InstanceStateMap)
         {
             Destroy(MapValue.Value);
@@ -322,6 +324,7 @@ public class EHStateMachine : EHActorComponent, ITickable, ISerializable
             if (!JsonStateMap.ContainsKey(StateTransitionClipData.StateId))
             {
                 Debug.LogError("Key Missing For State: " + StateTransitionClipData.name);
+                continue;
             }
 
             RuntimeClipData.InitializeState(this, JsonStateMap[StateTransitionClipData.StateId]);
@@ -357,7 +360,7 @@ public class EHStateMachine : EHActorComponent, ITickable, ISerializable
             return;
         }
 
-        EHState NewStateClip = InstanceStateMap[NewStateId];
+        InstanceStateMap.TryGetValue(NewStateId, out EHState NewStateClip);
         if (!NewStateClip)
         {
             return;
