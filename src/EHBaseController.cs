@@ -178,9 +178,9 @@ public class EHBaseController : MonoBehaviour, ITickable
     public void DebugPrintInputs()
     {
         string DebugString = "";
-        for (int i = 0; i < CurrentFrame; i++)
+        for (int i = Math.Max(0, CurrentFrame - InputHistorySize); i < CurrentFrame; i++)
         {
-            DebugString += String.Format("Frame {0} Input {1}\n", i, (int)InputHistory[i]);
+            DebugString += String.Format("Frame {0} Input {1}\n", i, (int)GetButtonInputAtFrame(i));
         }
 
         Debug.Log(DebugString);

@@ -61,7 +61,8 @@ public class EHEffectManagerComponent : EHActorComponent, ITickable, ISerializab
                             // Since we know they are same type here, we can down cast and increment its stack, only ONE of this can exist
                             (ExistingEffect as EHStackableEffect).IncrementStack(1);
                             // Returns before OnBeginEffect and AddEffect, so the new effect is
-                            // never begun or added to the list.
+                            // never begun or added to the list; it goes back to the spawn pool.
+                            EHGameInstance.Instance.SpawnPoolManager.DespawnEffect(Effect);
                             return;
                             
                     }
