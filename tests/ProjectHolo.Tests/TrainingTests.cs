@@ -162,6 +162,12 @@ public class TrainingTests
         Assert.Equal((-2.5f, 2.5f), (FightTests.Fighter(center, "Kiara").X, FightTests.Fighter(center, "Gura").X));
         string flipped = game.Type("hold w\nwait 5\npress r\nrelease w\nwait 5");
         Assert.Equal((2.5f, -2.5f), (FightTests.Fighter(flipped, "Kiara").X, FightTests.Fighter(flipped, "Gura").X));
+
+        // T pressed in the pause menu starts a recording that player 1's keys don't feed; T again after more than 600
+        // frames keeps 600 of them; Y plays those back and ends.
+        game.Type("press escape\nwait 5\npress t\nwait 5\npress backspace\nwait 5\nwait 610\npress t\nwait 5");
+        Assert.Matches("RecordingFrames: 0[0-9][0-9]/600", game.Type("press y\nwait 5"));
+        Assert.DoesNotContain("RecordingState", game.Type("wait 600"));
     }
 
     [Fact]

@@ -333,7 +333,7 @@ namespace VeldeTra.Training
             }
 
             int RecordingIndex = GetRecordingIndex();
-            RecordingData.RecordingLength = RecordingIndex;
+            RecordingData.RecordingLength = Mathf.Min(RecordingIndex, MaxRecordingLength);
             SetRecordingState(ERecordingState.None);
         }
 
