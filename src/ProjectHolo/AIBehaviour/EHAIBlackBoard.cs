@@ -56,7 +56,7 @@ public readonly struct FBlackboardEntry<T>
     {
         this.Key = Key;
         this.Value = Value;
-        ValueType = Value.GetType();
+        ValueType = Value?.GetType() ?? typeof(T);
     }
 
     public override bool Equals(object obj)

@@ -6,7 +6,7 @@ namespace ProjectHolo.AIBehaviour
 public abstract class EHAINode
 {
     public string NodeId;
-    public List<EHAINode> Children;
+    public List<EHAINode> Children = new List<EHAINode>();
     public EHBlackboard Context;
     public abstract ENodeStatus ProcessNode();
 

@@ -4,6 +4,10 @@ namespace ProjectHolo.AIBehaviour.CompositeNode
 {
 public abstract class EHCompositeNode : EHAINode
 {
-
+    public override void OnBeginNodeProcess(EHBlackboard Context)
+    {
+        base.OnBeginNodeProcess(Context);
+        SetActiveChild(0);
+    }
 }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace ProjectHolo.AIBehaviour.DecoratorNode
 {
-public class HEInverterNode : EHAINode
+public class HEInverterNode : EHDecoratorNode
 {
     public override ENodeStatus ProcessNode()
     {
@@ -12,9 +12,9 @@ public class HEInverterNode : EHAINode
             case ENodeStatus.Running:
             return ENodeStatus.Running;
             case ENodeStatus.Success:
-            return ENodeStatus.Success;
-            default:
             return ENodeStatus.Failure;
+            default:
+            return ENodeStatus.Success;
         }
 
         

@@ -159,7 +159,7 @@ namespace VeldeTra.ProjectHolo.AI
 
         public override bool CompareValue(EConditionType ConditionType, float Value)
         {
-            return this.Value == (Value != 0);
+            return ConditionType == EConditionType.NotEqual ? this.Value != (Value != 0) : this.Value == (Value != 0);
         }
 
         public override string ToString()
