@@ -61,6 +61,18 @@ namespace VeldeTra.ProjectHolo.AI
             InitializeStateMachine();
         }
 
+        protected virtual void OnDestroy()
+        {
+            if (!CachedCharacter)
+            {
+                return;
+            }
+            CachedCharacter.EffectManagerComponent.r_OnEffectAdded -= OnEffectAdded;
+            CachedCharacter.EffectManagerComponent.r_OnEffectRemoved -= OnEffectRemoved;
+            CachedGameState.OnCurrentGameStateChanged -= OnMatchStateChanged;
+            CachedCharacter.CharacterDamageComponent.OnCharacterHitEarly -= OnCharacterWasHit;
+        }
+
         public void TickStateMachine()
         {
             if (++TicksSinceLastUpdate < TickRate)
@@ -68,6 +80,7 @@ namespace VeldeTra.ProjectHolo.AI
                 return;
             }
 
+            UpdateProperties();
             EvaluateState();
             TicksSinceLastUpdate = 0;
         }
@@ -133,6 +146,12 @@ namespace VeldeTra.ProjectHolo.AI
                 EHAIState StateInstance = Instantiate(State);
                 StateInstance.InitializeState(this);
                 StateInstanceMap.Add(State.StateId, StateInstance);
+            }
+
+            if (AnyState)
+            {
+                AnyState = Instantiate(AnyState);
+                AnyState.InitializeState(this);
             }
             
             SetNewState(DefaultState.StateId);
@@ -316,7 +335,7 @@ namespace VeldeTra.ProjectHolo.AI
         public void PerformDash(bool TowardOpponent, int Delay = 0)
         {
             float Direction = OpponentCharacter.GetLocation().X - CachedCharacter.GetLocation().X;
-            if (TowardOpponent)
+            if (!TowardOpponent)
             {
                 Direction *= -1f;
             }
