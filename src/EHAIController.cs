@@ -119,6 +119,7 @@ public class EHAIController : EHBaseController
             if (GetDistanceBetweenOpponent() < 2.25f)
             {
                 Controller.SetNewState(EAIState.Combat);
+                return;
             }
 
             EHBaseController.EButtonInput InputToApply = Controller.IsOpponentOnLeft()
