@@ -98,7 +98,7 @@ public class EHCharacterDamageableComponent : EHDamageableComponent
 		{
 			//Chip Damage
 			//Check if Killing blow
-			if (r_Health < MaxHealth)
+			if (r_Health > 0)
 			{
 				int Chip = (int)(HitData.Damage * .05f);
 				if ((r_Health - Chip) <= 0)

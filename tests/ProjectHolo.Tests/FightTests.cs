@@ -123,7 +123,7 @@ public class FightTests
         using GameSession game = new GameSession();
         game.Type(ToFight);
 
-        // Gura walks up; Kiara holds back against a standing Light: blocked, and at full health the code takes no chip.
+        // Gura walks up; Kiara holds back against a standing Light: blocked, for a chip of 5% of its 500 (25, still 100%).
         string high = game.Type("padhold left\nwait 90\npadrelease left\nwait 10\nhold a\npad buttonWest\nwait 8");
         Assert.Equal("Kiara_Block", Fighter(high, "Kiara").State);
         Assert.Contains("P1Health: 100%", high);
@@ -133,6 +133,8 @@ public class FightTests
         Assert.Equal("Gura_CrouchLight", Fighter(low, "Gura").State);
         Assert.Equal("Kiara_HitStun", Fighter(low, "Kiara").State);
         Assert.Contains("P1Health: 96%", low);
+        // Gura's meter: 3/4 of the 400 that hit and 1/5 of the blocked Light's chip, not of its 500: 305 of 24000.
+        Assert.Equal(1, Bar(low, "P2MeterFill"));
 
         // Crouching and holding back blocks the crouching Heavy; the chip is 5% of its 1100.
         string crouched = game.Type("release a\nwait 40\npadhold left\nwait 30\npadhold down\nwait 3\nhold s\nhold a\npad buttonEast\nwait 14");
