@@ -406,7 +406,8 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 			AnimBooleanEvents.Add(Anim_LightAttack);
 			
 			OnButtonInputPressed?.Invoke(EHBaseController.EButtonInput.Light, PressedEvent);
-			OnLightButtonPressed();
+			if (PressedEvent)
+				OnLightButtonPressed();
 		}
 
 		if((ButtonInput & EHBaseController.EButtonInput.Medium) != 0)
@@ -415,7 +416,8 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 			AnimBooleanEvents.Add(Anim_MediumAttack);
 			
 			OnButtonInputPressed?.Invoke(EHBaseController.EButtonInput.Medium, PressedEvent);
-			OnMediumButtonPressed();
+			if (PressedEvent)
+				OnMediumButtonPressed();
 		}
 
 		if((ButtonInput & EHBaseController.EButtonInput.Heavy) != 0)
@@ -424,7 +426,8 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 			AnimBooleanEvents.Add(Anim_HeavyAttack);
 			
 			OnButtonInputPressed?.Invoke(EHBaseController.EButtonInput.Heavy, PressedEvent);
-			OnHeavyButtonPressed();
+			if (PressedEvent)
+				OnHeavyButtonPressed();
 		}
 
 		if((ButtonInput & EHBaseController.EButtonInput.Special) != 0)
@@ -433,7 +436,8 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 			AnimBooleanEvents.Add(Anim_SpecialAttack);
 			
 			OnButtonInputPressed?.Invoke(EHBaseController.EButtonInput.Special, PressedEvent);
-			OnSpecialButtonPressed();
+			if (PressedEvent)
+				OnSpecialButtonPressed();
 		}
 
 		foreach (int AnimEvent in AnimEventsToExecute)

@@ -171,6 +171,10 @@ public class FightTests
         Assert.Equal("Kiara_Throw", Fighter(thrown, "Kiara").State);
         Assert.Equal("Gura_HitStun", Fighter(thrown, "Gura").State);
         Assert.Contains("P2Health: 90%", thrown);
+
+        // Light let go as Special goes down is no second press: no grab; nor is Medium let go as Heavy goes down a dash.
+        Assert.Equal("Kiara_Idle", Fighter(game.Type("wait 60\nhold j\nwait 30\nrelease j\npress i\nwait 4"), "Kiara").State);
+        Assert.Equal("Kiara_Heavy", Fighter(game.Type("wait 40\nhold k\nwait 40\nrelease k\npress l\nwait 6"), "Kiara").State);
     }
 
     [Fact]
