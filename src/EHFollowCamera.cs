@@ -93,7 +93,7 @@ public class EHFollowCamera : EHActor
     
     private void UpdatePosition()
     {
-        var bounds = new Bounds();
+        var bounds = new Bounds(CachedCharacterList[0].r_Position, Vector3.zero);
         foreach (var character in CachedCharacterList)
         {
             bounds.Encapsulate(character.r_Position);

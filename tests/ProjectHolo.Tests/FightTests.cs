@@ -115,6 +115,9 @@ public class FightTests
         string afterPush = game.Type("wait 15");
         Assert.InRange(Fighter(afterPush, "Gura").X, 9.4f, 10f);
         Assert.True(Fighter(afterPush, "Kiara").X < hitter.X - 0.2f, afterPush);
+        // The camera follows the middle between the two, far from the stage's center.
+        float middle = (Fighter(afterPush, "Kiara").X + Fighter(afterPush, "Gura").X) / 2f;
+        Assert.InRange(UnityEngine.Camera.main.transform.position.x, middle - 0.05f, middle + 0.05f);
     }
 
     [Fact]
