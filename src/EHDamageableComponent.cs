@@ -116,7 +116,7 @@ public class EHDamageableComponent : EHActorComponent, ISerializable
 
     public void ResetDamageComponent()
     {
-        r_Health = MaxHealth;
+        SetHealth(MaxHealth);
         // A default FHitData is sent only so listeners refresh their health display.
         r_OnHealthUpdatedEvent?.Invoke(new FHitData());
     }
