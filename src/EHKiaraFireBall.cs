@@ -132,6 +132,7 @@ public class EHKiaraFireBall : EHBaseProjectile, ITickable
         ActorStateMachine.SetTrigger(Anim_DestroyFireBall);
 
         ActorPhysics.r_Velocity = FVector2.Zero;
+        r_FramesRemaining = 0;
 
         SetHitboxesActive(false);
     }
