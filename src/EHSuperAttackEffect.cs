@@ -128,8 +128,8 @@ public class EHSuperAttackEffect : EHEffect
 
         foreach (var Actor in r_ActorsToFreeze)
         {
-            if(!Actor || !Actor.EffectManagerComponent || 
-                !Actor.EffectManagerComponent.GetFirstEffectOfType(EEffectType.HitFreeze))
+            if(Actor && (!Actor.EffectManagerComponent || 
+                !Actor.EffectManagerComponent.GetFirstEffectOfType(EEffectType.HitFreeze)))
                 { 
                     Actor.SetActorTimeScale(1);
             }
