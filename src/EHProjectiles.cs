@@ -306,17 +306,15 @@ public class EHGuraTrident : EHBaseProjectile, ITickable
     public override void SetOwner(EHActor OwningActor)
     {
         base.SetOwner(OwningActor);
+        if(r_OwningGuraCharacter && r_OwningGuraCharacter.GuraTrident == this)
+        {
+            r_OwningGuraCharacter.GuraTrident = null;
+        }
+        r_OwningGuraCharacter = (EHGawrGura)OwningActor;
         if(r_OwningGuraCharacter)
         {
             r_OwningGuraCharacter.GuraTrident = this;
-            
-            if(OwningActor)
-            {
-                r_OwningGuraCharacter.GuraTrident = null;
-                r_OwningGuraCharacter = null;
-            }
         }
-        r_OwningGuraCharacter = (EHGawrGura)OwningActor;
     }
 
     public override void OnLaunchProjectile(FVector2 LaunchDirection)
