@@ -54,7 +54,10 @@ namespace VeldeTra.ProjectHolo
         {
             base.OnEndEffect();
 
-            r_CachedActorPhysics.r_GravityScale = CachedGravityScale;
+            if (r_CachedActorPhysics)
+            {
+                r_CachedActorPhysics.r_GravityScale = CachedGravityScale;
+            }
             r_CachedStateMachine.OnStateChangedDel -= OnStateChangedEvent;
         }
 
