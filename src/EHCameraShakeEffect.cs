@@ -1,6 +1,6 @@
 /*
  * A duration effect that jitters the follow camera. Each tick it picks a random offset inside a
- * square of half-width ShakeIntensity and passes it to the camera. When the effect ends, it
+ * square of half-width the remaining intensity and passes it to the camera. When the effect ends, it
  * recenters the camera to a zero offset. The remaining intensity and the camera reference live in
  * the state holder, so they roll back along with the saved state.
  */
@@ -69,12 +69,12 @@ public class EHCameraShakeEffect : EHEffect
     {
         base.TickEffect();
         // Each axis is drawn independently from [-1, 1]. For example, X=0.5 and Y=-1 with
-        // ShakeIntensity 0.2 give an offset of (0.1, -0.2).
+        // a remaining intensity of 0.2 give an offset of (0.1, -0.2).
         float X = (float)Random.Range(-1f, 1f);
         float Y = (float)Random.Range(-1f, 1f);
         
         var RandomVector = new FVector2(X, Y);
-        var DesiredOffset = RandomVector * ShakeIntensity;
+        var DesiredOffset = RandomVector * r_RealShakeIntensity;
         
         // The intensity drops by CameraShakeDecay per second of scaled time. For example, a decay
         // of 6 at scale 1 removes 0.1 per tick.
