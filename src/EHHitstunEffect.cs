@@ -128,7 +128,7 @@ public class EHHitstunEffect : EHEffect
     {
         // Frames do not advance while the owner's time scale is 0 or below, for example while a
         // hit freeze has set it to 0.
-        if (r_AssociatedActor.r_ActorTimeScale <= 0) return;
+        if (r_AssociatedActor && r_AssociatedActor.r_ActorTimeScale <= 0) return;
         base.TickEffect();
     }
 
