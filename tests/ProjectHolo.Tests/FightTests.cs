@@ -115,6 +115,9 @@ public class FightTests
         string afterPush = game.Type("wait 15");
         Assert.InRange(Fighter(afterPush, "Gura").X, 9.4f, 10f);
         Assert.True(Fighter(afterPush, "Kiara").X < hitter.X - 0.2f, afterPush);
+        // The camera follows the middle between the two, far from the stage's center.
+        float middle = (Fighter(afterPush, "Kiara").X + Fighter(afterPush, "Gura").X) / 2f;
+        Assert.InRange(UnityEngine.Camera.main.transform.position.x, middle - 0.05f, middle + 0.05f);
     }
 
     [Fact]
@@ -123,7 +126,7 @@ public class FightTests
         using GameSession game = new GameSession();
         game.Type(ToFight);
 
-        // Gura walks up; Kiara holds back against a standing Light: blocked, and at full health the code takes no chip.
+        // Gura walks up; Kiara holds back against a standing Light: blocked, for a chip of 5% of its 500 (25, still 100%).
         string high = game.Type("padhold left\nwait 90\npadrelease left\nwait 10\nhold a\npad buttonWest\nwait 8");
         Assert.Equal("Kiara_Block", Fighter(high, "Kiara").State);
         Assert.Contains("P1Health: 100%", high);
@@ -133,6 +136,8 @@ public class FightTests
         Assert.Equal("Gura_CrouchLight", Fighter(low, "Gura").State);
         Assert.Equal("Kiara_HitStun", Fighter(low, "Kiara").State);
         Assert.Contains("P1Health: 96%", low);
+        // Gura's meter: 3/4 of the 400 that hit and 1/5 of the blocked Light's chip, not of its 500: 305 of 24000.
+        Assert.Equal(1, Bar(low, "P2MeterFill"));
 
         // Crouching and holding back blocks the crouching Heavy; the chip is 5% of its 1100.
         string crouched = game.Type("release a\nwait 40\npadhold left\nwait 30\npadhold down\nwait 3\nhold s\nhold a\npad buttonEast\nwait 14");
@@ -169,6 +174,10 @@ public class FightTests
         Assert.Equal("Kiara_Throw", Fighter(thrown, "Kiara").State);
         Assert.Equal("Gura_HitStun", Fighter(thrown, "Gura").State);
         Assert.Contains("P2Health: 90%", thrown);
+
+        // Light let go as Special goes down is no second press: no grab; nor is Medium let go as Heavy goes down a dash.
+        Assert.Equal("Kiara_Idle", Fighter(game.Type("wait 60\nhold j\nwait 30\nrelease j\npress i\nwait 4"), "Kiara").State);
+        Assert.Equal("Kiara_Heavy", Fighter(game.Type("wait 40\nhold k\nwait 40\nrelease k\npress l\nwait 6"), "Kiara").State);
     }
 
     [Fact]
