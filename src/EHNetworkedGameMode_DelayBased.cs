@@ -174,7 +174,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         }
 
         // Opponent ping is one way, but our net stack uses RTT/2 which will act as our delay
-        var averagedOpponentPing_Adjusted = _opponentPingAverage / _pingCount;
+        var averagedOpponentPing_Adjusted = (_opponentPingAverage + Delay) / _pingCount;
         StartCoroutine(DelayStartGame(averagedOpponentPing_Adjusted * 0.5f));
         NonLocalPlayer?.StartMatchRPC();
     }
