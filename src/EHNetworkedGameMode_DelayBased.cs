@@ -56,7 +56,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         {
             Time++;
 
-            if (Time > 1800)
+            if (Time == 1801)
             {
                 StartCoroutine(PlayerDisconnectedCoroutine());
             }
@@ -78,7 +78,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
                 {
                     Time++;
 
-                    if (Time > MaxTimeToWait)
+                    if (Time == MaxTimeToWait + 1)
                     {
                         StartCoroutine(PlayerDisconnectedCoroutine());
                     }
