@@ -244,7 +244,7 @@ public static class EHMatchmakingService
         };
         
         
-       CurrentLobby = await LobbyService.Instance.JoinLobbyByIdAsync(LobbyId);
+       CurrentLobby = await LobbyService.Instance.JoinLobbyByIdAsync(LobbyId, joinLobbyByIdOptions);
        JoinAllocation joinAllocation = await RelayService.Instance.JoinAllocationAsync(CurrentLobby.Data[EHNetworkContants.JoinKey].Value);
 
 

@@ -87,7 +87,8 @@ namespace Unity.Services.Lobbies
             });
         }
 
-        public Task<Lobby> JoinLobbyByIdAsync(string lobbyId)
+        // The joining player's data in the options is not kept: nothing reads a lobby's player data back.
+        public Task<Lobby> JoinLobbyByIdAsync(string lobbyId, JoinLobbyByIdOptions options = null)
         {
             return Change(lobbyId, (record, playerId) =>
             {
