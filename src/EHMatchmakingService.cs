@@ -287,6 +287,8 @@ public static class EHMatchmakingService
             catch (Exception e)
             {
                 Debug.Log(e);
+                EHNetworkManager.Instance.Shutdown();
+                CurrentLobby = null;
             }
 
         }
