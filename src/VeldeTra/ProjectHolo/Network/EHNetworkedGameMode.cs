@@ -19,6 +19,14 @@ namespace VeldeTra.ProjectHolo.Network
             NetworkManager.Singleton.OnConnectionEvent += OnConnectionEvent;
         }
 
+        private void OnDestroy()
+        {
+            if (NetworkManager.Singleton)
+            {
+                NetworkManager.Singleton.OnConnectionEvent -= OnConnectionEvent;
+            }
+        }
+
         public void ReloadStateAtFrame(int FrameToReload)
         {
             SerializationManager.ReloadSavedGameStateAtFrame(FrameToReload);
