@@ -244,7 +244,7 @@ public static class EHMatchmakingService
         };
         
         
-       CurrentLobby = await LobbyService.Instance.JoinLobbyByIdAsync(LobbyId);
+       CurrentLobby = await LobbyService.Instance.JoinLobbyByIdAsync(LobbyId, joinLobbyByIdOptions);
        JoinAllocation joinAllocation = await RelayService.Instance.JoinAllocationAsync(CurrentLobby.Data[EHNetworkContants.JoinKey].Value);
 
 
@@ -287,6 +287,8 @@ public static class EHMatchmakingService
             catch (Exception e)
             {
                 Debug.Log(e);
+                EHNetworkManager.Instance.Shutdown();
+                CurrentLobby = null;
             }
 
         }

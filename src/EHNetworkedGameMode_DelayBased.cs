@@ -56,7 +56,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         {
             Time++;
 
-            if (Time > 1800)
+            if (Time == 1801)
             {
                 StartCoroutine(PlayerDisconnectedCoroutine());
             }
@@ -78,7 +78,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
                 {
                     Time++;
 
-                    if (Time > MaxTimeToWait)
+                    if (Time == MaxTimeToWait + 1)
                     {
                         StartCoroutine(PlayerDisconnectedCoroutine());
                     }
@@ -174,7 +174,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         }
 
         // Opponent ping is one way, but our net stack uses RTT/2 which will act as our delay
-        var averagedOpponentPing_Adjusted = _opponentPingAverage / _pingCount;
+        var averagedOpponentPing_Adjusted = (_opponentPingAverage + Delay) / _pingCount;
         StartCoroutine(DelayStartGame(averagedOpponentPing_Adjusted * 0.5f));
         NonLocalPlayer?.StartMatchRPC();
     }
