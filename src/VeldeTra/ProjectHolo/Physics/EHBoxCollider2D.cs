@@ -161,7 +161,7 @@ namespace VeldeTra.ProjectHolo.Physics
         {
             r_PreviousRect = r_BoxRect;
 
-            FVector2 MinCornerPoint = (FVector2)transform.position;
+            FVector2 MinCornerPoint = transform.position;
             MinCornerPoint += ColliderPosition;
 
             FVector2 FinalColliderSize = new FVector2(Mathf.Abs(transform.localScale.x), transform.localScale.y);
