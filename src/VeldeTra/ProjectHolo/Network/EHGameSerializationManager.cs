@@ -36,13 +36,13 @@ namespace VeldeTra.ProjectHolo.Network
                     Debug.LogError("State Was NULL...This shouldn't happen: " + i);
             }
 
-            FStateHolderFrame StateHolderList = new FStateHolderFrame()
+            FStateHolderFrame StateHolderFrame = new FStateHolderFrame()
             {
                 Frame = EHGameInstance.Instance.GameState.r_CurrentFrame,
                 StateHolderList = StateHolders
             };
 
-            StateHolderLinkedList.AddNodeFirst(StateHolderList);
+            StateHolderLinkedList.AddNodeFirst(StateHolderFrame);
         }
 
         public void ReloadLastSavedGameState()
