@@ -48,7 +48,6 @@ namespace VeldeTra.ProjectHolo.Network
             //Lets update our inputs first for our controller at that frame index
             for (int i = 0; i < Inputs.Length; ++i)
             {
-                var Input = RollbackController.GetTrueButtonInputAtFrame(StartFrame + i);
                 RollbackController.AssignTrueButtonInputAtFrame(StartFrame + i,
                     (EHBaseController.EButtonInput) Inputs[i]);
             }
