@@ -14,7 +14,7 @@ public class EHUIController : MonoBehaviour
 	/**
 	 * This plays a role Similar to Player Index
 	 * If the index is -2, then the UI controller is not in use
-	 * If the Index is -1, then the UI controller is Global, and anylabel controller Can Use it
+	 * If the Index is -1, then the UI controller is Global, and any controller Can Use it
 	 * Otherwise should be a number from 0 to the Max player Num.
 	 */
 	public int Index {get; set;}
@@ -100,8 +100,8 @@ public class EHUIController : MonoBehaviour
 		ResetDefaultsAction.canceled += OnResetDefaultsAction;
 
 		InputAction CreditsAction = AssociatedPlayerInput.actions["Credits"];
-		CreditsAction.started += OnCreditsButtonPressed;
-		CreditsAction.canceled += OnCreditsButtonPressed;
+		CreditsAction.started += OnCreditsAction;
+		CreditsAction.canceled += OnCreditsAction;
 
 		JoystickAction = AssociatedPlayerInput.actions[MoveActionName];
 
@@ -137,8 +137,8 @@ public class EHUIController : MonoBehaviour
 		ResetDefaultsAction.canceled -= OnResetDefaultsAction;
 		
 		InputAction CreditsAction = AssociatedPlayerInput.actions["Credits"];
-		CreditsAction.started -= OnCreditsButtonPressed;
-		CreditsAction.canceled -= OnCreditsButtonPressed;
+		CreditsAction.started -= OnCreditsAction;
+		CreditsAction.canceled -= OnCreditsAction;
 
 		JoystickAction = null;
 
@@ -250,7 +250,7 @@ public class EHUIController : MonoBehaviour
 		}
 	}
 
-	private void OnCreditsButtonPressed(InputAction.CallbackContext Context)
+	private void OnCreditsAction(InputAction.CallbackContext Context)
 	{
 		LastUsedDevice = Context.control.device;
 		if(Context.ReadValueAsButton())
@@ -268,7 +268,7 @@ public class EHUIController : MonoBehaviour
 	private IEnumerator OnJoystickHeldCoroutine()
 	{
 		Vector2Int InitialInput = CachedDirectionalInput;
-		OnDirectionalEvent?.Invoke((FVector2Int)CachedDirectionalInput, Index);
+		OnDirectionalEvent?.Invoke(CachedDirectionalInput, Index);
 
 		yield return null;
 
@@ -283,7 +283,7 @@ public class EHUIController : MonoBehaviour
 
 		if(InitialInput == CachedDirectionalInput)
 		{
-			OnDirectionalEvent?.Invoke((FVector2Int)CachedDirectionalInput, Index);
+			OnDirectionalEvent?.Invoke(CachedDirectionalInput, Index);
 		}
 
 		TimeThatHasPassed -= DelayBeforeRepeat;
@@ -295,7 +295,7 @@ public class EHUIController : MonoBehaviour
 			{
 				//Fire first then decrement, we want to prioritise responsiveness
 				TimeThatHasPassed -= TimeBetweenRepeat;
-				OnDirectionalEvent?.Invoke((FVector2Int)CachedDirectionalInput, Index);
+				OnDirectionalEvent?.Invoke(CachedDirectionalInput, Index);
 			}
 
 			TimeThatHasPassed += Time.deltaTime;
