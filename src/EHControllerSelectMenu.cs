@@ -185,15 +185,15 @@ public class EHControllerSelectMenu : EHBaseScene
         //spawn our icons in front of the user
         foreach (EHInputDeviceInfo CurrDevice in AllAvailableControllers)
         {
-            EHControllerIcon controllerTemplate = Instantiate(ControllerTemplate, transform);
+            EHControllerIcon NewControllerIcon = Instantiate(ControllerTemplate, transform);
 
-            controllerTemplate.SetControllerNumber(CurrentControllerDrawIndex + 1);
+            NewControllerIcon.SetControllerNumber(CurrentControllerDrawIndex + 1);
 
-            controllerTemplate.GetComponent<RectTransform>().anchoredPosition =
+            NewControllerIcon.GetComponent<RectTransform>().anchoredPosition =
                 ControllerStartingPivot.anchoredPosition +
-                ((float) CurrentControllerDrawIndex++ * 25) * Vector2.down;
+                (CurrentControllerDrawIndex++ * 25) * Vector2.down;
 
-            AllControllerIcons.Add(controllerTemplate);
+            AllControllerIcons.Add(NewControllerIcon);
         }
     }
 
@@ -213,7 +213,7 @@ public class EHControllerSelectMenu : EHBaseScene
 
         AllControllerIcons[ControllerIndex].SetSelectedPlayerNumber(0);
         AllControllerIcons[ControllerIndex].MoveToPosition(ControllerStartingPivot.anchoredPosition +
-                                                           ((float) ControllerIndex * 25) * Vector2.down);
+                                                           (ControllerIndex * 25) * Vector2.down);
 
         AssociatedHUD.PlayAudio(EHBaseHUD.EAudioType.Move);
     }
