@@ -201,7 +201,7 @@ public class EHSettingsOption : EHSelectableSettingsUI
                 break;
 
             case ESettingsType.OnlineCharacter:
-                GameUserSettings.SetOnlineCharacterId((ECharacterType)(byte)CurrentIndex);
+                GameUserSettings.SetOnlineCharacterId((ECharacterType)CurrentIndex);
                 break;
 
             case ESettingsType.OnlineColor:
