@@ -41,11 +41,11 @@ public class EHAudioComponent : MonoBehaviour
 
     private EHAudioSoundFX GetAudioSoundFX(string SoundFxId)
     {
-        foreach (EHAudioSoundFX AudioClip in SoundFXList)
+        foreach (EHAudioSoundFX SoundFX in SoundFXList)
         {
-            if (AudioClip.AudioId == SoundFxId)
+            if (SoundFX.AudioId == SoundFxId)
             {
-                return AudioClip;
+                return SoundFX;
             }
         }
 
