@@ -39,9 +39,7 @@ public class EHUIControllerBindingScreen : MonoBehaviour
     {
         GameInput = new HoloGameInput();
 
-        FKeybindData[] DatasToLoad = EHGameInstance.Instance.GetGameUserSettings().GetPlayerGamepadInputBindings(GetKeybindPlayerIndex()).ToArray();
-        System.Collections.Generic.List<FKeybindData> Datas = new System.Collections.Generic.List<FKeybindData>(DatasToLoad);
-        foreach (FKeybindData Data in Datas)
+        foreach (FKeybindData Data in EHGameInstance.Instance.GetGameUserSettings().GetPlayerGamepadInputBindings(GetKeybindPlayerIndex()))
         {
             InputAction Action = GameInput.FindAction(Data.ActionName);
             Action.ApplyBindingOverride(Data.BindingIndex, Data.KeybindPath);
