@@ -82,7 +82,7 @@ public class EHUIInputKey : MonoBehaviour {
     {
         Text.text = "";
 
-        EHInputBindingRow Input = EHGameInstance.Instance.DataTableManager.GetInputBindingTable().GetInputByPath(Keybind.effectivePath);
+        EHInputBindingRow InputBindingRow = EHGameInstance.Instance.DataTableManager.GetInputBindingTable().GetInputByPath(Keybind.effectivePath);
         if (ControllerType == EControllerType.Keyboard)
         {
             string[] bindPath = Keybind.effectivePath.Split("/");
@@ -93,10 +93,9 @@ public class EHUIInputKey : MonoBehaviour {
                 Text.text = bindKey.ToUpper();
             }
         }
-        else if (Input != null)
+        else if (InputBindingRow != null)
         {
-            Sprite iconSprite = Input.GetSpriteByType(ControllerType);
-            KeybindImage.sprite = iconSprite;
+            KeybindImage.sprite = InputBindingRow.GetSpriteByType(ControllerType);
         }
     }
 }
