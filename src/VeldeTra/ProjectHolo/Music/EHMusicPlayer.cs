@@ -24,8 +24,7 @@ namespace VeldeTra.ProjectHolo.Music
 
             if (EHGameInstance.Instance.GameState)
             {
-                var MatchState = EHGameInstance.Instance.GameState;
-                MatchState.OnCurrentGameStateChanged += OnGameStateChanged;
+                EHGameInstance.Instance.GameState.OnCurrentGameStateChanged += OnGameStateChanged;
             }
             
             if (MusicSet.Length > 0)
@@ -42,8 +41,7 @@ namespace VeldeTra.ProjectHolo.Music
         {
             if (EHGameInstance.Instance && EHGameInstance.Instance.GameState)
             {
-                var MatchState = EHGameInstance.Instance.GameState;
-                MatchState.OnCurrentGameStateChanged -= OnGameStateChanged;
+                EHGameInstance.Instance.GameState.OnCurrentGameStateChanged -= OnGameStateChanged;
             }
         }
 
