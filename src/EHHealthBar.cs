@@ -133,13 +133,13 @@ public class EHHealthBar : MonoBehaviour, ITickable, ISerializable
     {
         if (r_MovingTowardCurrentHealth)
         {
-            int DeltaBottomHealth = BottomSlider.GetValue();
-            int DeltaTopHealth = r_LastHealthUpdate;
+            int BottomHealth = BottomSlider.GetValue();
+            int TopHealth = r_LastHealthUpdate;
 
-            int NewBottomHealth = (int)Mathf.MoveTowards(DeltaBottomHealth, DeltaTopHealth, HealthDecrementRate);
+            int NewBottomHealth = (int)Mathf.MoveTowards(BottomHealth, TopHealth, HealthDecrementRate);
             BottomSlider.SetValue(NewBottomHealth);
 
-            if (NewBottomHealth <= DeltaTopHealth)
+            if (NewBottomHealth <= TopHealth)
             {
                 r_MovingTowardCurrentHealth = false;
             }
