@@ -96,7 +96,7 @@ public class EHHealthBar : MonoBehaviour, ITickable, ISerializable
         CharacterDamageComponent.OnTrainingHealthReset += OnTrainingHealthReset;
 
         // Burst Slider
-        BurstSlider.SetMaxValue(1000);
+        BurstSlider.SetMaxValue((int)EHPlayerState.MaxBurst);
         OnBurstMeterUpdated((int)CharacterPlayerState.r_TotalBurst);
         CharacterPlayerState.OnBurstUpdated += OnBurstMeterUpdated;
 
@@ -126,7 +126,7 @@ public class EHHealthBar : MonoBehaviour, ITickable, ISerializable
     private void OnBurstMeterUpdated(float BurstValue)
     {
         BurstSlider.SetValue((int)BurstValue);
-        BurstSlider.SetFillImage(BurstValue < 1000.0f ? ChargingBurstSprite : MaxBurstSprite);
+        BurstSlider.SetFillImage(BurstValue < EHPlayerState.MaxBurst ? ChargingBurstSprite : MaxBurstSprite);
     }
 
     public void Tick()
