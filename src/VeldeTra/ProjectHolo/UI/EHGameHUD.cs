@@ -46,9 +46,9 @@ namespace VeldeTra.ProjectHolo.UI
         
         void UpdateTimerText()
         {
-            int remainingTicks = (EHGameInstance.Instance.GameState.TicksRemaining + FramesPerSecond - 1) / FramesPerSecond; // This simplifies to rounding up seconds
-            TimerText.text = remainingTicks < 1092
-                ? remainingTicks.ToString("00")
+            int RemainingSeconds = (EHGameInstance.Instance.GameState.TicksRemaining + FramesPerSecond - 1) / FramesPerSecond; // This simplifies to rounding up seconds
+            TimerText.text = RemainingSeconds < 1092
+                ? RemainingSeconds.ToString("00")
                 : "∞";
         }
 
