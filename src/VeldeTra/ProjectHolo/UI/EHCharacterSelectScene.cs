@@ -275,7 +275,7 @@ namespace VeldeTra.ProjectHolo.UI
 		protected void CancelCharacterSelect(int PlayerIndex)
 		{
 			var currentSelection = CurrentCharacterSelection[PlayerIndex];
-			var selectionCharacterIndex = ((EHCharacterIcon)SelectableUIList[currentSelection.CharacterIndex]);
+			var SelectionIcon = ((EHCharacterIcon)SelectableUIList[currentSelection.CharacterIndex]);
 			
 			switch (currentSelection.PlayerSelectionState)
 			{
@@ -311,7 +311,7 @@ namespace VeldeTra.ProjectHolo.UI
 				case EPlayerSelectionState.Confirmed:
 				{
 					CharacterInfoList[PlayerIndex].OnCharacterSelectionCancelled();
-					selectionCharacterIndex.OnCharacterSelectPlayerIndex(PlayerIndex);
+					SelectionIcon.OnCharacterSelectPlayerIndex(PlayerIndex);
 					SetPlayerSelectionState(PlayerIndex, EPlayerSelectionState.ColorSelection);
 					AssociatedHUD.PlayAudio(EHBaseHUD.EAudioType.Cancel);
 					break;
@@ -350,7 +350,7 @@ namespace VeldeTra.ProjectHolo.UI
 		void OnJoystickEvent(FVector2Int ControllerInput, int PlayerIndex)
 		{
             EPlayerSelectionState playerState = GetPlayerSelectionState(PlayerIndex);
-            FVector2Int CurrentInput = CurrentCharacterSelection[PlayerIndex].PreviousControllerInput;
+            FVector2Int PreviousInput = CurrentCharacterSelection[PlayerIndex].PreviousControllerInput;
             CurrentCharacterSelection[PlayerIndex].PreviousControllerInput = ControllerInput;
 			if (playerState == EPlayerSelectionState.Confirmed) return;
 			
@@ -360,7 +360,7 @@ namespace VeldeTra.ProjectHolo.UI
 					break;
 				case EPlayerSelectionState.NotSelected:
 				{
-                    if (ControllerInput.Y == 0 || ControllerInput.Y == CurrentInput.Y) break;
+                    if (ControllerInput.Y == 0 || ControllerInput.Y == PreviousInput.Y) break;
 
                     // Moving "Up" should make the index decrease because the UI is organized sequentially.
                     int NewCharacterIndex = CurrentCharacterSelection[PlayerIndex].CharacterIndex - ControllerInput.Y;
