@@ -25,9 +25,9 @@ public class EHScrollBox<T> : MonoBehaviour where T : MonoBehaviour
 
     public void HideAllItems()
     {
-        foreach(var ItemPair in Items)
+        foreach(var Item in Items)
         {
-            ItemPair.gameObject.SetActive(false);
+            Item.gameObject.SetActive(false);
         }
     }
 
