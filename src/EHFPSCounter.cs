@@ -34,6 +34,6 @@ public class EHFPSCounter : MonoBehaviour
 
     void SetTextFromCachedDeltaTime()
     {
-        FPSCounterText.text = (1.0f / ((Time.time - LastSavedTime) / 20.0f)).ToString("0.0") + " FPS";
+        FPSCounterText.text = (1.0f / ((Time.time - LastSavedTime) / FrameAverageCount)).ToString("0.0") + " FPS";
     }
 }
