@@ -36,11 +36,11 @@ public class EHCinematicUI : MonoBehaviour
         switch(CinematicState)
         {
             case ECinematicState.Intro:
-                FramesInAnimation = Mathf.RoundToInt(IntroAnimationClip.length / (1.0f / 60.0f));
+                FramesInAnimation = Mathf.RoundToInt(IntroAnimationClip.length / EHTime.FixedDeltaTime);
                 AnimationClipId = Animator.StringToHash(IntroAnimationClip.name);
                 break;
             case ECinematicState.Outro:
-                FramesInAnimation = Mathf.RoundToInt(OutroAnimationClip.length / (1.0f / 60.0f));
+                FramesInAnimation = Mathf.RoundToInt(OutroAnimationClip.length / EHTime.FixedDeltaTime);
                 AnimationClipId = Animator.StringToHash(OutroAnimationClip.name);
                 break;
             case ECinematicState.None:
