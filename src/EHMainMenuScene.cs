@@ -92,17 +92,16 @@ public class EHMainMenuScene : EHBaseScene
 
     public override void OnDirectionalInput(FVector2Int InputDirection, int Index)
     {
-        FVector2Int CurrentInput = InputDirection;
         LastDirectionalInput = InputDirection;
 
-        if (CurrentInput == FVector2Int.Zero)
+        if (InputDirection == FVector2Int.Zero)
         {
             return;
         }
 
         EHSelectableUI CurrSelected = GetCurrentlySelectedUI();
 
-        EHSelectableUI NewButtonToSelect = ((EHButtonLobby)CurrSelected).GetSelectableUIInDirection(CurrentInput);
+        EHSelectableUI NewButtonToSelect = ((EHButtonLobby)CurrSelected).GetSelectableUIInDirection(InputDirection);
 
         for (int i = 0; i < SelectableUIList.Count; i++)
         {
