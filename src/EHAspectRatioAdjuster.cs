@@ -11,7 +11,7 @@ public class EHAspectRatioAdjuster : MonoBehaviour
     void AdjustAspectRatio()
     {
         float targetaspect = 16.0f / 9.0f;
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowaspect = (float)Screen.width / Screen.height;
 
         // Current Aspect Ratio to target when going Vertical (window height instead of width)
         float VerticalAspect = windowaspect / targetaspect;

@@ -7,7 +7,7 @@ public class EHCharacterHUDOverlay : MonoBehaviour
     {
         float referenceAspectRatio = 1920f / 1080f;
 
-        if ((float)Screen.width / (float)Screen.height > referenceAspectRatio)
+        if ((float)Screen.width / Screen.height > referenceAspectRatio)
         {
             GetComponent<CanvasScaler>().matchWidthOrHeight = 1;
         }

@@ -30,7 +30,7 @@ public class EHCommandScene : EHBaseScene
     [SerializeField]
     EHCommandSegment SegmentPrefab;
 
-    FText titleText = (FText)"Com_Tit";
+    FText titleText = "Com_Tit";
 
     protected override void Start()
     {

@@ -65,7 +65,7 @@ public class EHSlider : MonoBehaviour, ISerializable
     {
         r_Value = Mathf.Clamp(Value, MinValue, MaxValue);
 
-        float currAlpha = ((float)(r_Value - MinValue) / (float)(MaxValue - MinValue));
+        float currAlpha = ((float)(r_Value - MinValue) / (MaxValue - MinValue));
 
         FillImage.fillAmount = currAlpha;
 
@@ -87,7 +87,7 @@ public class EHSlider : MonoBehaviour, ISerializable
     /** ISerializable */
     public EHStateHolder SaveStateHolder()
     {
-        return sliderStateHolder as EHStateHolder;
+        return sliderStateHolder;
     }
 
     public void LoadStateHolder(EHStateHolder ReloadState)
