@@ -198,19 +198,19 @@ public class EHGameState : MonoBehaviour, ISerializable
 	// This function will return index of current player in lead, -1 if tied, 0 if player 1 wins and 1 if player 2 wins
 	public int GetWinner()
 	{
-		bool IsTied = false;
+		bool WinnerFound = false;
 		int WinnerIndex = 0;
 
 		for(int i = 0; i < PlayerControllers.Count; ++i)
 		{
 		    if (PlayerControllers[i].PlayerState.r_RoundsWon >= TotalRoundsToWin)
 			{
-				if (IsTied)
+				if (WinnerFound)
 				{
 					return -1;
 				}
 				WinnerIndex = i;
-				IsTied = true;
+				WinnerFound = true;
 			}
 		}
 
