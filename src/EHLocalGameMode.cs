@@ -80,7 +80,7 @@ public class EHLocalGameMode : EHBaseGameMode, ISerializable
     {
         base.Awake();
 
-        Application.targetFrameRate = 60;
+        Application.targetFrameRate = EHTime.DesiredFrameRate;
 
         DefaultKnockbackEffect = ScriptableObject.CreateInstance<EHKnockbackEffect> ();
         DefaultKnockbackEffect.name = "KnockbackEffect";
@@ -222,7 +222,7 @@ public class EHLocalGameMode : EHBaseGameMode, ISerializable
 
     protected virtual void InitializeInputDelay()
     {
-        EHBaseController.InputButtonDelay = 3;
+        EHBaseController.InputButtonDelay = EHBaseController.DefaultInputButtonDelay;
     }
 
     protected virtual void UpdateControllerInputs()

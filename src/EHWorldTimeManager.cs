@@ -47,7 +47,7 @@ public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
     public void SetTimedEvent(float TimerInSeconds, Action OnTimerEndEvent)
     {
         FWorldTimerNode NewNode;
-        NewNode.EndFrame = EHGameInstance.Instance.GameState.r_CurrentFrame + Mathf.RoundToInt(TimerInSeconds / 0.016666668f);
+        NewNode.EndFrame = EHGameInstance.Instance.GameState.r_CurrentFrame + Mathf.RoundToInt(TimerInSeconds / EHTime.FixedDeltaTime);
         NewNode.OnTimerEndEvent = OnTimerEndEvent;
         TimedEventNodeList.Push(NewNode);
     }

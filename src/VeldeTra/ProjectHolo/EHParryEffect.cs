@@ -14,7 +14,7 @@ namespace VeldeTra.ProjectHolo
         {
             base.OnBeginEffect();
 
-            int AnimationClipFrameCount = Mathf.RoundToInt(ParryEndClip.length / 0.016666668f);
+            int AnimationClipFrameCount = Mathf.RoundToInt(ParryEndClip.length / EHTime.FixedDeltaTime);
 
             EHLocalGameMode CachedLocalGameMode = GetLocalGameMode();
 
