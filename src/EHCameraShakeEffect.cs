@@ -70,8 +70,8 @@ public class EHCameraShakeEffect : EHEffect
         base.TickEffect();
         // Each axis is drawn independently from [-1, 1]. For example, X=0.5 and Y=-1 with
         // a remaining intensity of 0.2 give an offset of (0.1, -0.2).
-        float X = (float)Random.Range(-1f, 1f);
-        float Y = (float)Random.Range(-1f, 1f);
+        float X = Random.Range(-1f, 1f);
+        float Y = Random.Range(-1f, 1f);
         
         var RandomVector = new FVector2(X, Y);
         var DesiredOffset = RandomVector * r_RealShakeIntensity;

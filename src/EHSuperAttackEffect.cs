@@ -200,8 +200,8 @@ public class EHSuperAttackEffect : EHEffect
                 return;
             }
         }
-        float TimeRatio = CurveToUse.Evaluate((float)r_TimeThatHasPassed / (float)FramesToUse);
-        FVector2 NextPosition = (FVector2)Vector2.Lerp(StartingPosition, EndingPosition, TimeRatio);
+        float TimeRatio = CurveToUse.Evaluate((float)r_TimeThatHasPassed / FramesToUse);
+        FVector2 NextPosition = Vector2.Lerp(StartingPosition, EndingPosition, TimeRatio);
         float NextZoomValue = Mathf.Lerp(StartingZoom, EndingZoom, TimeRatio);
 
         r_CachedCamera.r_Position = NextPosition;
