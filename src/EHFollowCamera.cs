@@ -100,8 +100,7 @@ public class EHFollowCamera : EHActor
         }
 
         var cameraCenter = new FVector2(bounds.center.x, bounds.center.y) + CameraOffset;
-        var interpolatedPos = FVector2.Lerp(r_Position,cameraCenter,CameraFollowSpeed);
-        r_Position = new FVector2(interpolatedPos.X,interpolatedPos.Y);
+        r_Position = FVector2.Lerp(r_Position,cameraCenter,CameraFollowSpeed);
     }
     
 

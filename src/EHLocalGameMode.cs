@@ -446,7 +446,6 @@ public class EHLocalGameMode : EHBaseGameMode, ISerializable
     public virtual void StartIntro()
     {
 
-        EHGameState GameState = EHGameInstance.Instance.GameState;
         GameState.SetMatchState(EHCheatComponent.SkipMatchIntro?EMatchState.RoundStart:EMatchState.PreGame);
     }
 

@@ -38,7 +38,7 @@ public class EHParticleCameraFollow : MonoBehaviour
 
     void Update()
     {
-        Vector3 Position = new Vector3(CameraFollowTransform.position.x, CameraFollowTransform.position.y, CameraFollowTransform.position.z);
+        Vector3 Position = CameraFollowTransform.position;
 
         if ((FollowConstraints & EFollowConstraints.LockVertical) != 0)
         {

@@ -55,8 +55,7 @@ public class EHPlayerMeter : MonoBehaviour, ISerializable
         int meterLevel = EHPlayerState.MeterToBars(TotalMeter);
         SetMeterLevel(meterLevel);
 
-        float testProgress = TotalMeter;
-        float meterProgress = testProgress / 24000f;
+        float meterProgress = TotalMeter / 24000f;
         
         MeterFrontImage.fillAmount = meterProgress;
     }

@@ -123,8 +123,6 @@ public class EHSpecialEffect : EHEffect
 
         base.TickEffect();
 
-        int CurrentFrame = EHGameInstance.Instance.GameState.r_CurrentFrame;
-
         if(r_FramesPassed++ % DelayBetweenSprites == 0 && ShowFadedAfterEffect)
         {
             UpdateNextTrailingEffectSprite();

@@ -227,8 +227,7 @@ public class EHSuperAttackEffect : EHEffect
 
     public override EHStateHolder SaveStateHolder()
     {
-        List<EHActor> ActorsToFreeze = new List<EHActor>(r_ActorsToFreeze);
-        superAttackStateHolder.ActorsToFreeze = ActorsToFreeze;
+        superAttackStateHolder.ActorsToFreeze = new List<EHActor>(r_ActorsToFreeze);
         return base.SaveStateHolder();
     }
 

@@ -19,8 +19,7 @@ public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
         {
             if (TimedEventNodeList.Peek().EndFrame <= EHGameInstance.Instance.GameState.r_CurrentFrame)
             {
-                var Pop = TimedEventNodeList.Pop();
-                Pop.OnTimerEndEvent();
+                TimedEventNodeList.Pop().OnTimerEndEvent();
 
             }
         }
