@@ -106,9 +106,9 @@ public class EHSpecialEffect : EHEffect
             Sprite = AssociatedSpriteRenderer.sprite
         };
 
-        foreach(var Leftovers in AfterEffectSprites)
+        foreach(var AfterEffectSprite in AfterEffectSprites)
         {
-            Leftovers.flipX = AssociatedSpriteRenderer.flipX;
+            AfterEffectSprite.flipX = AssociatedSpriteRenderer.flipX;
         }
 
         Array.Fill<FAfterEffectTrailingData>(r_AfterEffectTrailingData, InitializedData);
