@@ -41,12 +41,12 @@ public class EHSpawnPoolManager : MonoBehaviour, ISerializable
             return null;
         }
 
-        var InstanceVar = GetNextAvailablePooledObject(Prefab, Owner);
-        InstanceVar.transform.SetParent(null);
-        InstanceVar.r_Position = Position;
+        var SpawnedActor = GetNextAvailablePooledObject(Prefab, Owner);
+        SpawnedActor.transform.SetParent(null);
+        SpawnedActor.r_Position = Position;
 
-        InstanceVar.OnSpawned();
-        return (T)InstanceVar;
+        SpawnedActor.OnSpawned();
+        return (T)SpawnedActor;
     }
 
     public void DespawnObject(EHSpawnableActor InstanceObj)
