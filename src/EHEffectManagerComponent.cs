@@ -96,9 +96,9 @@ public class EHEffectManagerComponent : EHActorComponent, ITickable, ISerializab
 
     /// <summary>
     /// The removed event still fires even when the effect was not in the list, unless
-    /// IgnoreEndEffect is true.
+    /// IgnoreRemovedEvent is true.
     /// </summary>
-    public void RemoveEffect(EHEffect Effect, bool IgnoreEndEffect = false)
+    public void RemoveEffect(EHEffect Effect, bool IgnoreRemovedEvent = false)
     {
         if (r_ActiveEffects.Contains(Effect))
         {
@@ -107,7 +107,7 @@ public class EHEffectManagerComponent : EHActorComponent, ITickable, ISerializab
             EHGameInstance.Instance.SpawnPoolManager.DespawnEffect(Effect);
         }
 
-        if (!IgnoreEndEffect)
+        if (!IgnoreRemovedEvent)
         {
             r_OnEffectRemoved?.Invoke(Effect.EffectType);
         }
