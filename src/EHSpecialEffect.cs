@@ -106,9 +106,9 @@ public class EHSpecialEffect : EHEffect
             Sprite = AssociatedSpriteRenderer.sprite
         };
 
-        foreach(var Leftovers in AfterEffectSprites)
+        foreach(var AfterEffectSprite in AfterEffectSprites)
         {
-            Leftovers.flipX = AssociatedSpriteRenderer.flipX;
+            AfterEffectSprite.flipX = AssociatedSpriteRenderer.flipX;
         }
 
         Array.Fill<FAfterEffectTrailingData>(r_AfterEffectTrailingData, InitializedData);
@@ -122,8 +122,6 @@ public class EHSpecialEffect : EHEffect
         }
 
         base.TickEffect();
-
-        int CurrentFrame = EHGameInstance.Instance.GameState.r_CurrentFrame;
 
         if(r_FramesPassed++ % DelayBetweenSprites == 0 && ShowFadedAfterEffect)
         {

@@ -19,8 +19,7 @@ public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
         {
             if (TimedEventNodeList.Peek().EndFrame <= EHGameInstance.Instance.GameState.r_CurrentFrame)
             {
-                var Pop = TimedEventNodeList.Pop();
-                Pop.OnTimerEndEvent();
+                TimedEventNodeList.Pop().OnTimerEndEvent();
 
             }
         }
@@ -47,7 +46,7 @@ public class EHWorldTimeManager : MonoBehaviour, ITickable, ISerializable
     public void SetTimedEvent(float TimerInSeconds, Action OnTimerEndEvent)
     {
         FWorldTimerNode NewNode;
-        NewNode.EndFrame = EHGameInstance.Instance.GameState.r_CurrentFrame + Mathf.RoundToInt(TimerInSeconds / 0.016666668f);
+        NewNode.EndFrame = EHGameInstance.Instance.GameState.r_CurrentFrame + Mathf.RoundToInt(TimerInSeconds / EHTime.FixedDeltaTime);
         NewNode.OnTimerEndEvent = OnTimerEndEvent;
         TimedEventNodeList.Push(NewNode);
     }
