@@ -115,7 +115,6 @@ public class EHAIController : EHBaseController
         {
             base.OnStateTick();
 
-            EHPlayableCharacter OpponentCharacter = Controller.OpponentCharacter;
             if (GetDistanceBetweenOpponent() < 2.25f)
             {
                 Controller.SetNewState(EAIState.Combat);
