@@ -306,21 +306,21 @@ public class EHAIController : EHBaseController
     {
     }
 
-    private void SetNewState(EAIState AIState)
+    private void SetNewState(EAIState StateType)
     {
-        if (!StateDictionary.ContainsKey(AIState))
+        if (!StateDictionary.ContainsKey(StateType))
         {
-            Debug.LogWarning("Could not find state of type: " + AIState.ToString());
+            Debug.LogWarning("Could not find state of type: " + StateType.ToString());
             return;
         }
 
-        AIState state = StateDictionary[AIState];
+        AIState state = StateDictionary[StateType];
         if (CurrentAIState == state) { return;}
         
         if(CurrentAIState != null) CurrentAIState.OnStateEnd();
         CurrentAIState = state;
         
-        CurrentStateType = AIState;
+        CurrentStateType = StateType;
         CurrentAIState.OnStateBegin();
     }
 
