@@ -412,9 +412,9 @@ public class EHAIController : EHBaseController
     
     private void PerformDashBack(int Delay = 0)
     {
-        EButtonInput TowardOpponentInput = OpponentCharacter.GetLocation().X - PossessedCharacter.GetLocation().X > 0.0f ? EButtonInput.Left : EButtonInput.Right;
-        PerformActionForFrames(TowardOpponentInput, Delay);
-        PerformActionForFrames(TowardOpponentInput, Delay+2);
+        EButtonInput AwayFromOpponentInput = OpponentCharacter.GetLocation().X - PossessedCharacter.GetLocation().X > 0.0f ? EButtonInput.Left : EButtonInput.Right;
+        PerformActionForFrames(AwayFromOpponentInput, Delay);
+        PerformActionForFrames(AwayFromOpponentInput, Delay+2);
     }
 
     private void ResetControllerInput()
