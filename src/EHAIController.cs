@@ -391,8 +391,7 @@ public class EHAIController : EHBaseController
 
     private void PerformSpecialAttack(int Delay = 0)
     {
-        EButtonInput Attack = EButtonInput.Special;
-        PerformActionForFrames(Attack, Delay);
+        PerformActionForFrames(EButtonInput.Special, Delay);
     }
     
     private void PerformBlock(bool EndBlock = false)
@@ -435,8 +434,7 @@ public class EHAIController : EHBaseController
 
     private void PerformBurst(int Delay = 0)
     {
-        EHBaseController.EButtonInput Input = EButtonInput.FaceButtons;
-        PerformActionForFrames(Input, Delay);
+        PerformActionForFrames(EButtonInput.FaceButtons, Delay);
     }
 
     private void PerformActionForFrames(EButtonInput ActionToPerform, int DelayFrames = 0)

@@ -351,8 +351,7 @@ namespace VeldeTra.ProjectHolo.AI
 
         public void PerformBurst(int Delay = 0)
         {
-            EHBaseController.EButtonInput Buttons = EHBaseController.EButtonInput.FaceButtons;
-            PerformAction(Buttons, Delay);
+            PerformAction(EHBaseController.EButtonInput.FaceButtons, Delay);
         }
 
         public void PerformLightAttack(int Delay = 0)
