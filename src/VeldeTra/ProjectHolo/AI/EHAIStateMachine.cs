@@ -286,10 +286,10 @@ namespace VeldeTra.ProjectHolo.AI
             //Counter attack
             if (Random > TickRate)
             {
-                bool OpponentFacingLeft = IsOpponentFacingLeft();
+                bool OpponentOnLeft = IsOpponentOnLeft();
                 EHBaseController.EButtonInput ButtonInput = CachedController.CurrentInput;
 
-                ButtonInput |= OpponentFacingLeft ? EHBaseController.EButtonInput.Right : EHBaseController.EButtonInput.Left;
+                ButtonInput |= OpponentOnLeft ? EHBaseController.EButtonInput.Right : EHBaseController.EButtonInput.Left;
                 if (HitData.AttackHeight == EAttackHeight.Low)
                 {
                     ButtonInput |= EHBaseController.EButtonInput.Down;
@@ -317,16 +317,16 @@ namespace VeldeTra.ProjectHolo.AI
         public void PerformJump(int Direction = 0, int Delay = 0)
         {
             EHBaseController.EButtonInput Buttons = EHBaseController.EButtonInput.Up;
-            bool OpponentFacingLeft = IsOpponentFacingLeft();
+            bool OpponentOnLeft = IsOpponentOnLeft();
 
             //Adjust jumping direction
             if (Direction > 0)
             {
-                Buttons |= OpponentFacingLeft ? EHBaseController.EButtonInput.Right : EHBaseController.EButtonInput.Left;
+                Buttons |= OpponentOnLeft ? EHBaseController.EButtonInput.Right : EHBaseController.EButtonInput.Left;
             }
             else if (Direction < 0)
             {
-                Buttons |= OpponentFacingLeft ? EHBaseController.EButtonInput.Left : EHBaseController.EButtonInput.Right;
+                Buttons |= OpponentOnLeft ? EHBaseController.EButtonInput.Left : EHBaseController.EButtonInput.Right;
             }
             
             PerformAction(Buttons, Delay);
@@ -390,7 +390,7 @@ namespace VeldeTra.ProjectHolo.AI
             
         }
 
-        protected bool IsOpponentFacingLeft()
+        protected bool IsOpponentOnLeft()
         {
             return OpponentCharacter.GetLocation().X - CachedCharacter.GetLocation().X < 0f;
         }
