@@ -284,7 +284,7 @@ namespace VeldeTra.ProjectHolo.AI
         {
             int Random = UnityEngine.Random.Range(0, 100);
             //Counter attack
-            if (Random > TickRate)
+            if (Random > 10)
             {
                 bool OpponentOnLeft = IsOpponentOnLeft();
                 EHBaseController.EButtonInput ButtonInput = CachedController.CurrentInput;
