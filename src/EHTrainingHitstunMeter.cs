@@ -15,7 +15,7 @@ public class EHTrainingHitstunMeter : MonoBehaviour
     [SerializeField]
     private Color LessThan5Color = Color.red;
 
-    private SpriteRenderer HitboxSpriteRenderer;
+    private SpriteRenderer MeterSpriteRenderer;
     private EHPlayableCharacter CachedCharacter;
     
     private EHHitstunEffect CurrentEffect;
@@ -25,7 +25,7 @@ public class EHTrainingHitstunMeter : MonoBehaviour
         if (EffectType == EEffectType.HitStun) 
         {
             CurrentEffect = (EHHitstunEffect)CachedCharacter.EffectManagerComponent.GetFirstEffectOfType(EEffectType.HitStun);
-            HitboxSpriteRenderer.gameObject.SetActive(true);
+            MeterSpriteRenderer.gameObject.SetActive(true);
         }
     }
 
@@ -34,7 +34,7 @@ public class EHTrainingHitstunMeter : MonoBehaviour
         if (EffectType == EEffectType.HitStun) 
         {
             CurrentEffect = null;
-            HitboxSpriteRenderer.gameObject.SetActive(false);
+            MeterSpriteRenderer.gameObject.SetActive(false);
         }
     }
 
@@ -43,7 +43,7 @@ public class EHTrainingHitstunMeter : MonoBehaviour
         EHGameUserSettings gameUserSettings = EHGameInstance.Instance.GetGameUserSettings();
         gameUserSettings.OnTrainingOptionsChanged += OnTrainingSettingsUpdated;
 
-        HitboxSpriteRenderer = GetComponentInChildren<SpriteRenderer>();
+        MeterSpriteRenderer = GetComponentInChildren<SpriteRenderer>();
     }
 
     private void OnDestroy()
@@ -69,7 +69,7 @@ public class EHTrainingHitstunMeter : MonoBehaviour
         effectManager.r_OnEffectRemoved += OnEffectRemoved;
 
         // re-disable
-        HitboxSpriteRenderer.gameObject.SetActive(false);
+        MeterSpriteRenderer.gameObject.SetActive(false);
 
         OnTrainingSettingsUpdated();
     }
@@ -84,10 +84,10 @@ public class EHTrainingHitstunMeter : MonoBehaviour
         int hitstunFrames = CurrentEffect.GetHitstunFramesRemaining();
         float meterSize = hitstunFrames / (float)CountPerUnit;
 
-        HitboxSpriteRenderer.color = GetColorForMeter(hitstunFrames);
+        MeterSpriteRenderer.color = GetColorForMeter(hitstunFrames);
 
         meterSize = Mathf.Min (meterSize, 3f);
-        HitboxSpriteRenderer.size = new Vector2(meterSize, 0.15f);
+        MeterSpriteRenderer.size = new Vector2(meterSize, 0.15f);
     }
 
     private void OnTrainingSettingsUpdated() 
@@ -112,6 +112,6 @@ public class EHTrainingHitstunMeter : MonoBehaviour
 
     private void OnCharacterResetEvent() 
     {
-        HitboxSpriteRenderer.gameObject.SetActive(false);
+        MeterSpriteRenderer.gameObject.SetActive(false);
     }
 }
