@@ -31,8 +31,8 @@ public class EHTrainingCollider2D : MonoBehaviour
 
     private void LateUpdate()
     {
-        transform.position = (Vector3)AssociateCollider.r_BoxRect.GetCenterPoint();
-        ColliderHitboxRenderer.size = (Vector2)AssociateCollider.r_BoxRect.RectSize;
+        transform.position = AssociateCollider.r_BoxRect.GetCenterPoint();
+        ColliderHitboxRenderer.size = AssociateCollider.r_BoxRect.RectSize;
     }
 
     public void InitializeTrainingCollider(EHBoxCollider2D Collider)
