@@ -256,17 +256,17 @@ namespace VeldeTra.Training
         public void ApplySuper(ECharacterType CharacterType)
         {
             int DirectionButton = PossessedCharacter.MovementComponent.r_IsFacingLeft ? 4 : 0;
-            int SuperButton = 8;
-            int LightButton = 4;
+            int ForwardButton = 8;
+            int BackButton = 4;
             switch(CharacterType)
             {
                 case ECharacterType.Kiara:
                     AssignTrueButtonInputAtFrame(CurrentFrame, EButtonInput.None);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 1, (EButtonInput)(LightButton + DirectionButton));
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(LightButton + DirectionButton | 2));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 1, (EButtonInput)(BackButton + DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(BackButton + DirectionButton | 2));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 3, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 4, (EButtonInput)(2 | SuperButton - DirectionButton));
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 5, (EButtonInput)(SuperButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 4, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 5, (EButtonInput)(ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 6, EButtonInput.Light);
                     SuperTimer = 8;
                     break;
@@ -274,13 +274,13 @@ namespace VeldeTra.Training
                     AssignTrueButtonInputAtFrame(CurrentFrame, EButtonInput.None);
                     
                     AssignTrueButtonInputAtFrame(CurrentFrame + 1, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(2 | SuperButton - DirectionButton));
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 3, (EButtonInput)(SuperButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 3, (EButtonInput)(ForwardButton - DirectionButton));
                     
                     AssignTrueButtonInputAtFrame(CurrentFrame + 4, EButtonInput.None);
                     AssignTrueButtonInputAtFrame(CurrentFrame + 5, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 6, (EButtonInput)(2 | SuperButton - DirectionButton));
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 7, (EButtonInput)(SuperButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 6, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 7, (EButtonInput)(ForwardButton - DirectionButton));
 
                     AssignTrueButtonInputAtFrame(CurrentFrame + 8, EButtonInput.Light);
                     SuperTimer = 10;
@@ -288,8 +288,8 @@ namespace VeldeTra.Training
                 case ECharacterType.Gura:
                     AssignTrueButtonInputAtFrame(CurrentFrame, EButtonInput.None);
                     AssignTrueButtonInputAtFrame(CurrentFrame + 1, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(2 | SuperButton - DirectionButton));
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 3, (EButtonInput)(SuperButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 3, (EButtonInput)(ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 4, EButtonInput.Light | EButtonInput.Special);
 
                     SuperTimer = 6;
