@@ -256,16 +256,16 @@ namespace VeldeTra.Training
         public void ApplySuper(ECharacterType CharacterType)
         {
             int DirectionButton = PossessedCharacter.MovementComponent.r_IsFacingLeft ? 4 : 0;
-            int ForwardButton = 8;
-            int BackButton = 4;
+            int ForwardButton = (int)EButtonInput.Right;
+            int BackButton = (int)EButtonInput.Left;
             switch(CharacterType)
             {
                 case ECharacterType.Kiara:
                     AssignTrueButtonInputAtFrame(CurrentFrame, EButtonInput.None);
                     AssignTrueButtonInputAtFrame(CurrentFrame + 1, (EButtonInput)(BackButton + DirectionButton));
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(BackButton + DirectionButton | 2));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(BackButton + DirectionButton | (int)EButtonInput.Down));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 3, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 4, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 4, (EButtonInput)((int)EButtonInput.Down | ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 5, (EButtonInput)(ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 6, EButtonInput.Light);
                     SuperTimer = 8;
@@ -274,12 +274,12 @@ namespace VeldeTra.Training
                     AssignTrueButtonInputAtFrame(CurrentFrame, EButtonInput.None);
                     
                     AssignTrueButtonInputAtFrame(CurrentFrame + 1, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)((int)EButtonInput.Down | ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 3, (EButtonInput)(ForwardButton - DirectionButton));
                     
                     AssignTrueButtonInputAtFrame(CurrentFrame + 4, EButtonInput.None);
                     AssignTrueButtonInputAtFrame(CurrentFrame + 5, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 6, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 6, (EButtonInput)((int)EButtonInput.Down | ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 7, (EButtonInput)(ForwardButton - DirectionButton));
 
                     AssignTrueButtonInputAtFrame(CurrentFrame + 8, EButtonInput.Light);
@@ -288,7 +288,7 @@ namespace VeldeTra.Training
                 case ECharacterType.Gura:
                     AssignTrueButtonInputAtFrame(CurrentFrame, EButtonInput.None);
                     AssignTrueButtonInputAtFrame(CurrentFrame + 1, EButtonInput.Down);
-                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)(2 | ForwardButton - DirectionButton));
+                    AssignTrueButtonInputAtFrame(CurrentFrame + 2, (EButtonInput)((int)EButtonInput.Down | ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 3, (EButtonInput)(ForwardButton - DirectionButton));
                     AssignTrueButtonInputAtFrame(CurrentFrame + 4, EButtonInput.Light | EButtonInput.Special);
 
