@@ -115,7 +115,6 @@ public class EHAIController : EHBaseController
         {
             base.OnStateTick();
 
-            EHPlayableCharacter OpponentCharacter = Controller.OpponentCharacter;
             if (GetDistanceBetweenOpponent() < 2.25f)
             {
                 Controller.SetNewState(EAIState.Combat);
@@ -307,21 +306,21 @@ public class EHAIController : EHBaseController
     {
     }
 
-    private void SetNewState(EAIState AIState)
+    private void SetNewState(EAIState StateType)
     {
-        if (!StateDictionary.ContainsKey(AIState))
+        if (!StateDictionary.ContainsKey(StateType))
         {
-            Debug.LogWarning("Could not find state of type: " + AIState.ToString());
+            Debug.LogWarning("Could not find state of type: " + StateType.ToString());
             return;
         }
 
-        AIState state = StateDictionary[AIState];
+        AIState state = StateDictionary[StateType];
         if (CurrentAIState == state) { return;}
         
         if(CurrentAIState != null) CurrentAIState.OnStateEnd();
         CurrentAIState = state;
         
-        CurrentStateType = AIState;
+        CurrentStateType = StateType;
         CurrentAIState.OnStateBegin();
     }
 
@@ -392,8 +391,7 @@ public class EHAIController : EHBaseController
 
     private void PerformSpecialAttack(int Delay = 0)
     {
-        EButtonInput Attack = EButtonInput.Special;
-        PerformActionForFrames(Attack, Delay);
+        PerformActionForFrames(EButtonInput.Special, Delay);
     }
     
     private void PerformBlock(bool EndBlock = false)
@@ -413,9 +411,9 @@ public class EHAIController : EHBaseController
     
     private void PerformDashBack(int Delay = 0)
     {
-        EButtonInput TowardOpponentInput = OpponentCharacter.GetLocation().X - PossessedCharacter.GetLocation().X > 0.0f ? EButtonInput.Left : EButtonInput.Right;
-        PerformActionForFrames(TowardOpponentInput, Delay);
-        PerformActionForFrames(TowardOpponentInput, Delay+2);
+        EButtonInput AwayFromOpponentInput = OpponentCharacter.GetLocation().X - PossessedCharacter.GetLocation().X > 0.0f ? EButtonInput.Left : EButtonInput.Right;
+        PerformActionForFrames(AwayFromOpponentInput, Delay);
+        PerformActionForFrames(AwayFromOpponentInput, Delay+2);
     }
 
     private void ResetControllerInput()
@@ -436,8 +434,7 @@ public class EHAIController : EHBaseController
 
     private void PerformBurst(int Delay = 0)
     {
-        EHBaseController.EButtonInput Input = EButtonInput.FaceButtons;
-        PerformActionForFrames(Input, Delay);
+        PerformActionForFrames(EButtonInput.FaceButtons, Delay);
     }
 
     private void PerformActionForFrames(EButtonInput ActionToPerform, int DelayFrames = 0)
