@@ -107,7 +107,7 @@ public partial class EHNetworkedPlayer : NetworkBehaviour
         }
         
 
-        int OldDelta = LastAckedFrame;
+        int OldAckedFrame = LastAckedFrame;
         
         LastAckedFrame = LastReceivedFrame;
 
@@ -115,7 +115,7 @@ public partial class EHNetworkedPlayer : NetworkBehaviour
         for (int i = 0; i < Delta; i++)
         {
 
-            CachedInputs[i] = CachedInputs[LastAckedFrame - OldDelta + i];
+            CachedInputs[i] = CachedInputs[LastAckedFrame - OldAckedFrame + i];
         }
 
     }
