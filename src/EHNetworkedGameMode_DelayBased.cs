@@ -74,7 +74,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
                 }
 
                 if (NonLocalPlayer.LastSyncedFrame < CurrentFrame - EHBaseController.InputButtonDelay ||
-                    LocalPlayer.LastSyncedFrame - LocalPlayer.LastAckedFrame >= 30)
+                    LocalPlayer.LastSyncedFrame - LocalPlayer.LastAckedFrame >= EHNetworkedPlayer.MaxAckDelay)
                 {
                     Time++;
 
