@@ -70,7 +70,7 @@ public class EHNetworkManager : NetworkManager
             EHGameInstance.Instance.GameHUD.PopScene("MatchWait");
             await EHMatchmakingService.LockLobby();
 
-            ((EHNetworkMessage)EHGameInstance.Instance.GameHUD.FindSceneByName("Notice")).ShowMessage((FText)"Mul_PlrJn");
+            ((EHNetworkMessage)EHGameInstance.Instance.GameHUD.FindSceneByName("Notice")).ShowMessage("Mul_PlrJn");
         }
     }
 

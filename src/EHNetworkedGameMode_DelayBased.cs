@@ -206,7 +206,7 @@ public class EHNetworkedGameMode_DelayBased : EHLocalGameMode
         var MessageScene = EHGameInstance.Instance.GameHUD.FindSceneByName("Notice");
         if (MessageScene != null)
         {
-            ((EHNetworkMessage)MessageScene).ShowMessage((FText)"Mul_Dis");
+            ((EHNetworkMessage)MessageScene).ShowMessage("Mul_Dis");
         }
 
         yield return new WaitForSecondsRealtime(5f);
