@@ -96,8 +96,8 @@ public class EHNetworkManager : NetworkManager
     public static bool VerifyPlayersValidInLobby(Player player)
     {
         return !(player.Data == null
-                 || !player.Data.ContainsKey("Version")
-                 || player.Data["Version"].Value != Application.version);
+                 || !player.Data.ContainsKey(EHMatchmakingService.VersionField)
+                 || player.Data[EHMatchmakingService.VersionField].Value != Application.version);
     }
 
     private void OnGameSceneLoaded(string Scenename, LoadSceneMode Loadscenemode,
@@ -110,7 +110,7 @@ public class EHNetworkManager : NetworkManager
 
         if (Clientscompleted.Count >= 2 && Loadscenemode == LoadSceneMode.Single)
         {
-            string StageID = EHMatchmakingService.GetLobby().Data["OshiStage"].Value;
+            string StageID = EHMatchmakingService.GetLobby().Data[EHNetworkContants.StageKey].Value;
             EHWorldDataRow WorldData = EHGameInstance.Instance.DataTableManager.GetWorldDataById(StageID);
 
             SceneManager.LoadScene(WorldData.SceneToLoad, UnityEngine.SceneManagement.LoadSceneMode.Additive);
