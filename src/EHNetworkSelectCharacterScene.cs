@@ -53,11 +53,11 @@ public class EHNetworkSelectCharacterScene : EHBaseScene
 
     private void UpdatePreviewCharacter()
     {
-        EHCharacterData GetCharacterData =
+        EHCharacterData CharacterData =
             EHGameInstance.Instance.DataTableManager
-                .GetCharacterDataByCharacterType((ECharacterType) (byte) CharacterSelect.GetCurrentIndex());
+                .GetCharacterDataByCharacterType((ECharacterType) CharacterSelect.GetCurrentIndex());
 
-        if (GetCharacterData == null)
+        if (CharacterData == null)
         {
             Debug.LogWarning("Invalid Character Id Set");
             return;
@@ -65,7 +65,7 @@ public class EHNetworkSelectCharacterScene : EHBaseScene
 
         if (CharacterPreview)
         {
-            CharacterPreview.UpdateCharacterPreview(GetCharacterData.Id);
+            CharacterPreview.UpdateCharacterPreview(CharacterData.Id);
             CharacterPreview.SetCharacterColorPalette(ColorSelect.GetCurrentIndex());
         }
     }
