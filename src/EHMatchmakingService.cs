@@ -142,9 +142,9 @@ public static class EHMatchmakingService
          return false;
     }
     
-    public static async Task CreateLobbyWithAllocation(FLobbyData Data)
+    public static async Task CreateLobbyWithAllocation(FLobbyData LobbyData)
     {
-       Allocation allocation = await RelayService.Instance.CreateAllocationAsync(Data.MaxPlayers);
+       Allocation allocation = await RelayService.Instance.CreateAllocationAsync(LobbyData.MaxPlayers);
 
        string joinCode = await RelayService.Instance.GetJoinCodeAsync(allocation.AllocationId);
 
@@ -157,11 +157,11 @@ public static class EHMatchmakingService
            {EHNetworkContants.JoinKey, new DataObject(DataObject.VisibilityOptions.Member, joinCode)},
            {EHNetworkContants.StageKey, new DataObject(DataObject.VisibilityOptions.Member, 
                EHNetworkContants.StageTypes[UnityEngine.Random.Range(0,EHNetworkContants.StageTypes.Count)])},
-           {EHNetworkContants.VersionKey, new DataObject(DataObject.VisibilityOptions.Public, Data.Version, DataObject.IndexOptions.S1)},
+           {EHNetworkContants.VersionKey, new DataObject(DataObject.VisibilityOptions.Public, LobbyData.Version, DataObject.IndexOptions.S1)},
        }
    };
 
-      CurrentLobby = await LobbyService.Instance.CreateLobbyAsync(Data.Name, Data.MaxPlayers, createLobbyOptions);
+      CurrentLobby = await LobbyService.Instance.CreateLobbyAsync(LobbyData.Name, LobbyData.MaxPlayers, createLobbyOptions);
 
       
       var Callbacks = new LobbyEventCallbacks();
