@@ -40,9 +40,9 @@ public class EHChatDisplay : MonoBehaviour
         Nodes = new EHChatDisplayNode[ChatNodeCount];
         Nodes[0] = Node;
       
-        for (int key = 1; key < Nodes.Length; key++)
+        for (int NodeIndex = 1; NodeIndex < Nodes.Length; NodeIndex++)
         {
-            Nodes[key] = Instantiate(Node, transform);
+            Nodes[NodeIndex] = Instantiate(Node, transform);
         }
 
         foreach (EHChatDisplayNode NodeToSet in Nodes)
@@ -59,9 +59,9 @@ public class EHChatDisplay : MonoBehaviour
 
         CurrentIndex = (CurrentIndex + 1) % Nodes.Length;
 
-        for (int key = 0;  key < Nodes.Length; key++)
+        for (int Row = 0;  Row < Nodes.Length; Row++)
         {
-            Nodes[(key+CurrentIndex)% Nodes.Length].transform.localPosition = new Vector3(0, -key * ChatSpacing, 0);
+            Nodes[(Row+CurrentIndex)% Nodes.Length].transform.localPosition = new Vector3(0, -Row * ChatSpacing, 0);
         }
 
         TimeToWait += Random.Range(MinTimeWait, MaxTimeWait);
