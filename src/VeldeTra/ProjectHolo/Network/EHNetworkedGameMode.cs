@@ -64,7 +64,7 @@ namespace VeldeTra.ProjectHolo.Network
             return ReturnActor;
         }
 
-        private void OnConnectionEvent(NetworkManager networkManger, ConnectionEventData connectionData)
+        private void OnConnectionEvent(NetworkManager networkManager, ConnectionEventData connectionData)
         {
             switch (connectionData.EventType)
             {
