@@ -283,9 +283,9 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 		// Enum values form a 3x3 grid: value / 3 is the row (down, neutral, up) and value % 3 the
 		// column (back, neutral, forward). UpForward = 8 gives VInput 8/3-1 = 1 and HInput 8%3-1 =
 		// 1; DownBack = 0 gives -1 and -1.
-		int WordwiseDirectionInput = (byte) LastDirectionalInput;
-		CachedAnimator.SetInteger(Anim_VerticalInput, WordwiseDirectionInput / 3 - 1);
-		CachedAnimator.SetInteger(Anim_HorizontalInput, WordwiseDirectionInput % 3 - 1);
+		int DirectionGridIndex = (byte) LastDirectionalInput;
+		CachedAnimator.SetInteger(Anim_VerticalInput, DirectionGridIndex / 3 - 1);
+		CachedAnimator.SetInteger(Anim_HorizontalInput, DirectionGridIndex % 3 - 1);
 		
 		//Figure out if the directional input pressed
 		CheckDirectionalInputs(LastButtonInput, LastDirectionalInput);
@@ -372,13 +372,13 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 		// one column, multiplied by the sign of the x scale so the column flips with facing. The
 		// result stays within 0..8. With bits 1 and 8 and a positive scale it is 4+3+1 = 8
 		// (UpForward); with a negative scale it is 4+3-1 = 6 (UpBack). Opposing bits cancel.
-		int LeftCalc = (1 & (byte) ButtonInput) != 0 ? 3 : 0;
-		int RightCalc = (2 & (byte) ButtonInput) != 0 ? 3 : 0;
-		int UpCalc = ((8 & (byte) ButtonInput) == 0 ? 0 : 1);
-		int DownCalc = (4 & (byte) ButtonInput) == 0 ? 0 : 1;
-		EDirectionalInput DirectionBias = (EDirectionalInput) (byte)(4 + LeftCalc - RightCalc +
-		                                                            UpCalc * (int) Mathf.Sign(transform.localScale.x) -
-		                                                            DownCalc * (int) Mathf.Sign(transform.localScale.x));
+		int UpCalc = (1 & (byte) ButtonInput) != 0 ? 3 : 0;
+		int DownCalc = (2 & (byte) ButtonInput) != 0 ? 3 : 0;
+		int RightCalc = ((8 & (byte) ButtonInput) == 0 ? 0 : 1);
+		int LeftCalc = (4 & (byte) ButtonInput) == 0 ? 0 : 1;
+		EDirectionalInput DirectionBias = (EDirectionalInput) (byte)(4 + UpCalc - DownCalc +
+		                                                            RightCalc * (int) Mathf.Sign(transform.localScale.x) -
+		                                                            LeftCalc * (int) Mathf.Sign(transform.localScale.x));
 		return DirectionBias;
 	}
 
