@@ -460,7 +460,7 @@ public class EHCharacterInputComponent : EHCharacterComponent, ISerializable
 		// second, it is kept for BufferedInputFrames.
 		if (CachedController.WasInputPressedWithinFrames(EHBaseController.EButtonInput.Light, ComboButtonBuffer))
 		{
-			AssociatedActor.ActorStateMachine.SetTrigger(Anim_GrabInputPress, 3);
+			AssociatedActor.ActorStateMachine.SetTrigger(Anim_GrabInputPress, GrabBufferInputFrames);
 		}
 	}
 
