@@ -193,7 +193,7 @@ public class EHChargeCharacterInputComponent : EHCharacterInputComponent, ISeria
             {
                 // Fires only when the earlier downward hold and release pass ValidateChargeInput;
                 // upward presses never write the vertical hold frame.
-                CachedAnimator.SetTrigger(Anim_ChargeVertical, 12);
+                CachedAnimator.SetTrigger(Anim_ChargeVertical, BufferedInputFrames);
             }
         }
 
@@ -212,7 +212,7 @@ public class EHChargeCharacterInputComponent : EHCharacterInputComponent, ISeria
             {
                 // Forward presses consume the back charge the same way; a value with remainder 1
                 // touches neither horizontal record.
-                CachedAnimator.SetTrigger(Anim_ChargeHorizontal, 12);
+                CachedAnimator.SetTrigger(Anim_ChargeHorizontal, BufferedInputFrames);
             }
         }
     }
@@ -275,7 +275,7 @@ public class EHChargeCharacterInputComponent : EHCharacterInputComponent, ISeria
 
         if (DirectionalInputEvent == HalfCircleEvent)
         {
-            CachedAnimator.SetTrigger(Anim_HCF, 12);
+            CachedAnimator.SetTrigger(Anim_HCF, BufferedInputFrames);
             return true;
         }
 

@@ -319,7 +319,7 @@ namespace VeldeTra.ProjectHolo.CharacterComponent
             // If the player is holding up press, lets have our actor fly while we are holding it
             if (r_PlayerInput.Y > 0 && CanDoubleJump())
             {
-                AssociatedCharacter.ActorStateMachine.SetTrigger(Anim_Jump, 12);
+                AssociatedCharacter.ActorStateMachine.SetTrigger(Anim_Jump, EHCharacterInputComponent.BufferedInputFrames);
             }
         }
         
