@@ -26,22 +26,19 @@ public class EHGawrGura : EHPlayableCharacter
     /// </summary>
     private class GuraStateHolder : PlayableCharacterStateHolder
     {
-        public int TridentChargeFrames;
+        public int TridentChargeStartFrame;
     }
     private GuraStateHolder guraStateHolder;
 
-    /// <summary>
-    /// Despite the holder field's name, this stores the frame number at which the charge began.
-    /// </summary>
     public int TridentChargeStartFrame
     {
         get
         {
-            return guraStateHolder.TridentChargeFrames;
+            return guraStateHolder.TridentChargeStartFrame;
         }
         private set
         {
-            guraStateHolder.TridentChargeFrames = value;
+            guraStateHolder.TridentChargeStartFrame = value;
         }
     }
 
