@@ -152,14 +152,14 @@ public class EHNinomaeIna : EHPlayableCharacter
 
     public void OnBeginInaSuper()
     {
-        EHPlayerState p = CharacterController.PlayerState;
-        if (p && !p.AttemptUseMeter(2))
+        EHPlayerState PlayerState = CharacterController.PlayerState;
+        if (PlayerState && !PlayerState.AttemptUseMeter(2))
         {
             Debug.LogWarning("Not Enough Meter to consume. How did you make it here");
             return;
         }
-        EHEffect e = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHEffect>(SuperAttackEffect);
-        EffectManagerComponent.ApplyEffect(e);
+        EHEffect SuperEffect = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHEffect>(SuperAttackEffect);
+        EffectManagerComponent.ApplyEffect(SuperEffect);
 
         ActorPhysics.r_Velocity = VeldeTra.ProjectHolo.FVector2.Zero;
     }
@@ -167,20 +167,20 @@ public class EHNinomaeIna : EHPlayableCharacter
     /** Animation Notifer */
     public void OnInaTentacleAttackLight()
     {
-        EHEffect e = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHInaTentacleEffect>(LightTentacleEffect);
-        EffectManagerComponent.ApplyEffect(e);
+        EHEffect TentacleEffect = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHInaTentacleEffect>(LightTentacleEffect);
+        EffectManagerComponent.ApplyEffect(TentacleEffect);
     }
     
     public void OnInaTentacleAttackMedium()
     {
-        EHEffect e = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHInaTentacleEffect>(MedTentacleEffect);
-        EffectManagerComponent.ApplyEffect(e);
+        EHEffect TentacleEffect = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHInaTentacleEffect>(MedTentacleEffect);
+        EffectManagerComponent.ApplyEffect(TentacleEffect);
     }
     
     public void OnInaTentacleAttackEX()
     {
-        EHEffect e = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHInaTentacleEffect>(EXTentacleEffect);
-        EffectManagerComponent.ApplyEffect(e);
+        EHEffect TentacleEffect = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHInaTentacleEffect>(EXTentacleEffect);
+        EffectManagerComponent.ApplyEffect(TentacleEffect);
     }
 
     /** Serialization should be done here:
