@@ -139,8 +139,8 @@ public class EHPlayableCharacter : EHActor, ITickable
         CharacterController.PossessedCharacter = this;
         CharacterController.OnCharacterWasPossessed();
 
-        EHPlayerState ps = CharacterController.PlayerState;
-        ps.OnMeterUpdated += OnMeterUpdated;
+        EHPlayerState PlayerState = CharacterController.PlayerState;
+        PlayerState.OnMeterUpdated += OnMeterUpdated;
     }
 
     public string GetCharacterId()
@@ -241,7 +241,7 @@ public class EHPlayableCharacter : EHActor, ITickable
     public void ResetPlayerCharacter()
     {
         ActorStateMachine.ResetToDefault();
-        SpriteComponent.material.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f, 1.0f));
+        SpriteComponent.material.SetColor("_Color", Color.white);
         ActorPhysics.r_Velocity = Vector2.zero;
         CharacterDamageComponent.ResetDamageComponent();
         EffectManagerComponent.RemoveAllEffects();
@@ -288,9 +288,9 @@ public class EHPlayableCharacter : EHActor, ITickable
     /** Animation Notify */
     public void OnBeginEXMove(int BarsToUse)
     {
-        EHEffect e = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHEffect>(EXEffect);
+        EHEffect SpawnedEXEffect = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect<EHEffect>(EXEffect);
         CharacterController.PlayerState.AttemptUseMeter(BarsToUse);
-        EffectManagerComponent.ApplyEffect(e);
+        EffectManagerComponent.ApplyEffect(SpawnedEXEffect);
     }
 
     public FVector2 GetActorCenterPoint()
@@ -307,11 +307,11 @@ public class EHPlayableCharacter : EHActor, ITickable
     {
         if (EHGameInstance.Instance.GameMode is EHTrainingGameMode)
         {
-            EHTrainingHitstunMeter t = Instantiate(
+            EHTrainingHitstunMeter HitstunMeter = Instantiate(
                 ((EHTrainingGameMode)EHGameInstance.Instance.GameMode).GetTrainingHitstunMeter());
-            t.transform.SetParent(transform);
-            t.transform.localPosition = Vector3.zero;
-            t.InitializeHistunMeter(this);
+            HitstunMeter.transform.SetParent(transform);
+            HitstunMeter.transform.localPosition = Vector3.zero;
+            HitstunMeter.InitializeHistunMeter(this);
         }
 
     }
