@@ -213,15 +213,13 @@ public class EHGuraTrident : EHBaseProjectile, ITickable
 
         if(!r_IsLaunched && r_CachedOpponent)
         {
-            float NewAlphaValue = Mathf.Abs(Mathf.Sin(0.05f * (float)r_ActiveFrames));
+            float NewAlphaValue = Mathf.Abs(Mathf.Sin(0.05f * r_ActiveFrames));
             Color OutlineColor = OutlineSpriteRenderer.material.GetColor(OutlinePropertyId);
             OutlineColor.a = NewAlphaValue;
             OutlineSpriteRenderer.material.SetColor(OutlinePropertyId, OutlineColor);
 
-            FVector2 StartingLocation = r_TridentRight;
-            FVector2 TargetLocation = (r_CachedOpponent.GetActorCenterPoint() - r_Position).SafeNormalized;
-            float LerpSpeed = FollowSpeed;
-            r_TridentRight = FVector2.Lerp(StartingLocation, TargetLocation, LerpSpeed);
+            FVector2 TargetDirection = (r_CachedOpponent.GetActorCenterPoint() - r_Position).SafeNormalized;
+            r_TridentRight = FVector2.Lerp(r_TridentRight, TargetDirection, FollowSpeed);
         }
 
         r_ActiveFrames++;
@@ -283,11 +281,9 @@ public class EHGuraTrident : EHBaseProjectile, ITickable
                         
         AudioActorComponent.PlayAudioClipById("trirelease");
 
-        FVector2 TridentRight = r_TridentRight;
-        EHHitFX HitFX = this.SpawnActor<EHHitFX>(EHGameInstance.Instance.VisualFX, r_Position + (TridentRight * 2));
+        EHHitFX HitFX = this.SpawnActor<EHHitFX>(EHGameInstance.Instance.VisualFX, r_Position + (r_TridentRight * 2));
         HitFX.StartHitFX(EHitFXType.GuraSplash);
-        FVector2 NewTridentRight = r_TridentRight;
-        HitFX.r_ZRotation = Mathf.Atan2(NewTridentRight.Y, NewTridentRight.X) * Mathf.Rad2Deg;
+        HitFX.r_ZRotation = Mathf.Atan2(r_TridentRight.Y, r_TridentRight.X) * Mathf.Rad2Deg;
     }
 
     private void OnCharacterHitEvent(FHitData HitData)
@@ -324,12 +320,12 @@ public class EHGuraTrident : EHBaseProjectile, ITickable
 
     public void SetSpeedFromFramesHeld()
     {
-        foreach(var SpeedData in SpeedData)
+        foreach(var TridentSpeedData in SpeedData)
         {
-            if(r_ActiveFrames >= SpeedData.FramesHeld)
+            if(r_ActiveFrames >= TridentSpeedData.FramesHeld)
             {
-                ActorPhysics.r_Velocity *= SpeedData.SpeedScale;
-                CachedAttackComponent.SetDefaultHitData(SpeedData.HitData);
+                ActorPhysics.r_Velocity *= TridentSpeedData.SpeedScale;
+                CachedAttackComponent.SetDefaultHitData(TridentSpeedData.HitData);
                 break;
             }
         }
