@@ -45,8 +45,7 @@ public class EHInaPortal : EHBaseProjectile, ITickable
     {
         base.Awake();
 
-        EHAttackComponent attackComponent = CachedAttackComponent;
-        attackComponent.r_OnAttackEvent += OnPortalAttack;
+        CachedAttackComponent.r_OnAttackEvent += OnPortalAttack;
 
         inaPortalStateHolder = actorStateHolder as InaPortalStateHolder;
     }
@@ -81,8 +80,7 @@ public class EHInaPortal : EHBaseProjectile, ITickable
             r_OwningIna = ownerIna;
             r_OwningIna.AddPortal(this);
 
-            EHCharacterDamageableComponent inaDamageableComponent = r_OwningIna.CharacterDamageComponent;
-            inaDamageableComponent.r_OnCharacterWasHit += OnInaWasHitEvent;
+            r_OwningIna.CharacterDamageComponent.r_OnCharacterWasHit += OnInaWasHitEvent;
         }
     }
 
@@ -96,8 +94,7 @@ public class EHInaPortal : EHBaseProjectile, ITickable
 
         if (r_OwningIna != null)
         {
-            EHCharacterDamageableComponent inaDamageableComponent = r_OwningIna.CharacterDamageComponent;
-            inaDamageableComponent.r_OnCharacterWasHit -= OnInaWasHitEvent;
+            r_OwningIna.CharacterDamageComponent.r_OnCharacterWasHit -= OnInaWasHitEvent;
         }
         r_OwningIna = null;
     }

@@ -52,11 +52,9 @@ public class EHKiaraFireBall : EHBaseProjectile, ITickable
     {
         base.Awake();
 
-        EHAttackComponent attackComponent = CachedAttackComponent;
-        attackComponent.r_OnAttackEvent += OnFireballWasHit;
+        CachedAttackComponent.r_OnAttackEvent += OnFireballWasHit;
 
-        EHDamageableComponent damageableComponent = DamageComponent;
-        damageableComponent.r_OnHealthUpdatedEvent += OnHealthUpdatedEvent;
+        DamageComponent.r_OnHealthUpdatedEvent += OnHealthUpdatedEvent;
 
         kiaraFireBallStateHolder = actorStateHolder as KiaraFireBallStateHolder;
     }
