@@ -22,7 +22,7 @@ public class EHStateGrabTech : EHState
         // Get Hit Data for throw break effect knockback
         Character.AttackComponent.CachedAttackTable.GetHitDataFromAnimationId(ClipDataList[0].GetClipHashIdAtIndex(0),0, out var HitData);
         var ThrowBreakEffect = EHGameInstance.Instance.SpawnPoolManager.SpawnEffect(GetDefaultKnockbackEffect());
-        ThrowBreakEffect.r_KnockbackVelocity = (FVector2)(Mathf.Sign(Character.GetScale().X) * HitData.Knockback);
+        ThrowBreakEffect.r_KnockbackVelocity = Mathf.Sign(Character.GetScale().X) * HitData.Knockback;
         ThrowBreakEffect.SetDurationFrames(HitData.HitStunFrames);
         OpponentCharacter.EffectManagerComponent.ApplyEffect(ThrowBreakEffect);
             

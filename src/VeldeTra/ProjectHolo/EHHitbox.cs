@@ -60,8 +60,8 @@ namespace VeldeTra.ProjectHolo
 
         public void UpdateHitbox()
         {
-            FVector2 transformPosition = (FVector2)transform.position;
-            FVector2 transformScale = (FVector2)Vector3.Scale(transform.localScale, (transform != transform.root) ? transform.root.localScale : Vector3.one);
+            FVector2 transformPosition = transform.position;
+            FVector2 transformScale = Vector3.Scale(transform.localScale, (transform != transform.root) ? transform.root.localScale : Vector3.one);
 
             HitboxRect = new FRect2D()
             {
