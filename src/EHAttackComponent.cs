@@ -86,9 +86,9 @@ public class EHAttackComponent : EHActorComponent, ISerializable
         }
 
         //Time to spawn hit particle effect
-        var levelOfIntersection = Hitbox.GetOverlappingPoint(OtherHitbox);
+        var intersectionPoint = Hitbox.GetOverlappingPoint(OtherHitbox);
         var hitFx = CachedAttackTable ? CachedAttackTable.HitConfirmFX : DefaultHitFX;
-        AssociatedActor.SpawnActor(hitFx, levelOfIntersection)?.StartHitFX(willDie ? EHitFXType.FatalStrike : EHitFXType.HitConfirm, false);
+        AssociatedActor.SpawnActor(hitFx, intersectionPoint)?.StartHitFX(willDie ? EHitFXType.FatalStrike : EHitFXType.HitConfirm, false);
         
         r_OnAttackEvent?.Invoke();
         return !willDie;

@@ -115,17 +115,17 @@ public class EHCharacterDamageableComponent : EHDamageableComponent
 
 		if (AttackSource.GetActorOwner() != null)
         {
-			EHPlayableCharacter actorContext = AttackSource.GetActorOwner() as EHPlayableCharacter;
-			if (actorContext != null)
+			EHPlayableCharacter AttackingCharacter = AttackSource.GetActorOwner() as EHPlayableCharacter;
+			if (AttackingCharacter != null)
             {
-				actorContext.CharacterController.PlayerState.IncrementMeter(HitData.Damage, blockedAttack ? EMeterType.DamageGivenBlock : EMeterType.DamageGivenHit);
+				AttackingCharacter.CharacterController.PlayerState.IncrementMeter(HitData.Damage, blockedAttack ? EMeterType.DamageGivenBlock : EMeterType.DamageGivenHit);
 				if (WasCounterHit)
 				{
-					actorContext.CharacterController.PlayerState.OnEventNotice?.Invoke(EEventNoticeType.Counter);
+					AttackingCharacter.CharacterController.PlayerState.OnEventNotice?.Invoke(EEventNoticeType.Counter);
 				}
-				HitData.HitStunFrames -= actorContext.CharacterController.PlayerState.GetComboBreakPenalty();
+				HitData.HitStunFrames -= AttackingCharacter.CharacterController.PlayerState.GetComboBreakPenalty();
 
-				CachedCharacter.MovementComponent.SetIsFacingLeft(!actorContext.MovementComponent.r_IsFacingLeft, true);
+				CachedCharacter.MovementComponent.SetIsFacingLeft(!AttackingCharacter.MovementComponent.r_IsFacingLeft, true);
 			}
 		}
 

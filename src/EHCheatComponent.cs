@@ -48,9 +48,9 @@ public class EHCheatComponent : MonoBehaviour
         if (!displayPositions)
             return;
 
-        foreach (var input in EHGameInstance.Instance.GameState.PlayerControllers)
+        foreach (var controller in EHGameInstance.Instance.GameState.PlayerControllers)
         {
-            EHDebugUI.Instance.PrintMessage(input.PossessedCharacter.r_Position.ToString());
+            EHDebugUI.Instance.PrintMessage(controller.PossessedCharacter.r_Position.ToString());
         }
     }
 }
