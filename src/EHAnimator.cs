@@ -359,11 +359,11 @@ public class EHAnimator : EHActorComponent, ITickable, ISerializable
         switch (DrawLayer)
         {
             case EDrawLayer.Default:
-                return 8;
+                return DefaultLayer;
             case EDrawLayer.TopCharacter:
-                return 6;
+                return Character1Layer;
             case EDrawLayer.BottomCharacter:
-                return 7;
+                return Character2Layer;
         }
         
         return 0;
