@@ -107,7 +107,7 @@ public class EHAnimator : EHActorComponent, ITickable, ISerializable
             {
                 animatorState.AnimationClipID = currentState.fullPathHash;
                 MotionTime = 0;
-                animatorState.MotionTimeStep = (1.0f / 60.0f) * 1 / currentState.length;
+                animatorState.MotionTimeStep = EHTime.FixedDeltaTime * 1 / currentState.length;
                 SetFloat(Anim_MotionTime, MotionTime);
                 CharacterAnimator.Update(0);
             }

@@ -39,7 +39,7 @@ public class EHClipData
         ClipTime = new int[Clips.Length];
         for (int i = 0; i < Clips.Length; i++)
         {
-            ClipTime[i] = Mathf.RoundToInt(Clips[i].length / 0.016666668f);
+            ClipTime[i] = Mathf.RoundToInt(Clips[i].length / EHTime.FixedDeltaTime);
             ClipHashIds[i] = Animator.StringToHash(Clips[i].name);
         }
 

@@ -69,7 +69,7 @@ public class EHGameInstance : MonoBehaviour
 			return;
 		}
 
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = EHTime.DesiredFrameRate;
 
 		instance = this;
 

@@ -224,6 +224,6 @@ public class EHState : ScriptableObject
 
     public virtual string DebugString()
     {
-        return $"State Name: {DebugStringName}\nState Hash: {StateId}\nState Time: {ClipDataList[CurrentIndex].CurrentTime * 0.016666668f:0.000}";
+        return $"State Name: {DebugStringName}\nState Hash: {StateId}\nState Time: {ClipDataList[CurrentIndex].CurrentTime * EHTime.FixedDeltaTime:0.000}";
     }
 }
