@@ -57,14 +57,14 @@ namespace VeldeTra.ProjectHolo.Collections
 
         public int Count()
         {
-            var Index = 0;
+            var NodeCount = 0;
             
             for (var It = Head; It != null; It = It.Next)
             {
-                Index++;
+                NodeCount++;
             }
 
-            return Index;
+            return NodeCount;
         }
 
         public bool IsEmpty()
