@@ -82,8 +82,7 @@ public class EHState : ScriptableObject
         {
             foreach (var Transition in StateData.Transitions)
             {
-                var NewTransition = new EHTransition(Transition, StateMachine);
-                Transitions.Add(NewTransition);
+                Transitions.Add(new EHTransition(Transition, StateMachine));
             }
         }
     }

@@ -130,8 +130,7 @@ public class EHTransition
 
         foreach (Condition Condition in transition.Conditions)
         {
-            EHTransitionCondition TransitionCondition = EHTransitionCondition.CreateTransitionCondition(StateMachine, Condition);
-            Conditions.Add(TransitionCondition);
+            Conditions.Add(EHTransitionCondition.CreateTransitionCondition(StateMachine, Condition));
         }
     }
 
