@@ -55,8 +55,7 @@ namespace VeldeTra.ProjectHolo
 
         public EHCharacterData GetCharacterDataByCharacterType(ECharacterType CharacterType)
         {
-            string rowId = EHCharacterTable.GetCharacterIdByCharacterType(CharacterType);
-            return GetCharacterDataById(rowId);
+            return GetCharacterDataById(EHCharacterTable.GetCharacterIdByCharacterType(CharacterType));
         }
 
         public EHWorldTable GetWorldDataTable()
@@ -77,9 +76,7 @@ namespace VeldeTra.ProjectHolo
 
         public EHGameModeDataRow GetGameModeSceneFromId(EGameModeType GameModeType)
         {
-            string rowName = GetRowIdFromGameModeType(GameModeType);
-
-            return GameModeTable.FindRow(rowName);
+            return GameModeTable.FindRow(GetRowIdFromGameModeType(GameModeType));
         }
 
         #region SettingsMenu
