@@ -261,7 +261,7 @@ public class EHStateMachine : EHActorComponent, ITickable, ISerializable
 
                 AnimPropertyValue Value = new AnimPropertyValue();
                 Value.PropertyType = Prop.PropertyType;
-                PropertyValues.Add(Animator.StringToHash(Prop.PropertyName), Value);
+                PropertyValues.Add(PropertyKey, Value);
             }
         }
 
