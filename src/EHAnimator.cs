@@ -107,7 +107,7 @@ public class EHAnimator : EHActorComponent, ITickable, ISerializable
             {
                 animatorState.AnimationClipID = currentState.fullPathHash;
                 MotionTime = 0;
-                animatorState.MotionTimeStep = (1.0f / 60.0f) * 1 / currentState.length;
+                animatorState.MotionTimeStep = EHTime.FixedDeltaTime * 1 / currentState.length;
                 SetFloat(Anim_MotionTime, MotionTime);
                 CharacterAnimator.Update(0);
             }
@@ -359,11 +359,11 @@ public class EHAnimator : EHActorComponent, ITickable, ISerializable
         switch (DrawLayer)
         {
             case EDrawLayer.Default:
-                return 8;
+                return DefaultLayer;
             case EDrawLayer.TopCharacter:
-                return 6;
+                return Character1Layer;
             case EDrawLayer.BottomCharacter:
-                return 7;
+                return Character2Layer;
         }
         
         return 0;

@@ -82,8 +82,7 @@ public class EHState : ScriptableObject
         {
             foreach (var Transition in StateData.Transitions)
             {
-                var NewTransition = new EHTransition(Transition, StateMachine);
-                Transitions.Add(NewTransition);
+                Transitions.Add(new EHTransition(Transition, StateMachine));
             }
         }
     }
@@ -224,6 +223,6 @@ public class EHState : ScriptableObject
 
     public virtual string DebugString()
     {
-        return $"State Name: {DebugStringName}\nState Hash: {StateId}\nState Time: {ClipDataList[CurrentIndex].CurrentTime * 0.016666668f:0.000}";
+        return $"State Name: {DebugStringName}\nState Hash: {StateId}\nState Time: {ClipDataList[CurrentIndex].CurrentTime * EHTime.FixedDeltaTime:0.000}";
     }
 }
